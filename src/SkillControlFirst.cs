@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Binds this controller's slot to its own button when the scene starts.
+/// </summary>
+public class SkillControlFirst : SkillControler {
+  public GameObject myButton;
+
+  // Use this for initialization
+  void Start () {
+    mySlot = myButton;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Logs 1 once when the object starts.
+/// </summary>
+public class test : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        int a = 1;
+        Debug.Log(a);
+    }
+}
