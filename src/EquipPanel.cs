@@ -1,4 +1,4 @@
-using PlayerTab;
+using static PlayerTab;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

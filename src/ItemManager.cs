@@ -9,7 +9,7 @@ public class ItemManager : MonoBehaviour
     public UseType useType;
 
     // 구매 및 제작 아이템 결과 패킷용
-    public enum ResourceType { Gold, EleWind, EleFire, EleWater, EleLand, RedZem, BlueZem, Portion, SkillStone, RebirthSeed }
+    public enum ResourceType { Gold, EleWind, EleFire, EleWater, EleLand, RedZem, BlueZem, Portion, SkillStone, RebirthSeed, Crew = 20 }
     [System.NonSerialized]
     public ResourceType resourceType;
 
@@ -1173,7 +1173,7 @@ public class ItemManager : MonoBehaviour
     }
 
     // LobyStore 에서 단기상승 effect 뿌릴 때 사용 (시점은 성공 시)
-    public void AddResource(ResourceType _type, int value, int pid)
+    public void AddResource(ResourceType _type, int value, int pid = 0)
     {
         switch (_type)
         {

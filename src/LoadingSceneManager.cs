@@ -36,7 +36,7 @@ public class LoadingSceneManager : MonoBehaviour {
   }
   public static void LoadScene(string sceneName, string addScene) {
     nextScene = sceneName;
-    // The extra scene name is also handed to ZoneManager here; the additive path itself only loads
+    // The extra scene name is also handed to ZoneManager here; the additive path loads it beside
     // nextScene.
     ZoneManager.instance.addScene = addNextScene = addScene;
     SceneManager.LoadScene("Loading");
@@ -121,6 +121,7 @@ public class LoadingSceneManager : MonoBehaviour {
 
         if (progressBar.value == 1.0f) {
           op.allowSceneActivation = true;
+          SceneManager.LoadSceneAsync(ZoneManager.instance.addScene, LoadSceneMode.Additive);
           // Leaves the loop as soon as activation is allowed, without waiting for isDone or
           // unloading the old scene.
           break;

@@ -1230,6 +1230,7 @@ public class MissionManager : MonoBehaviour
         Main,
         Loby
     }
+    public enum RewardType { Item = 1, Gold = 2, Crew = 4 }    // ShowResult의 type 값
 }
 
 public class MissionParam

@@ -305,6 +305,7 @@ public class PlayerParams : CharacterParams
 		}
 	}
 	
+	public override void InitParams () { InitPlayerParams (); }	// CompanionFSM.AddToWorldAgain
 	void InitPlayerParams ()
 	{    // calculate status
 		// In Main, stats are not computed until UpdateEquipment has set isLoaded, so gear fields
@@ -763,18 +764,18 @@ public class PlayerParams : CharacterParams
 				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
 				break;
 			case 2:	// 화염
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType);
+				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 3:	// 한빙
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType);
+				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 4:	// 기절
 				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType);
+				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 5:	// 마비
 				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType);
+				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			}
 		}

@@ -196,7 +196,7 @@ public class PortalButton : MonoBehaviour {
             return;
         }
         // While the lobby panel is open, only the Crew view lets portals be selected.
-        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.OrderUI.Crew)
+        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.LobyUI.Crew)
         {
             return;
         }

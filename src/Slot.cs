@@ -14,6 +14,7 @@ public class Slot : MonoBehaviour
     {
         Main = 0,
         Loby = 1,
+        Inventory = Main,   // 화면(스크린) 캔버스 슬롯 = Main
     }
 
     public enum EquipType
@@ -27,6 +28,7 @@ public class Slot : MonoBehaviour
         Glove,
         Necklace,
         Ring,
+        NotUse = Inven,     // 장비칸이 아닌 인벤 슬롯
     }
 
     public UseType useType;

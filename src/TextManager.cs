@@ -12,6 +12,7 @@ public class TextManager : MonoBehaviour {
 
     List<string> monPrefixs = new List<string>();
     public enum LocalSelect { International, Korea, Japan }
+    public enum TextGameLocal { ScrapMsg = 9001, UseMsg = 9002, EnhanceMsg = 9003, EnhanceMsg2 = 9004, AwakeAttackCrewMsg = 2076, AwakeSupportCrewMsg = 2081 }
 
     LocalSelect localSelect;
 

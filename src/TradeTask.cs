@@ -361,6 +361,7 @@ public class TradeTask : MonoBehaviour
             mTool.SetMessageBox(-1, 0, 0);//show need gold
             return;
         }
+        ConfigManager.instance.buyAutoTime = ConfigManager.instance.GetCurTime();
         // SetOption index 0 is auto control, and index 1 is ad skip.
         ItemDataManager.instance.SetOption(0, true);
         RecalculratePrice();

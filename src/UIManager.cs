@@ -5,6 +5,7 @@ using UnityEngine.UI;
 public class UIManager : MonoBehaviour
 {
     public static UIManager instance;
+    public enum MsgType { Item = 1, Resoruce = 2 }   // ShowMessage의 tType 값(1 아이템, 2 골드)
 
     public GameObject inventory;
     public GameObject playerPanel;
@@ -103,6 +104,7 @@ public class UIManager : MonoBehaviour
 
         txtMessage.GetComponent<NoticeControl>().RunMessageText(false);
     }
+    public void ShowMessage(int nid, int amout, MsgType mType) { ShowMessage(nid, amout, (int)mType); }
     public void ShowMessage(ItemParams param)//아이템정보 전송
     {
         txtMessage.text = TextManager.instance.GetItemMessage(param);

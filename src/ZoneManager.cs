@@ -373,8 +373,8 @@ public class ZoneManager : MonoBehaviour
     public void MoveScene(string mainScene, string nextScene, int entrance, int _id)
     {
         nextScene = BundleSceneLoader.LoadSceneFromAssetBundle(nextScene);
-        // When the bundle loader gives null, nothing is saved and no fade starts.
-        if(nextScene == null)
+        // An empty name from the bundle loader (scene not in it) saves nothing and starts no fade.
+        if(nextScene == string.Empty)
         {
             return;//협곡에서 무반응 대응
         }

@@ -1,0 +1,161 @@
+// Typed input, one command a line, as a person plays: the host's part of input (touches, pointer events, keys).
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+    public static string Run(string line)
+    {
+        var a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (a.Length == 0 || a[0].StartsWith("#")) return "";
+        try
+        {
+            switch (a[0])
+            {
+                case "tap": return Tap(Find(Rest(a, 1)));
+                case "touch": Touch(new Vector3(F(a[1]), F(a[2]), F(a[3]))); return "";
+                case "touchobj": Touch(Find(Rest(a, 1)).transform.position); return "";
+                case "drag": { var p = Rest(a, 1).Split(" to ", 2); return Drag(Find(p[0].Trim()), Find(p[1].Trim())); }
+                case "swipe": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4]))); return "";
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); Host.Frame(); return "";
+                case "wait": Host.Wait(F(a[1])); return "";
+                case "show": return Show(a.Length > 1 ? Find(Rest(a, 1)) : null);
+                default: return "unknown command: " + a[0] + "\n";
+            }
+        }
+        catch (CommandError e) { return e.Message + "\n"; }
+    }
+
+    class CommandError : Exception { public CommandError(string m) : base(m) { } }
+    static float F(string s) => float.Parse(s, Inv);
+    static string Rest(string[] a, int from) => string.Join(" ", a.Skip(from));
+
+    public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    // An active object by its name or by the end of its path ("Canvas/Menu/Trade").
+    public static GameObject Find(string path)
+    {
+        var all = Host.AllObjects.Where(g => g.activeInHierarchy).ToList();
+        var found = all.FirstOrDefault(g => PathOf(g.transform) == path)
+            ?? all.FirstOrDefault(g => PathOf(g.transform).EndsWith("/" + path))
+            ?? all.FirstOrDefault(g => g.name == path);
+        if (found == null) throw new CommandError("no active object: " + path);
+        return found;
+    }
+
+    static PointerEventData Pointer(GameObject target, Vector2 position) =>
+        new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerPress = target, pointerEnter = target, clickCount = 1 };
+
+    static Vector2 ScreenOf(GameObject go)
+    {
+        if (go.transform is RectTransform || Camera.main == null) return go.transform.position;
+        return Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    static string Tap(GameObject go)
+    {
+        var data = Pointer(go, ScreenOf(go));
+        bool ui = go.transform is RectTransform;
+        EventSystem.pointerOverUI = ui;
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        Host.Frame();
+        if (go != null) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+        if (go != null) go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        if (go != null) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+        Host.Frame();
+        EventSystem.pointerOverUI = false;
+        return "";
+    }
+
+    // A finger on the screen where the main camera sees the point: one frame down, one frame up.
+    public static void Touch(Vector3 world)
+    {
+        var cam = Camera.main;
+        if (cam == null) throw new CommandError("no main camera");
+        Vector3 s = cam.WorldToScreenPoint(world);
+        Press(new Vector2(s.x, s.y), new Vector2(s.x, s.y));
+    }
+
+    static void Swipe(Vector2 from, Vector2 to) => Press(from, to);
+
+    static void Press(Vector2 from, Vector2 to)
+    {
+        EventSystem.pointerOverUI = false;
+        int steps = from == to ? 0 : 5;
+        Input.SetTouches(new UnityEngine.Touch { position = from, phase = TouchPhase.Began, tapCount = 1 });
+        Input.SetMouse(from, true);
+        Host.Frame();
+        Vector2 last = from;
+        for (int i = 1; i <= steps; i++)
+        {
+            Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
+            Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = p - last, phase = TouchPhase.Moved, tapCount = 1 });
+            Input.SetMouse(p, true);
+            Host.Frame();
+            last = p;
+        }
+        Input.SetTouches(new UnityEngine.Touch { position = to, phase = TouchPhase.Ended, tapCount = 1 });
+        Input.SetMouse(to, false);
+        Host.Frame();
+        Input.SetTouches();
+        Host.Frame();
+    }
+
+    static string Drag(GameObject from, GameObject to)
+    {
+        if (!ExecuteEvents.CanHandleEvent<IBeginDragHandler>(from) && !ExecuteEvents.CanHandleEvent<IDragHandler>(from)
+            && !ExecuteEvents.CanHandleEvent<IPointerDownHandler>(from))
+        {
+            Swipe(ScreenOf(from), ScreenOf(to));
+            return "";
+        }
+        Vector2 a = ScreenOf(from), b = ScreenOf(to);
+        var data = Pointer(from, a);
+        data.pointerDrag = from;
+        EventSystem.pointerOverUI = true;
+        ExecuteEvents.Execute(from, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(from, data, ExecuteEvents.beginDragHandler);
+        Host.Frame();
+        for (int i = 1; i <= 5; i++)
+        {
+            Vector2 p = Vector2.Lerp(a, b, i / 5f);
+            data.delta = p - data.position;
+            data.position = p;
+            data.dragging = true;
+            if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.dragHandler);
+            Host.Frame();
+        }
+        data.pointerEnter = to;
+        if (to != null) ExecuteEvents.Execute(to, data, ExecuteEvents.dropHandler);
+        if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.endDragHandler);
+        if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.pointerUpHandler);
+        Host.Frame();
+        EventSystem.pointerOverUI = false;
+        return "";
+    }
+
+    // The visible texts, each with its object's path; for one object, its own texts and state.
+    public static string Show(GameObject root)
+    {
+        var sb = new StringBuilder();
+        var texts = root == null ? Host.AllObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Text>())
+                                 : root.GetComponentsInChildren<Text>();
+        foreach (var t in texts)
+            if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+        if (root != null)
+        {
+            sb.Append(PathOf(root.transform)).Append(" at ").Append(root.transform.position.ToString()).Append('\n');
+            foreach (var s in root.GetComponentsInChildren<Slider>()) sb.Append(PathOf(s.transform)).Append(" value ").Append(s.value.ToString("0.##", Inv)).Append('\n');
+            foreach (var i in root.GetComponentsInChildren<Image>()) if (i.sprite != null) sb.Append(PathOf(i.transform)).Append(" sprite ").Append(i.sprite.name).Append('\n');
+        }
+        return sb.ToString();
+    }
+}

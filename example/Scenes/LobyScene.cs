@@ -1,0 +1,1 @@
+public static class LobyScene { public static void Register() { } }

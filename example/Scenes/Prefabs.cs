@@ -1,0 +1,1 @@
+public static class Prefabs { public static void Register() { } }

@@ -1,0 +1,1 @@
+public static class ZoneScenes { public static void Register() { } }
