@@ -9,6 +9,7 @@ public static class Boot
     public static void Setup(bool remotePatch = false)
     {
         Host.Reset();
+        BundleSceneLoader.zoneBundle = null;
         PatchScenes.Register(remotePatch);
         LobyScene.Register();
         ZoneScenes.Register();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// 메시지 / 확인 창. 메시지는 확인 버튼만, 확인 창(구매, 판매/분해, 던전 리셋, 종료)은 예/아니오.
 /// 예는 물어본 쪽에 true 로, 아니오(또는 닫기)는 false 로 답한다.
-/// 텍스트는 TextManager (9011~9033 은 이 창 전용 줄).
+/// 텍스트는 TextManager (4001~4013 은 이 창 전용 줄).
 /// </summary>
 public class MessageTool : MonoBehaviour {
 
@@ -13,10 +13,13 @@ public class MessageTool : MonoBehaviour {
     public GameObject btnYes;       // 자식 0 에 Text, onClick -> ButtonYes
     public GameObject btnNo;        // 자식 0 에 Text, onClick -> ButtonNo
 
-    const int msgBase = 9010;       // SetMessageBox 의 음수 id: 9010 - id (-1 골드 부족 ... -9 스톤 부족)
-    const int txtBuy = 9021, txtGold = 9022, txtStone = 9023, txtSell = 9024, txtScrap = 9025;
-    const int txtDungeon = 9026, txtTurnOff = 9027, txtOk = 9028, txtYes = 9029, txtNo = 9030;
-    const int tutoBase = 9030;      // SetMessageBoxTuto(n): 9030 + n
+    /// <summary>
+    /// SetMessageBox 의 0 과 음수 id 의 텍스트 (index = -id): 0 인벤 가득, -1 골드 부족, -2 인벤 확장,
+    /// -3 재료(스킬석/보석) 부족, -4 파티 가득, -5 강화 불가, -6 물약 한도, -8 없는 상품, -9 스킬석 부족.
+    /// </summary>
+    readonly int[] msgIds = { 158, 3030, 4001, 4002, 4003, 4004, 4005, 0, 4006, 3048 };
+    const int txtBuy = 4007, txtSell = 4008, txtScrap = 4009, txtDungeon = 4010, txtTurnOff = 4011;
+    const int txtGold = 2001, txtClose = 167, txtYes = 4012, txtNo = 4013;
 
     /// <summary>
     /// 확인 창의 답을 받을 곳. null 이면 답할 곳 없음.
@@ -34,27 +37,26 @@ public class MessageTool : MonoBehaviour {
     /// </summary>
     public void SetMessageBox(int id, int num, int type)
     {
-        string msg;
-        if (id == 0)
-            msg = TextManager.instance.GetLocalText(158);
-        else if (id < 0)
-            msg = TextManager.instance.GetLocalText(msgBase - id);
+        if (id > 0)
+            ShowBox(TextManager.instance.GetItemMessage(id, num, type), null);
         else
-            msg = TextManager.instance.GetItemMessage(id, num, type);
-
-        ShowBox(msg, null);
+            ShowBox(TextManager.instance.GetLocalText(msgIds[-id]), null);
     }
 
+    /// <summary>
+    /// 로비 튜토리얼 NPC 대사 (tutorial_comment 의 num 줄).
+    /// </summary>
     public void SetMessageBoxTuto(int num)
     {
-        ShowBox(TextManager.instance.GetLocalText(tutoBase + num), null);
+        ShowBox(TextManager.instance.GetLocalTutoText(num), null);
     }
 
     public void SetBuyCheckBox(ProductParam param, TradeTask.MoneyType mType)
     {
         TextManager tm = TextManager.instance;
-        string money = tm.GetLocalText(mType == TradeTask.MoneyType.Gold ? txtGold : txtStone);
-        // e.g. "Potion x 10\n100 Gold\nBuy?"
+        // Stones are priced in skill stones, item 61.
+        string money = tm.GetLocalText(mType == TradeTask.MoneyType.Gold ? txtGold : ItemDataManager.instance.GetItemName(61));
+        // nid is the product's name text, e.g. "Potion x 10\n100 Gold\nBuy it?"
         ShowBox(tm.GetLocalText(param.nid) + " " + param.prodAmt.text + "\n" + param.price + " " + money + "\n" + tm.GetLocalText(txtBuy),
             ItemManager.instance.tradeTask.WaitComfirm);
     }
@@ -154,7 +156,7 @@ public class MessageTool : MonoBehaviour {
         answer = asker;
         isTurnOff = false;
         msgTxt.text = msg;
-        btnYes.transform.GetChild(0).GetComponent<Text>().text = tm.GetLocalText(asker == null ? txtOk : txtYes);
+        btnYes.transform.GetChild(0).GetComponent<Text>().text = tm.GetLocalText(asker == null ? txtClose : txtYes);
         btnNo.transform.GetChild(0).GetComponent<Text>().text = tm.GetLocalText(txtNo);
         btnNo.SetActive(asker != null);
         box.SetActive(true);

@@ -195,8 +195,8 @@ public class PortalButton : MonoBehaviour {
         {
             return;
         }
-        // While the lobby panel is open, only the Crew view lets portals be selected.
-        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.LobyUI.Crew)
+        // While the panels move, a portal reacts only when the map (Default) is being opened.
+        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.LobyUI.Default)
         {
             return;
         }

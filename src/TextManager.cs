@@ -12,7 +12,7 @@ public class TextManager : MonoBehaviour {
 
     List<string> monPrefixs = new List<string>();
     public enum LocalSelect { International, Korea, Japan }
-    public enum TextGameLocal { ScrapMsg = 9001, UseMsg = 9002, EnhanceMsg = 9003, EnhanceMsg2 = 9004, AwakeAttackCrewMsg = 2076, AwakeSupportCrewMsg = 2081 }
+    public enum TextGameLocal { ScrapMsg = 2084, UseMsg = 2085, EnhanceMsg = 2086, EnhanceMsg2 = 2087, AwakeAttackCrewMsg = 2076, AwakeSupportCrewMsg = 2081 }
 
     LocalSelect localSelect;
 

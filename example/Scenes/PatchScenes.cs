@@ -55,7 +55,9 @@ public static class PatchScenes
         var zones = B.Go("ZoneManager", null, typeof(ZoneManager)).GetComponent<ZoneManager>();
         zones.nextZoneColor = Color.white; zones.dayTime = true;
         B.Go("SkillManager", null, typeof(SkillManager));
-        B.Go("SoundManager", null, typeof(SoundManager));
+        var sound = B.Go("SoundManager", null, typeof(AudioSource), typeof(SoundManager)).GetComponent<SoundManager>();
+        foreach (var f in new[] { "criticalHit", "hitSound", "teleport", "enemyAttack", "enemyDie", "enemyDisappear", "pickUp", "levelUp" })
+            B.Set(sound, f, new AudioClip { name = f, length = 0.5f });
     }
 
     // Taps: "Canvas/Next" when it blinks: text page, first picture, second picture, then "Loby".

@@ -39,6 +39,12 @@ namespace UnityEngine
         // Clears every object, scene, asset and timer: a fresh start of the player.
         public static void Reset()
         {
+            foreach (var go in objects.Concat(assets.Values.OfType<GameObject>()).ToList())
+                foreach (var t in go.GetComponentsInChildren<Transform>(true))
+                {
+                    foreach (var c in t.gameObject.components) c.destroyed = true;
+                    t.gameObject.destroyed = true;
+                }
             objects.Clear(); scenes.Clear(); Errors.Clear(); running.Clear(); assets.Clear(); destroyQueue.Clear(); sceneOps.Clear(); loadedScenes.Clear();
             ActiveSceneName = ""; CurrentBuildScene = null; deferred = null;
             Time.Reset(); PlayerPrefs.Reload(); Input.ResetInput(); Resources.ClearCache();
