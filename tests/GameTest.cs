@@ -27,6 +27,21 @@ public abstract class GameTest : IDisposable
 
     protected bool Logged(string text) => Log.Any(l => l.Contains(text));
 
+    protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+    protected static string TextOf(string path) => Commands.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
+    // Runs frames until the condition holds, at most the given seconds of game time.
+    protected static bool WaitUntil(Func<bool> condition, float seconds = 30)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameTime)
+        {
+            if (condition()) return true;
+            Host.Frame();
+        }
+        return condition();
+    }
+
     public void Dispose()
     {
         Host.Reset();
