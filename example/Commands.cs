@@ -92,6 +92,9 @@ public static class Commands
         int steps = from == to ? 0 : 5;
         Input.SetTouches(new UnityEngine.Touch { position = from, phase = TouchPhase.Began, tapCount = 1 });
         Input.SetMouse(from, true);
+        // Unity sends OnMouseDown/OnMouseUp to the collider under the pointer.
+        GameObject pressed = Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(from), out RaycastHit hit) ? hit.collider.gameObject : null;
+        if (pressed != null) pressed.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Host.Frame();
         Vector2 last = from;
         for (int i = 1; i <= steps; i++)
@@ -104,6 +107,7 @@ public static class Commands
         }
         Input.SetTouches(new UnityEngine.Touch { position = to, phase = TouchPhase.Ended, tapCount = 1 });
         Input.SetMouse(to, false);
+        if (pressed != null) pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
         Host.Frame();
         Input.SetTouches();
         Host.Frame();
@@ -149,7 +153,7 @@ public static class Commands
         var texts = root == null ? Host.AllObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Text>())
                                  : root.GetComponentsInChildren<Text>();
         foreach (var t in texts)
-            if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+            if (t.enabled && t.color.a > 0.01f && !string.IsNullOrEmpty(t.text)) sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
         if (root != null)
         {
             sb.Append(PathOf(root.transform)).Append(" at ").Append(root.transform.position.ToString()).Append('\n');

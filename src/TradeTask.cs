@@ -99,6 +99,17 @@ public class TradeTask : MonoBehaviour
 
         isWait = true;
     }
+    public void RunSlotD()
+    {
+        mTool.InitLobyTrade();
+
+        dParam = prodSlots[3].GetComponent<ProductParam>();
+        mTool.SetBuyCheckBox(dParam, MoneyType.Gold);
+
+        buyItem = new BuyItem(GetAutoControl);
+
+        isWait = true;
+    }
 
     /// <summary>
     /// Slot F uses stones to buy gold. ShowMeTheMoney runs directly, and GetMoney is not involved.
@@ -249,6 +260,7 @@ public class TradeTask : MonoBehaviour
                 bool check = ItemManager.instance.CheckPortionMax(dParam.id);
                 if (check)
                 {
+                    ItemManager.instance.AddResource(ItemManager.ResourceType.Gold, dParam.price);
                     mTool.SetMessageBox(-6, 0, 0);                    
                     return;
                 }

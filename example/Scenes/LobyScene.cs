@@ -1,10 +1,12 @@
-// The lobby ("Loby") as the engine would load it. The map lies in the world's XY plane with the camera 10 units in
-// front of it; the UI canvas is screen space (a UI object's position is its screen pixel) and sits behind the map, so
-// touches through the camera reach the map ("Terrain"), its portals ("Portal") and nothing of the UI.
-// Taps: "Canvas/Trade", "Canvas/Crew", "Canvas/Mission", "Canvas/Save", "Map/Zone801/Portal", "PortalPanel/Frame/Play",
-// "CrewPanel/List/Crew1002", ".../Crew1002/Expand", "Spec/Lead", "Spec/SkillTab", "Skill/Skill1", "Skill1/Up",
-// "Equip/Weapon1", "Spec/Enhance", "Products/Potion", "MsgBox/Box/Yes", "Craft/Roll", "Craft/Make", "Clients/Client1",
-// "Request/Accept", "Request/Cancel", "Request/Claim". A swipe on the map pans it; `key Escape` closes the message box.
+// The lobby ("Loby") as the engine would load it. The map lies in the world's XY plane 10 units in front of the camera;
+// the UI canvas is screen space (a UI object's position is its screen pixel) and sits behind the map, so touches
+// through the camera reach the map ("Terrain") and its portals ("Portal"), never the UI (taps reach the UI).
+// Taps: "Canvas/Trade", "Canvas/Crew", "Canvas/Mission", "Canvas/Save"; "Zone801/Portal", "PortalPanel/Frame/Play";
+// "List/Crew1002", "Crew1002/Expand", "Main/Lead", "Spec/SkillTab", "Spec/MainTab", "Skill/Skill2", "Skill2/Up",
+// "Equip/Weapon1", "Main/Enhance", "Spec/Close"; "Products/Potion" (Potion2, Potion3, AutoPlay, Gold, Inventory, Seed,
+// Boost), "MsgBox/Box/Yes", "MsgBox/Box/No", "Craft/Roll", "Craft/Make", "Result/Close"; "Clients/Client1".."Client7",
+// "Request/Accept", "Request/Decline", "Request/Cancel", "Request/Claim". `swipe` or `touch` on the map pans it or
+// returns to the home panel; `key Escape` closes the message box.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -23,7 +25,7 @@ public static class LobyScene
     }
     static Text Txt(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Text>();
     static Image Img(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Image>();
-    // The lobby's collider buttons (OnMouseDown/Up) and panels are tagged "UI", as ClickLobyManager sorts its hits by tag.
+    // The lobby's collider buttons (OnMouseDown/Up) are tagged "UI", as ClickLobyManager sorts its hits by tag.
     static T Hit<T>(GameObject g, float w, float h) where T : Component
     {
         g.AddComponent<BoxCollider>().size = new Vector3(w, h, 1);
@@ -156,7 +158,7 @@ public static class LobyScene
         inv.AllSlot = new List<GameObject>();
         inv.crewControl = crewPanel;
         inv.InvenRect = (RectTransform)inv.transform;
-        inv.OriginSlot = Host.RegisterPrefab("Loby/InvenSlot", () => NewSlot("Slot", null, 0, 0, Slot.EquipType.Inven));
+        inv.OriginSlot = Host.RegisterPrefab("UI/lobySlot", () => NewSlot("slot", null, 0, 0, Slot.EquipType.Inven));
         inv.slotSize = 80; inv.slotGap = 10;
         im.inventory = inv;
         var tip = BuildTip(canvas, inv);
@@ -173,7 +175,6 @@ public static class LobyScene
         Label(msg.btnNo.transform);
         loby.msgBox = msg.gameObject;
         im.tradeTask.mTool = msg;
-        tip.mTool = msg;
 
         // The tutorial's pointer and speech box, then its nine focus points (TutorialLoby): the mission button,
         // client 1, the accept button, the crew button, crews 1002 and 1003, zone 801's portal and the play button
@@ -186,14 +187,12 @@ public static class LobyScene
         box.comment = Txt("Text", box.transform);
         box.magRate = 100; box.speed = 1;
         focus.textBox = box;
-        var camera = cam.GetComponent<Camera>();
+        // A mark where the camera, standing at seenFrom, shows a point of the map.
         Transform OnScreen(string name, Vector3 world, Vector3 seenFrom)
         {
-            cam.transform.position = seenFrom;
             var p = UI(name, canvas).transform;
-            var s = camera.WorldToScreenPoint(world);
+            var s = cam.GetComponent<Camera>().WorldToScreenPoint(world + cam.transform.position - seenFrom);
             p.position = new Vector3(s.x, s.y, 500);
-            cam.transform.position = new Vector3(0, 0, -10);
             return p;
         }
         tuto.fPos = new List<Transform> { buttons[2].transform, clients[0].transform, missionPanel.transform.Find("Request/Accept"),
@@ -213,7 +212,8 @@ public static class LobyScene
         click.crewSwipe = crewPanel.transform.Find("List");
     }
 
-    // A slot: the icon (child 0), count, level and selection frame; ItemDrag makes it tappable and draggable.
+    // A lobby slot (Slot.UseType.Loby, so the main game's inventory prefab is not it): the icon (child 0), count, level,
+    // selection frame and carried icon; SlotPointer (Prefabs.cs) passes taps and drags to ItemDrag.
     static GameObject NewSlot(string name, Transform p, float x, float y, Slot.EquipType type)
     {
         var g = UI(name, p, x, y);
@@ -227,8 +227,8 @@ public static class LobyScene
         s.levText = Txt("Level", g.transform, -20, 20);
         s.selectFrame = Img("Select", g.transform);
         s.defaultImg = Art("slot_default"); s.emptyBase = Art("slot_empty");
-        var drag = g.AddComponent<ItemDrag>();
-        drag.img = B.Inactive(Img("Drag", g.transform).gameObject).transform;
+        g.AddComponent<ItemDrag>().img = B.Inactive(Img("Carried", g.transform).gameObject).transform;
+        g.AddComponent<SlotPointer>();
         return g;
     }
 
@@ -282,9 +282,9 @@ public static class LobyScene
         cc.leadTxt = Txt("LeaderSkill", m, -200, 220);
         cc.leadAdvantage = Txt("LeaderBuff", m, -200, 190);
         cc.equipInfo = Txt("Gear", m, -200, 160);
-        Text[] stats = new Text[16];
         string[] statNames = { "Attack", "AttackSpeed", "Defense", "MaxHp", "ElementInfo", "TitleBonus", "Critical", "Evasion",
             "STR", "CON", "AGI", "INT", "DEX", "LUC" };
+        var stats = new Text[statNames.Length];
         for (int i = 0; i < statNames.Length; i++) stats[i] = Txt(statNames[i], m, i < 8 ? -200 : -60, 120 - 30 * (i < 8 ? i : i - 8));
         cc.tAttack = stats[0]; cc.tAtkSpeed = stats[1]; cc.tDefense = stats[2]; cc.tMaxHp = stats[3]; cc.elementInfo = stats[4];
         cc.aliasBuff = stats[5]; cc.criRate = stats[6]; cc.fleeRate = stats[7]; cc.tStr = stats[8]; cc.tCon = stats[9];
@@ -340,7 +340,7 @@ public static class LobyScene
             ("Potion", ProductParam.ProdType.Default, 21, 9021, 100, tt.RunSlotA),
             ("Potion2", ProductParam.ProdType.Default, 22, 9022, 100, tt.RunSlotB),
             ("Potion3", ProductParam.ProdType.Default, 23, 9023, 100, tt.RunSlotC),
-            ("AutoPlay", ProductParam.ProdType.Auto, 0, 0, 1, null),
+            ("AutoPlay", ProductParam.ProdType.Auto, 0, 0, 1, tt.RunSlotD),
             ("NoAds", ProductParam.ProdType.Advertising, 0, 181, 1, null),
             ("Gold", ProductParam.ProdType.Gold, 1, 2001, 10000, tt.RunSlotF),
             ("Inventory", ProductParam.ProdType.Inventory, 0, 0, 5, tt.RunSlotG),
@@ -424,7 +424,8 @@ public static class LobyScene
         return cards;
     }
 
-    // The item tip of the lobby inventory and equipment (TipPanel).
+    // The item tip of the lobby inventory and equipment (TipPanel). It has no message box here (mTool), which keeps its
+    // action button (sell, scrap, use: main game only) off in the lobby.
     static TipPanel BuildTip(Transform canvas, Inventory inv)
     {
         var tp = UI("Tip", canvas, 300, 0).AddComponent<TipPanel>();

@@ -272,11 +272,13 @@ public static class Prefabs
     });
 }
 
-// The inventory slot's pointer events, as the slot prefab's EventTrigger calls ItemDrag.
+// An inventory slot's pointer events, as the slot prefab's EventTrigger calls ItemDrag; ItemDrag reads the pointer from
+// Input.mousePosition, which follows the pointer here as it does on a device.
 public class SlotPointer : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDragHandler, IPointerUpHandler
 {
-    public void OnPointerDown(PointerEventData e) => GetComponent<ItemDrag>().Down();
-    public void OnDrag(PointerEventData e) => GetComponent<ItemDrag>().Drag();
-    public void OnEndDrag(PointerEventData e) => GetComponent<ItemDrag>().DragEnd();
-    public void OnPointerUp(PointerEventData e) => GetComponent<ItemDrag>().Up();
+    ItemDrag At(PointerEventData e) { Input.SetMouse(e.position, Input.GetMouseButton(0)); return GetComponent<ItemDrag>(); }
+    public void OnPointerDown(PointerEventData e) => At(e).Down();
+    public void OnDrag(PointerEventData e) => At(e).Drag();
+    public void OnEndDrag(PointerEventData e) => At(e).DragEnd();
+    public void OnPointerUp(PointerEventData e) => At(e).Up();
 }
