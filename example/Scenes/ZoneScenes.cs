@@ -418,7 +418,7 @@ public static class ZoneScenes
     static readonly Vector3 TutorialSpot = new Vector3(23.56f, 0f, 134.79f);
     static readonly Vector3[] PortalSpots = { new Vector3(54, 0, 124), new Vector3(-6, 0, 124), new Vector3(24, 0, 160) };
     static readonly Vector3[] Arrivals = { new Vector3(50, 0, 124), new Vector3(-2, 0, 124), new Vector3(24, 0, 156) };
-    static readonly Vector3 LobbySpot = new Vector3(24, 0, 100), NightSpot = new Vector3(44, 0, 104), NightGate = new Vector3(40, 0, 108);
+    static readonly Vector3 LobbySpot = new Vector3(8, 0, 140), NightSpot = new Vector3(44, 0, 136), NightGate = new Vector3(40, 0, 132);
 
     static void Zone((int id, int[] nb, int[] mon, int scr, Color fog) z)
     {
@@ -509,7 +509,7 @@ public static class ZoneScenes
         foreach (var pt in new[] { new Vector3(44, 0, 144), new Vector3(4, 0, 144), new Vector3(44, 0, 110) })
             rs.setPoints.Add(B.Go("PackPoint", spawnDay, pt).transform);
         var named = MakeSpawner<NamedSpawner>("BossSpawner", spawnDay, mons, z.id == 801 ? TutorialSpot : new Vector3(40, 0, 150),
-            new[] { boss }, new[] { s != 0 ? s : n2 }, 1, 2);
+            new[] { boss }, new[] { s != 0 ? s : n2 }, 1, z.id == 801 ? 0 : 2);   // the tutorial's monster comes alone
         named.spawnRadius = z.id == 801 ? 0.5f : 3f;
         named.missionNamed = !dungeon;
         if (dungeon) named.bossNum = 1 + 4 * (z.id - 2001);
