@@ -61,6 +61,9 @@ public static class Commands
 
     static string Tap(GameObject go)
     {
+        // A UI object is hit only through its own enabled Graphic, as Unity's raycaster does.
+        var g = go.GetComponent<Graphic>();
+        if (g != null && (!g.enabled || !g.raycastTarget)) return "not tappable: " + PathOf(go.transform) + "\n";
         var data = Pointer(go, ScreenOf(go));
         bool ui = go.transform is RectTransform;
         EventSystem.pointerOverUI = ui;
@@ -125,6 +128,9 @@ public static class Commands
         var data = Pointer(from, a);
         data.pointerDrag = from;
         EventSystem.pointerOverUI = true;
+        // The finger is on the screen too: touches and the mouse follow the drag.
+        Input.SetTouches(new UnityEngine.Touch { position = a, phase = TouchPhase.Began, tapCount = 1 });
+        Input.SetMouse(a, true);
         ExecuteEvents.Execute(from, data, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(from, data, ExecuteEvents.beginDragHandler);
         Host.Frame();
@@ -134,14 +140,19 @@ public static class Commands
             data.delta = p - data.position;
             data.position = p;
             data.dragging = true;
+            Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = data.delta, phase = TouchPhase.Moved, tapCount = 1 });
+            Input.SetMouse(p, true);
             if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.dragHandler);
             Host.Frame();
         }
+        Input.SetTouches(new UnityEngine.Touch { position = b, phase = TouchPhase.Ended, tapCount = 1 });
+        Input.SetMouse(b, false);
         data.pointerEnter = to;
         if (to != null) ExecuteEvents.Execute(to, data, ExecuteEvents.dropHandler);
         if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.endDragHandler);
         if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.pointerUpHandler);
         Host.Frame();
+        Input.SetTouches();
         EventSystem.pointerOverUI = false;
         return "";
     }

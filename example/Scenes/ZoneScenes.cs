@@ -1,12 +1,14 @@
 // The zone scenes as the engine would load them: "main" (the party, the managers and the whole HUD, shared by every
 // zone) and one scene a zone of the zone table, loaded beside it (ground, entrances, portals, peace areas, spawners,
 // weather). The HUD canvas sits at the world origin, so a UI object's position is its screen pixel (1280x720).
-// A zone's entrances: 0 the centre, 1 the gate (the lobby's arrival), 2.. the arrival from each neighbour in the
-// zone table's order, then the night gate. Taps in "main": "InvenButton", "MissionButton", "Missions/Mission1".."8",
-// "AutoButton", "OptionButton", "OptionPanel/Lobby", "HelpButton", "HelpPanel/Close", "ADButton", "Resume",
-// "SkillGroup/Skill1".."3", "TabA/Skill4".."6", "TabB/Skill7".."9", "SkillGroup/AutoSkill", "SkillGroup/Action", "PartyPanel/Leader",
-// "TabA", "TabB", "TabA/Relive", "TabB/Relive", "MsgBox/Box/Yes", "MsgBox/Box/No", "Tip/Action";
-// drags: "Joystick to Joystick/Up" (or Down, Left, Right). Touch the ground or `touchobj` a monster to move or fight.
+// A zone: entrances 0 the centre, 1 the gate (the lobby's arrival, a peace area), 2.. the arrival from each neighbour
+// in the zone table's order, then the night gate; portals "PortalTo<id>", "PortalToLoby", "NightPortal" (walk in).
+// The camera looks north, so touch points north, east or west of the party (`touch x 0 z`, `touchobj <monster>`).
+// Taps in "main": "InvenButton", "MissionButton", "Missions/Mission1".."8", "AutoButton", "OptionButton",
+// "OptionPanel/Lobby", "HelpButton", "HelpPanel/Close", "ADButton", "Resume", "SkillGroup/Skill1".."3",
+// "SkillGroup/AutoSkill", "SkillGroup/Action", "PartyPanel/Leader", "TabA", "TabB" (the companions' tabs),
+// "TabA/Skill4".."6", "TabB/Skill7".."9", "TabA/Relive", "TabB/Relive", "MsgBox/Box/Yes", "MsgBox/Box/No",
+// "Inventory/slot_0_0".., "Tip/Action"; drag "Joystick to Joystick/Up" (or Down, Left, Right).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -418,7 +420,7 @@ public static class ZoneScenes
     static readonly Vector3 TutorialSpot = new Vector3(23.56f, 0f, 134.79f);
     static readonly Vector3[] PortalSpots = { new Vector3(54, 0, 124), new Vector3(-6, 0, 124), new Vector3(24, 0, 160) };
     static readonly Vector3[] Arrivals = { new Vector3(50, 0, 124), new Vector3(-2, 0, 124), new Vector3(24, 0, 156) };
-    static readonly Vector3 LobbySpot = new Vector3(8, 0, 140), NightSpot = new Vector3(44, 0, 136), NightGate = new Vector3(40, 0, 132);
+    static readonly Vector3 LobbySpot = new Vector3(-6, 0, 136), NightSpot = new Vector3(44, 0, 136), NightGate = new Vector3(40, 0, 132);
 
     static void Zone((int id, int[] nb, int[] mon, int scr, Color fog) z)
     {
@@ -506,7 +508,7 @@ public static class ZoneScenes
         var pack = MakeSpawner<LinkedSpawner>("PackSpawner", spawnDay, mons, Gate, new[] { e }, new[] { s != 0 ? s : n1 }, 1, 3);
         pack.areaRadius = 15; pack.spawnRadius = 2;
         var rs = pack.gameObject.AddComponent<RandomSetter>();
-        foreach (var pt in new[] { new Vector3(44, 0, 144), new Vector3(4, 0, 144), new Vector3(44, 0, 110) })
+        foreach (var pt in new[] { new Vector3(44, 0, 144), new Vector3(4, 0, 148), new Vector3(64, 0, 132) })
             rs.setPoints.Add(B.Go("PackPoint", spawnDay, pt).transform);
         var named = MakeSpawner<NamedSpawner>("BossSpawner", spawnDay, mons, z.id == 801 ? TutorialSpot : new Vector3(40, 0, 150),
             new[] { boss }, new[] { s != 0 ? s : n2 }, 1, z.id == 801 ? 0 : 2);   // the tutorial's monster comes alone

@@ -88,6 +88,9 @@ namespace UnityEngine
             if (!awake) return result;
             if (result is GameObject g) foreach (var mb in g.GetComponentsInChildren<MonoBehaviour>(true)) if (!mine.Contains(mb)) mine.Add(mb);
             foreach (var mb in mine) AwakeIfActive(mb);
+            // An AudioSource set to play on awake starts when its object comes into a scene.
+            var sources = result is GameObject r ? r.GetComponentsInChildren<AudioSource>() : objects.Where(o => o.sceneName == CurrentBuildScene && o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<AudioSource>()).ToArray();
+            foreach (var src in sources) if (src.playOnAwake && src.enabled) src.Play();
             return result;
         }
 
