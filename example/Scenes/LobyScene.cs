@@ -6,7 +6,7 @@
 // "Equip/Weapon1", "Main/Enhance", "Spec/Close"; "Products/Potion" (Potion2, Potion3, AutoPlay, Gold, Inventory, Seed,
 // Boost), "MsgBox/Box/Yes", "MsgBox/Box/No", "Craft/Roll", "Craft/Make", "Result/Close"; "Clients/Client1".."Client7",
 // "Request/Accept", "Request/Decline", "Request/Cancel", "Request/Claim". `swipe` or `touch` on the map pans it or
-// returns to the home panel; `key Escape` closes the message box.
+// returns to the home panel; `key Escape` closes the message box. Developer tools: "Dev/Wipe", "Dev/Open".
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -203,6 +203,10 @@ public static class LobyScene
         tuto.panelBtns = buttons;
         tuto.portalBtns = new List<PortalButton> { portals[0] };
 
+        // The developer buttons (DevTest): "Dev/Wipe" deletes every save, "Dev/Open" opens every zone and crew member.
+        var dev = UI("Dev", canvas, 1220, 40).AddComponent<DevTest>();
+        Btn("Wipe", dev.transform, 0, 0, dev.InitPlayerPrefs); Btn("Open", dev.transform, 0, 40, dev.DevMode);
+
         // The screen fade of the main camera, over everything.
         fade.fadeImg = Img("Fade", canvas);
         fade.fadeImg.color = new Color(0, 0, 0, 0);
@@ -340,10 +344,10 @@ public static class LobyScene
             ("Potion", ProductParam.ProdType.Default, 21, 9021, 100, tt.RunSlotA),
             ("Potion2", ProductParam.ProdType.Default, 22, 9022, 100, tt.RunSlotB),
             ("Potion3", ProductParam.ProdType.Default, 23, 9023, 100, tt.RunSlotC),
-            ("AutoPlay", ProductParam.ProdType.Auto, 0, 0, 1, tt.RunSlotD),
+            ("AutoPlay", ProductParam.ProdType.Auto, 0, 4015, 1, tt.RunSlotD),
             ("NoAds", ProductParam.ProdType.Advertising, 0, 181, 1, null),
             ("Gold", ProductParam.ProdType.Gold, 1, 2001, 10000, tt.RunSlotF),
-            ("Inventory", ProductParam.ProdType.Inventory, 0, 0, 5, tt.RunSlotG),
+            ("Inventory", ProductParam.ProdType.Inventory, 0, 4014, 5, tt.RunSlotG),
             ("Seed", ProductParam.ProdType.Default, 62, 9062, 1, tt.RunSlotH),
             ("Stones", ProductParam.ProdType.Default, 61, 9061, 20, null),
             ("Boost", ProductParam.ProdType.Default, 31, 9031, 10, tt.RunSlotJ),

@@ -1,0 +1,277 @@
+// Jobs 5-11 and their error paths, in the lobby as the example builds it, with the rules they rest on (issue 3):
+// a confirm box answering its asker, the auto-play pass's 12 hours, an unknown zone scene, CSV typing, array defaults.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LobyTests : GameTest
+{
+    // The day count ConfigManager keeps: whole days since 2018-05-16.
+    static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
+
+    // A save past the tutorials with the first three crews, as earlier play leaves it, plus the given keys;
+    // then the start and a tap into the lobby.
+    void EnterLoby(params (string key, int value)[] saved)
+    {
+        PlayerPrefs.SetInt("checkDay", Today);
+        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
+        foreach (var (key, value) in saved) PlayerPrefs.SetInt(key, value);
+        Start();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 2");
+        Assert.Equal("Loby", Scene);
+        Assert.Empty(Host.Errors);
+    }
+
+    bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
+    string Message => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
+    static int Wallet(string name) => int.Parse(TextOf("WalletPanel/" + name));
+    static float X(string path) => Commands.Find(path).transform.position.x;
+
+    [Fact]
+    public void ButtonsSwitchPanelsASwipePansTheMapAndTheBackKeyClosesTheMessageBox()
+    {
+        EnterLoby(("gold", 5000));
+        Assert.Equal(640, X("Canvas/HomePanel"));
+        foreach (var (button, panel) in new[] { ("Trade", "ShopPanel"), ("Crew", "CrewPanel"), ("Mission", "MissionPanel") })
+        {
+            Play("tap Canvas/" + button, "wait 2");
+            Assert.Equal(640, X("Canvas/" + panel));
+            Assert.NotEqual(640, X("Canvas/HomePanel"));
+        }
+        Assert.NotEqual(640, X("Canvas/ShopPanel"));
+        Play("tap Canvas/Save", "wait 2");
+        Assert.Equal(640, X("Canvas/HomePanel"));
+        Assert.Equal("Green Meadow", TextOf("PortalPanel/Frame/Name"));
+
+        float before = X("CameraTarget");
+        Play("swipe 900 360 300 360", "wait 1");
+        Assert.True(X("CameraTarget") > before + 3);
+
+        Play("tap Canvas/Trade", "wait 2", "tap Products/Potion");
+        Assert.StartsWith("Small potion x 100", Message);
+        Play("key Escape");
+        Assert.Null(Message);
+        Assert.Equal(5000, Wallet("Gold"));
+    }
+
+    [Fact]
+    public void CrewPicksLeaderAndPartyUpgradesAndChoosesSkillsAndEnhancesAWeapon()
+    {
+        EnterLoby(("level1001", 40), ("skillStone", 100), ("redZem", 5));
+        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/SkillTab");
+        Assert.StartsWith("1 Lv. ", TextOf("Skill/Skill1/Name"));
+        Play("tap Skill1/Up", "wait 1");
+        Assert.StartsWith("2 Lv. ", TextOf("Skill/Skill1/Name"));
+        Assert.Equal(95, Wallet("Stone"));
+        Play("tap Skill/Skill4");
+        Assert.True(Commands.Find("Skill4/Frame").GetComponent<UnityEngine.UI.Image>().enabled);
+        Assert.False(Commands.Find("Skill3/Frame").GetComponent<UnityEngine.UI.Image>().enabled);
+
+        Play("tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+        Assert.Equal("Red gems: 1", TextOf("Main/Cost"));
+        Play("tap Main/Enhance", "wait 1");
+        Assert.Contains(TextOf("Tip/Level"), new[] { "+2", "+3" });   // 4 exp reach +2; the bonus roll jumps a tier
+        Assert.Equal("Remaining: 9", TextOf("Main/Remain"));
+        Assert.Equal(4, Wallet("RedGem"));
+
+        Play("tap Spec/Close", "wait 1", "tap List/Crew1002/Expand", "wait 2", "tap Main/Lead", "wait 1", "tap Spec/Close", "wait 1",
+            "tap List/Crew1003", "tap List/Crew1001");
+        Assert.Equal(new[] { 1002, 1003, 1001 }, DataManager.instance.selectedJob);
+        Assert.True(Shown("Crew1002/Leader") && Shown("Crew1003/Member") && !Shown("Crew1001/Leader"));
+    }
+
+    [Fact]
+    public void AConfirmBoxAnswersItsAskerNoBuysNothingYesPaysInGoldOrStones()
+    {
+        EnterLoby(("gold", 5000), ("skillStone", 100));
+        Play("tap Canvas/Trade", "wait 2", "tap Products/Potion");
+        Assert.Equal("Small potion x 100\n200 Gold\nBuy it?", Message);
+        Play("tap MsgBox/Box/No");
+        Assert.Null(Message);
+        Assert.Equal((5000, 100), (Wallet("Gold"), Wallet("Potion")));
+
+        Play("tap Products/Potion", "tap MsgBox/Box/Yes");
+        Assert.Equal("Got 100 Small potion", Message);
+        Assert.Equal((4800, 200), (Wallet("Gold"), Wallet("Potion")));
+        Play("tap MsgBox/Box/Yes", "tap Products/Gold", "tap MsgBox/Box/Yes");
+        Assert.Equal("Got 10000 Gold", Message);
+        Assert.Equal((14800, 95), (Wallet("Gold"), Wallet("Stone")));
+    }
+
+    [Fact]
+    public void ShopRefusalsGiveTheirMessageAndTakeNothing()
+    {
+        // 1000 gold, no stones, potions at the cap and ten slots (the first upgrade) each holding an item.
+        PlayerPrefsX.SetIntArray("inventorySlots", new[] { 19, 19, 19, 19, 19, 19, 19, 19, 19, 19 });
+        PlayerPrefsX.SetIntArray("inventoryNums", new[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
+        EnterLoby(("gold", 1000), ("skillStone", 0), ("healPortion", 950));
+        Play("tap Canvas/Trade", "wait 2");
+        foreach (var (product, message) in new[] { ("Potion3", "Not enough gold."), ("Potion", "You cannot carry more potions."),
+            ("Gold", "Not enough skill stones."), ("Boost", "Inventory is full.") })
+        {
+            Play("tap Products/" + product, "tap MsgBox/Box/Yes");
+            Assert.Equal(message, Message);
+            Assert.Equal((1000, 0, 950), (Wallet("Gold"), Wallet("Stone"), Wallet("Potion")));
+            Play("tap MsgBox/Box/Yes");
+        }
+        Assert.DoesNotContain(31, ItemManager.instance.inventorySlots);
+    }
+
+    [Fact]
+    public void TheAutoPlayPassRunsTwelveHoursFromItsPurchase()
+    {
+        EnterLoby(("gold", 5000));
+        Play("tap Canvas/Trade", "wait 2");
+        Assert.Equal("+ 12 hours", TextOf("Products/AutoPlay/Amount"));
+        Play("tap Products/AutoPlay", "tap MsgBox/Box/Yes");
+        Assert.Equal("720min left", TextOf("Products/AutoPlay/Amount"));
+
+        // Back 11 hours (and half a minute) later, then one hour after that: the purchase time is what moves.
+        ConfigManager.instance.buyAutoTime -= 11 * 3600 + 30;
+        EnterLoby();
+        Play("tap Canvas/Trade", "wait 2");
+        Assert.Equal("59min left", TextOf("Products/AutoPlay/Amount"));
+        ConfigManager.instance.buyAutoTime -= 3600;
+        EnterLoby();
+        Play("tap Canvas/Trade", "wait 2");
+        Assert.Equal("+ 12 hours", TextOf("Products/AutoPlay/Amount"));
+        Assert.False(ItemDataManager.instance.buyOptions[0]);
+    }
+
+    [Fact]
+    public void CraftRollsCostsFor100GoldThenMakesAnItemIntoTheInventory()
+    {
+        EnterLoby(("gold", 5000), ("windElement", 50), ("fireElement", 50), ("waterElement", 50), ("landElement", 50));
+        Play("tap Canvas/Trade", "wait 2", "tap Craft/Roll");
+        Assert.Equal(4900, Wallet("Gold"));
+        string[] elements = { "Wind", "Fire", "Water", "Land" };
+        var cost = Array.ConvertAll(elements, e => int.Parse(TextOf("Craft/" + e)));
+        int fee = int.Parse(TextOf("Craft/Fee"));
+
+        Play("tap Craft/Make", "wait 1");
+        Assert.Contains(TextOf("Result/Title"), new[] { "Craft success", "Great success!" });
+        Assert.Equal(4900 - fee, Wallet("Gold"));
+        for (int i = 0; i < 4; i++) Assert.Equal(50 - cost[i], Wallet(elements[i]));
+        int made = Commands.Find("Craft/Result").GetComponent<ItemParams>().id;
+        Assert.Contains(made, ItemManager.instance.inventorySlots);
+        Assert.StartsWith(TextManager.instance.GetLocalItemName(Commands.Find("Craft/Result").GetComponent<ItemParams>()), TextOf("Result/ItemName"));
+    }
+
+    [Fact]
+    public void CraftWithTooFewElementsSaysSoAndTakesOnlyTheRoll()
+    {
+        EnterLoby(("gold", 5000));
+        var inventory = ItemManager.instance.inventorySlots;
+        Play("tap Canvas/Trade", "wait 2", "tap Craft/Roll", "tap Craft/Make");
+        Assert.Equal("Not enough elements.", TextOf("Result/Message"));
+        Assert.Equal(4900, Wallet("Gold"));
+        Assert.Equal(inventory, ItemManager.instance.inventorySlots);
+    }
+
+    [Fact]
+    public void ClientsCanBeAcceptedCancelledAndAFinishedOneClaimedForItsReward()
+    {
+        // The village chief's two missions were done in a zone: the client waits for the claim.
+        PlayerPrefsX.SetIntArray("rClients", new[] { 251 });
+        PlayerPrefsX.SetIntArray("rClients2", new[] { 3002 });
+        PlayerPrefsX.SetIntArray("clrMission", new[] { 3001, 3002 });
+        EnterLoby(("gold", 100));
+        Play("tap Canvas/Mission", "wait 2", "tap Clients/Client1");
+        Assert.Equal("Village Chief", TextOf("Request/Name"));
+        Assert.Equal("x 3000", TextOf("Reward/Count"));
+        Play("tap Request/Claim");
+        Assert.Equal("Got 3000 Gold", Message);
+        Assert.Equal(3100, Wallet("Gold"));
+
+        Play("tap MsgBox/Box/Yes", "tap Clients/Client1");
+        Assert.Equal("Blacksmith", TextOf("Request/Name"));
+        Play("tap Request/Accept");
+        Assert.True(Shown("Request/Running") && Shown("Request/Cancel") && !Shown("Request/Accept"));
+        Assert.Contains(3011, MissionManager.instance.curMission);
+        Play("tap Request/Cancel", "tap Clients/Client1");
+        Assert.True(Shown("Request/Accept"));
+        Assert.DoesNotContain(3011, MissionManager.instance.curMission);
+    }
+
+    [Fact]
+    public void AnOpenZoneEntersMainWithItsSceneWhileAClosedZoneOrAnUnknownSceneGoesNowhere()
+    {
+        EnterLoby();
+        Play("tap Zone1011/Portal", "wait 1");
+        Assert.Equal("Not found yet", TextOf("PortalPanel/Frame/Unknown"));
+        // A zone next to an open one can be seen, but its play button refuses it.
+        Play("tap Zone1004/Portal", "wait 1");
+        Assert.Equal(("Whispering Forest", "Open"), (TextOf("PortalPanel/Frame/Name"), TextOf("Play/Text")));
+        Play("tap PortalPanel/Frame/Play", "wait 2");
+        Assert.True(Logged("reject zone move"));
+        Assert.Equal("Loby", Scene);
+
+        ZoneManager.instance.MoveScene("main", "NoSuchZone", 2, 1004);
+        Play("wait 2");
+        Assert.Equal("Loby", Scene);
+        Assert.Equal(0, Commands.Find("Canvas/Fade").GetComponent<UnityEngine.UI.Image>().color.a);
+        Assert.Equal((801, 1), (ZoneManager.instance.curZoneID, ZoneManager.instance.curEntrance));
+
+        Play("tap Zone801/Portal", "wait 1");
+        Assert.Equal(("Green Meadow", "Lv. 1~5", "Enter"), (TextOf("PortalPanel/Frame/Name"), TextOf("PortalPanel/Frame/Level"), TextOf("Play/Text")));
+        Play("tap PortalPanel/Frame/Play");
+        Assert.True(WaitUntil(() => Scene == "main" && SceneManager.GetSceneByName("Zone801").isLoaded, 15));
+    }
+
+    [Fact]
+    public void AFirstVisitWalksTheTutorialStepsOnTheDefaultsOfNeverSavedKeys()
+    {
+        Start();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 1");
+        for (int page = 0; page < 3 && Scene == "Prologue"; page++) Play("wait 7", "tap Canvas/Next", "wait 1");
+        Assert.True(WaitUntil(() => Scene == "Loby", 10));
+
+        // Never-saved arrays read as the game's defaults: no buy options yet, no party chosen, only zone 801 open.
+        Assert.True(WaitUntil(() => Shown("Focus/TextBox/Text"), 15));
+        Assert.Equal("+ 12 hours", TextOf("Products/AutoPlay/Amount"));
+        Assert.Equal("Remove ads", TextOf("Products/NoAds/Amount"));
+        Assert.True(Shown("Crew1001/Leader"));
+        Assert.Equal("Let me show you around. Follow the pointer.", Message);
+        Assert.Equal("Tap Mission to see the requests.", TextOf("Focus/TextBox/Text"));
+
+        // Off the pointer nothing reacts; on it, each step leads to the next.
+        Play("tap Canvas/Trade", "wait 2");
+        Assert.NotEqual(640, X("Canvas/ShopPanel"));
+        foreach (var (input, next) in new[] {
+            ("tap Canvas/Mission", "Tap the first client."), ("tap Clients/Client1", "Accept the request."),
+            ("tap Request/Accept", "Now tap the second client."), ("tap Clients/Client2", "Accept this one too."),
+            ("tap Request/Accept", "Open the Crew panel."), ("tap Canvas/Crew", "Choose the Archer."),
+            ("tap List/Crew1002", "Now choose the Mage."), ("tap List/Crew1003", "Tap the portal to head out."),
+            ("tap Zone801/Portal", "Pick a zone and enter. Good luck!") })
+        {
+            Play(input, "wait 3");
+            Assert.Equal(next, TextOf("Focus/TextBox/Text"));
+        }
+        Assert.Equal("Enter", TextOf("Play/Text"));
+        Assert.Equal(new[] { 1001, 1002, 1003 }, DataManager.instance.selectedJob);
+        Play("tap PortalPanel/Frame/Play");
+        Assert.True(WaitUntil(() => Scene == "main", 15));
+        Assert.False(ConfigManager.instance.isFirstLoby);
+    }
+
+    [Fact]
+    public void TableCellsAreTypedAsTheManagersCastThem()
+    {
+        Start();
+        Host.Wait(1);
+        // Every manager cast its cells ((int) ids and counts, (string) names and texts) without an error.
+        Assert.Empty(Host.Errors);
+        Assert.Equal(801, ZoneManager.instance.FindZoneIDFromName("Zone801"));
+        Assert.Equal(new[] { 801, 1005, 2001 }, ZoneManager.instance.LoadNeighberZones(1004));
+        Assert.Equal(2, ItemDataManager.instance.GetItemPrice(21));
+        Assert.Equal("Small potion", TextManager.instance.GetLocalText(9021));
+
+        // No shipped table holds a decimal cell, so one is read here as a table would hold it.
+        Host.RegisterAsset("tables/typed", new TextAsset("id,rate,name,note\n7,1.5,x,\n"));
+        var row = CSVReader.Read("tables/typed")[0];
+        Assert.Equal((7, 1.5f, "x", ""), ((int)row["id"], (float)row["rate"], (string)row["name"], (string)row["note"]));
+    }
+}
