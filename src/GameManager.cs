@@ -392,8 +392,7 @@ public class GameManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// _target always comes first. Because it sits at the centre of the sphere, the scan can list
-    /// it again.
+    /// _target always comes first, and only once, though it sits at the centre of the sphere.
     /// </summary>
     public List<GameObject> SelectChainTarget(GameObject _target, float _dist)
     {
@@ -406,7 +405,7 @@ public class GameManager : MonoBehaviour {
         {
             if (col.tag == "Enemy")
             {
-                if (col.gameObject.GetComponent<MonsterParams>().isDead)
+                if (col.gameObject.GetComponent<MonsterParams>().isDead || col.gameObject == _target)
                     continue;
                 chainTargets.Add(col.gameObject);
             }

@@ -9,10 +9,10 @@ public class SoundManager : MonoBehaviour {
 
     public static SoundManager instance;
 
-    [System.NonSerialized]
-    public AudioSource sndBGM;
-    [System.NonSerialized]
-    public AudioSource sndAmbient;
+    // A scene's music or ambience takes the saved volume as it registers.
+    AudioSource bgm, ambient;
+    public AudioSource sndBGM { get { return bgm; } set { bgm = value; InitSndOption(); } }
+    public AudioSource sndAmbient { get { return ambient; } set { ambient = value; InitSndOption(); } }
 
     public AudioClip criticalHit;
     public AudioClip hitSound;

@@ -229,7 +229,7 @@ public class TipPanel : MonoBehaviour
         // Selling pays the item price times the whole stack count.
         var gValue = targetSlot.ItemReturn().price * targetSlot.itemCount;
         ItemManager.instance.AddResource(ItemManager.ResourceType.Gold, gValue, 0);
-        ShowResult((int)ItemManager.ResourceType.Gold, gValue, (int)MissionManager.RewardType.Gold);
+        ShowResult(1, gValue, (int)MissionManager.RewardType.Gold);
     }
 
     private void GetResource()

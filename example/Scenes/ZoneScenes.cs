@@ -8,7 +8,8 @@
 // "OptionPanel/Lobby", "HelpButton", "HelpPanel/Close", "ADButton", "Resume", "SkillGroup/Skill1".."3",
 // "SkillGroup/AutoSkill", "SkillGroup/Action", "PartyPanel/Leader", "TabA", "TabB" (the companions' tabs),
 // "TabA/Skill4".."6", "TabB/Skill7".."9", "TabA/Relive", "TabB/Relive", "MsgBox/Box/Yes", "MsgBox/Box/No",
-// "Inventory/slot_0_0".., "Tip/Action"; drag "Joystick to Joystick/Up" (or Down, Left, Right).
+// "Inventory/slot_0_0".., "Tip/Action"; drag "Joystick to Joystick/Up" (or Down, Left, Right), "OptionPanel/BGM to BGM/Max"
+// (or Min; "OptionPanel/Sound" too).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -235,6 +236,9 @@ public static class ZoneScenes
         optionPanel.optionPanel = UI("OptionPanel", canvas, 640, 1500);
         optionPanel.activatePos = new Vector3(640, 360);
         Btn("Lobby", optionPanel.optionPanel.transform, 0, -100, () => ZoneManager.instance.MoveToLoby());
+        // The volumes, saved where SoundManager (applied as the panel closes) and the lobby's BGMControler read them.
+        Volume("BGM", optionPanel.optionPanel.transform, 60, SoundManager.instance.sndBGMVolume, v => SoundManager.instance.sndBGMVolume = v);
+        Volume("Sound", optionPanel.optionPanel.transform, 0, SoundManager.instance.sndEffVolume, v => SoundManager.instance.sndEffVolume = v);
         ui.optionPanel = option.gameObject;
         // After the leader falls: reload the zone at the nearest entrance.
         Btn("Resume", canvas, 640, 300, gm.ResumeGame);
@@ -325,6 +329,17 @@ public static class ZoneScenes
         // The screen fade of the main camera, over everything.
         fade.fadeImg = Img("Fade", canvas, 640, 360);
         fade.fadeImg.color = Color.black;
+    }
+
+    // A volume slider 200 wide, ends marked "Min" and "Max": `drag OptionPanel/BGM to BGM/Max`.
+    static void Volume(string name, Transform p, float y, float value, UnityAction<float> save)
+    {
+        var s = UI(name, p, 0, y).AddComponent<Slider>();
+        ((RectTransform)s.transform).sizeDelta = new Vector2(200, 20);
+        s.value = value;
+        s.onValueChanged.AddListener(save);
+        UI("Min", s.transform, -100); UI("Max", s.transform, 100);
+        s.gameObject.AddComponent<SliderPointer>();
     }
 
     static PlayerTab Tab(string name, Transform p, float y, PlayerTab.PlayerType type)
@@ -560,4 +575,16 @@ public static class ZoneScenes
         s.monContainer = mons;
         return s;
     }
+}
+
+// A slider's pointer, as Unity's Slider takes it: the value follows the finger along its width.
+public class SliderPointer : MonoBehaviour, IPointerDownHandler, IDragHandler
+{
+    void At(PointerEventData e)
+    {
+        float half = ((RectTransform)transform).sizeDelta.x / 2;
+        GetComponent<Slider>().normalizedValue = Mathf.InverseLerp(transform.position.x - half, transform.position.x + half, e.position.x);
+    }
+    public void OnPointerDown(PointerEventData e) => At(e);
+    public void OnDrag(PointerEventData e) => At(e);
 }

@@ -1,0 +1,299 @@
+// Jobs 21 and 22 (issue 9): the inventory with its item tip and equipment panel, and the zone missions, played by typed
+// input in "main" and the lobby as the example builds them; then the rules they rest on (stacks and the full inventory,
+// enhance tiers, a mission's count and its payout) and their refusals.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class InventoryTests : GameTest
+{
+    static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
+
+    // A save past the tutorials with a party of three, these inventory slots (id, count: a gear's count is its
+    // capacity) and keys (int or int[]); then the start, the lobby and, for a zone, zone 801 through its portal.
+    void Enter(bool zone, (int id, int n)[] items, params (string key, object value)[] saved)
+    {
+        PlayerPrefs.SetInt("checkDay", Today);
+        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
+        PlayerPrefsX.SetIntArray("selectedJob", new[] { 1001, 1002, 1003 });
+        var slots = items.Concat(Enumerable.Repeat((0, 0), 10 - items.Length)).ToArray();
+        PlayerPrefsX.SetIntArray("inventorySlots", slots.Select(s => s.Item1).ToArray());
+        PlayerPrefsX.SetIntArray("inventoryNums", slots.Select(s => s.Item2).ToArray());
+        PlayerPrefsX.SetIntArray("inventoryExps", new int[10]);
+        PlayerPrefsX.SetIntArray("inventoryStats", new int[10]);
+        foreach (var (key, value) in saved)
+            if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefsX.SetIntArray(key, (int[])value);
+        Start();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 2");
+        if (zone) ToZone();
+    }
+
+    void ToZone()
+    {
+        Play("tap Zone801/Portal", "wait 1", "tap PortalPanel/Frame/Play");
+        Assert.True(WaitUntil(() => Scene == "main" && SceneManager.GetSceneByName("Zone801").isLoaded, 15));
+        Play("wait 3");
+    }
+
+    // Inventory slot k of the 2 x 5 grid (one upgrade) and what the screen shows.
+    static string S(int k) => "Inventory/slot_" + k / 2 + "_" + k % 2;
+    static string Icon(string path) => Commands.Find(path + "/Icon").GetComponent<Image>().sprite?.name;
+    static int Wallet(string name) => int.Parse(TextOf("Wallet/" + name));
+    static int[] Saved(string key) => PlayerPrefsX.GetIntArray(key);
+    static string Message => TextOf("Canvas/Message");
+    bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
+    string Box => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
+    static GameObject Player => GameObject.FindWithTag("Player");
+
+    // The mission button's alpha over a second: it blinks while a reward waits.
+    static bool Blinking()
+    {
+        var img = Commands.Find("MissionButton").GetComponent<Image>();
+        bool faded = false;
+        for (int i = 0; i < 30; i++) { Host.Frame(); faded |= img.color.a < 0.9f; }
+        return faded;
+    }
+
+    [Fact]
+    public void TheInventoryShowsItsStacksAndADragEquipsSwapsUnequipsMergesOrIsRefused()
+    {
+        // A level 5 leader saved at 1 HP comes back at a quarter and drinks from the potion counter.
+        Enter(true, new[] { (19, 1), (1402, 8), (41, 90), (0, 0), (802, 8), (41, 20), (1401, 6) },
+            ("level1001", 5), ("curExp1001", 1), ("playerCurHp1001", 1));
+        var leader = Player.GetComponent<PlayerParams>();
+        Assert.True(WaitUntil(() => leader.curHp > leader.maxHp / 2, 5));
+        Assert.True(Wallet("Potion") < 100);
+
+        var inventory = Commands.Find("Canvas/BottomBar/Inventory").transform;
+        float shut = inventory.position.x;
+        Play("tap InvenButton", "wait 1");
+        Assert.True(inventory.position.x < shut - 300);
+        Assert.Equal(10, inventory.childCount);
+        Assert.Equal(("iconItem_41", "90", "20"), (Icon(S(2)), TextOf(S(2) + "/Count"), TextOf(S(5) + "/Count")));
+
+        // The leader (a guardian) takes the tier 2 mace for his tier 1, whose stats the panel shows.
+        Play("tap PartyPanel/Leader", "wait 1");
+        string attack = TextOf("EquipPanel/Attack");
+        Play("drag " + S(4) + " to EquipPanel/Weapon1", "wait 1");
+        Assert.Equal(("iconItem_802", "iconItem_801"), (Icon("EquipPanel/Weapon1"), Icon(S(4))));
+        Assert.NotEqual(attack, TextOf("EquipPanel/Attack"));
+        Assert.Equal((802, 801), (Saved("EquipmentID1001")[0], Saved("inventorySlots")[4]));
+
+        // A bow is no guardian's weapon: refused with its message, nothing moves.
+        Play("drag " + S(6) + " to EquipPanel/Weapon1", "wait 1");
+        Assert.Equal("This crew member cannot equip that.", Message);
+        Assert.Equal(("iconItem_802", "iconItem_1401"), (Icon("EquipPanel/Weapon1"), Icon(S(6))));
+
+        // Unequip the armour into an empty slot; 20 fangs onto 90 fill that stack to 99 and keep 11.
+        Play("drag EquipPanel/Costume to " + S(3), "wait 1", "drag " + S(5) + " to " + S(2), "wait 1");
+        Assert.Equal(("slot_default", "iconItem_3401"), (Icon("EquipPanel/Costume"), Icon(S(3))));
+        Assert.Equal(("99", "11"), (TextOf(S(2) + "/Count"), TextOf(S(5) + "/Count")));
+
+        // The archer (companion A) swaps her bow for the tier 2 one.
+        Play("tap PartyPanel/TabA", "wait 1", "drag " + S(1) + " to EquipPanel/Weapon1", "wait 1");
+        Assert.Equal("iconItem_1402", Icon("EquipPanel/Weapon1"));
+
+        // All of it is saved.
+        Assert.Equal(new[] { 802, 3001, 0, 0, 0, 0, 0, 0 }, Saved("EquipmentID1001"));
+        Assert.Equal(1402, Saved("EquipmentID1002")[0]);
+        Assert.Equal(new[] { 19, 1401, 41, 3401, 801, 41, 1401, 0, 0, 0 }, Saved("inventorySlots"));
+        Assert.Equal(new[] { 99, 11 }, new[] { Saved("inventoryNums")[2], Saved("inventoryNums")[5] });
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AnItemTipShowsItsStatsAndItsActionScrapsSellsUsesOrOpensThenTheStoneTakesThePartyHome()
+    {
+        Enter(true, new[] { (41, 3), (3402, 8), (31, 2), (91, 1), (19, 1) }, ("gold", 1000));
+        Play("tap InvenButton", "wait 1", "tap " + S(1));
+        Assert.Equal(("Common Plate armor", "(Heavy armor)", "Scrap"), (TextOf("Tip/Name"), TextOf("Tip/Type"), TextOf("Tip/Action/Text")));
+        Assert.StartsWith("Defense: 12\nHP: 80\n", TextOf("Tip/Spec"));
+
+        // Scrap asks first and pays the item's tier (2) in red or blue gems, half more on a lucky roll.
+        Play("tap Tip/Action");
+        Assert.Equal("Scrap it for gems?", Box);
+        Play("tap MsgBox/Box/Yes", "wait 1");
+        Assert.Contains(Wallet("RedGem") + Wallet("BlueGem"), new[] { 2, 3 });
+        Assert.Equal("slotEmpty", Icon(S(1)));
+
+        // Selling asks too: no keeps the fangs, yes pays price (5) times the stack.
+        Play("tap " + S(0), "tap Tip/Action");
+        Assert.Equal("Sell it for gold?", Box);
+        Play("tap MsgBox/Box/No");
+        Assert.Equal((1000, 41), (Wallet("Gold"), Saved("inventorySlots")[0]));
+        Play("tap " + S(0), "tap Tip/Action", "tap MsgBox/Box/Yes", "wait 1");
+        Assert.Equal(("Got 15 Gold", 1015, 0), (Message, Wallet("Gold"), Saved("inventorySlots")[0]));
+
+        // A boost starts at once: its icon, 30 minutes on the clock, one of the two used.
+        Play("tap " + S(2), "tap Tip/Action", "wait 1");
+        Assert.Null(Box);
+        Assert.True(Commands.Find("Boosts/Exp").GetComponent<Image>().enabled);
+        Assert.Equal((1800, 1, 1.5f), (Saved("boostTimer")[0], Saved("inventoryNums")[2], Player.GetComponent<PlayerParams>().boostExp));
+
+        // The random box opens into something else.
+        Play("tap " + S(3), "tap Tip/Action", "wait 1");
+        Assert.StartsWith("Got ", Message);
+        Assert.DoesNotContain(91, Saved("inventorySlots"));
+
+        // The return stone: the leader casts, then the lobby, where the saved inventory is read back.
+        var saved = Saved("inventorySlots");
+        Play("tap " + S(4));
+        Assert.Equal(("Return stone", "Return"), (TextOf("Tip/Name"), TextOf("Tip/Action/Text")));
+        Play("tap Tip/Action", "wait 1");
+        Assert.True(Commands.Find("Player/center/CastBar").GetComponent<Image>().enabled);
+        Assert.True(WaitUntil(() => Scene == "Loby", 15));
+        Assert.Equal(saved, ItemManager.instance.inventorySlots);
+        Assert.Equal((1015, 1, 19), (ItemManager.instance.gold, ItemManager.instance.inventoryNums[2], saved[4]));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ALostCrewMemberComesBackOnceAsABoxWhoseCardAwakensHim()
+    {
+        // The lancer's client (255) was claimed long ago, yet the lancer is not in the crew.
+        Enter(true, new[] { (19, 1) }, ("clrMission", new[] { 3031, 3032, 255 }));
+        Play("wait 2", "tap InvenButton", "wait 1");
+        Assert.Equal(new[] { 19, 4505 }, Saved("inventorySlots").Take(2));
+        Assert.Equal("1005", Icon(S(1)));
+        Play("tap " + S(1));
+        Assert.Equal(("Lancer Crew card", "Use"), (TextOf("Tip/Name"), TextOf("Tip/Action/Text")));
+        Play("tap Tip/Action", "wait 1");
+        Assert.Null(Box);
+        Assert.Equal("Lancer joined the crew!", Message);
+        Assert.Contains(1005, Saved("crews"));
+        Assert.Equal(0, Saved("inventorySlots")[1]);
+
+        // Back in the zone no second box comes.
+        Play("tap OptionButton", "wait 1", "tap OptionPanel/Lobby");
+        Assert.True(WaitUntil(() => Scene == "Loby", 15));
+        ToZone();
+        Play("wait 3");
+        Assert.DoesNotContain(4505, Saved("inventorySlots"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void KillsAndGottenItemsAdvanceMissionsTheButtonBlinksWhileOneIsDoneAndClaimsPay()
+    {
+        // One rabbit left for the village chief's last work (3002 is done); the Burning Canyon was opened
+        // (1202, a random box); one random box was got before (2001 wants two).
+        Enter(true, new[] { (19, 1) }, ("level1001", 25), ("level1002", 25), ("level1003", 25),
+            ("curMission", new[] { 3001, 1202 }), ("mAmount", new[] { 1, 0 }), ("mContent", new[] { 11001, 1006 }),
+            ("mReady", new[] { 3001, 1202 }), ("clrMission", new[] { 3002 }), ("getItems", new[] { 91 }), ("getItemNums", new[] { 1 }));
+        Play("tap MissionButton", "wait 1");
+        Assert.Equal(("Hunt 10 rabbits (9/10)", "Open the Burning Canyon (Complete)"), (TextOf("Missions/Mission1/Text"), TextOf("Missions/Mission2/Text")));
+        Assert.True(Blinking());
+
+        // Claiming the box counts it for 2001, whose reward is claimed next: 30 land elements.
+        Play("tap Missions/Mission2", "wait 1");
+        Assert.Equal("Got 1 Random box", Message);
+        Assert.Equal(91, Saved("inventorySlots")[1]);
+        Assert.Equal("Get 2 random boxes (Complete)", TextOf("Missions/Mission2/Text"));
+        Play("tap Missions/Mission2", "wait 1");
+        Assert.Equal(("Got 30 Land element", 30), (Message, Wallet("Land")));
+        Assert.False(Blinking());
+
+        // Out of the gate's peace the field fills; the leader kills a rabbit: the work is done and the button blinks.
+        Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 2");
+        Assert.True(WaitUntil(() => Rabbit() != null, 60));
+        var rabbit = Rabbit();
+        Play("touchobj " + Commands.PathOf(rabbit.transform));
+        Assert.True(WaitUntil(() => rabbit.isDead, 40));
+        Play("wait 4");
+        Assert.True(Blinking());
+        Play("tap MissionButton", "wait 1");
+        Assert.Equal("Hunt 10 rabbits (Complete)", TextOf("Missions/Mission1/Text"));
+
+        // Its gold is paid (beside what the kills dropped), the chief's request is complete (the banner shows once
+        // the list closes).
+        int gold = Wallet("Gold");
+        Play("tap Missions/Mission1");
+        Assert.Equal(("Got 300 Gold", gold + 300), (Message, Wallet("Gold")));
+        Assert.Equal("No missions yet.", TextOf("Missions/Mission2/Text"));
+        Assert.False(Blinking());
+        Play("tap MissionButton", "wait 1");
+        Assert.Equal(560, Commands.Find("ClientDone").transform.position.y, 1);
+        Assert.Equal(new[] { 251 }, Saved("rClients"));
+        Assert.Equal(new[] { 3002, 1202, 2001, 3001 }, Saved("clrMission"));
+        Assert.Empty(Host.Errors);
+    }
+
+    static MonsterParams Rabbit() => GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<MonsterParams>())
+        .FirstOrDefault(m => m != null && m.index == 11001 && !m.isDead && m.gameObject.activeInHierarchy);
+
+    [Fact]
+    public void StacksTakeOnlyWhatFitsAndAFullInventoryRefusesAPickUpAndAMissionItem()
+    {
+        // Ten slots: fangs at 98 of 99, then nine pieces of gear; a box is waiting for the Burning Canyon.
+        Enter(true, new[] { (41, 98), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6) },
+            ("curMission", new[] { 1202 }), ("mAmount", new[] { 0 }), ("mContent", new[] { 1006 }), ("mReady", new[] { 1202 }));
+        ItemManager.instance.AddBoxItem(41);
+        Assert.Equal(("Got 1 Monster fang", 99), (Message, Saved("inventoryNums")[0]));
+        foreach (int id in new[] { 41, 801 })
+        {
+            ItemManager.instance.AddBoxItem(id);
+            Assert.Equal("Inventory is full.", Message);
+        }
+        Assert.Equal((41, 99), (Saved("inventorySlots")[0], Saved("inventoryNums")[0]));
+
+        Play("tap MissionButton", "wait 1", "tap Missions/Mission1", "wait 1");
+        Assert.Equal("Inventory is full.", Message);
+        Assert.Equal("Open the Burning Canyon (Complete)", TextOf("Missions/Mission1/Text"));
+        Assert.Contains(1202, MissionManager.instance.mReady);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void EnhanceAddsFourExpAPointOfCapacityAndTheTierRisesAtItsThresholdThenNoCapacityStopsIt()
+    {
+        // The guardian's mace at 12 exp (tier 2 runs from 4 to 16) with one point of capacity left.
+        Enter(false, new (int, int)[0], ("redZem", 10),
+            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 12, 0, 0, 0, 0, 0, 0, 0 }),
+            ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
+        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+        Assert.Equal(("+2", "Red gems: 2", "Remaining: 1"), (TextOf("Tip/Level"), TextOf("Main/Cost"), TextOf("Main/Remain")));
+
+        // Tier 1 x level 2 red gems; 16 exp reaches tier 3, or the lucky roll jumps to the next threshold (40, tier 4).
+        Play("tap Main/Enhance", "wait 1");
+        int exp = Saved("EquipmentExps1001")[0];
+        Assert.Equal(exp == 16 ? "+3" : "+4", TextOf("Tip/Level"));
+        Assert.Contains(exp, new[] { 16, 40 });
+        Assert.Equal((8, 0), (LobyWallet("RedGem"), Saved("EquipmentCaps1001")[0]));
+
+        Play("wait 2", "tap Main/Enhance", "wait 1");
+        Assert.Equal("This item cannot be enhanced.", Box);
+        Assert.Equal((8, exp), (LobyWallet("RedGem"), Saved("EquipmentExps1001")[0]));
+        Assert.Empty(Host.Errors);
+    }
+
+    static int LobyWallet(string name) => int.Parse(TextOf("WalletPanel/" + name));
+
+    [Fact]
+    public void AKillCountsDownToZeroAndNoFurtherAndACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
+    {
+        // The priestess's and the lancer's works are done; the lancer is already in the crew.
+        Enter(false, new (int, int)[0], ("crews", new[] { 1001, 1002, 1003, 1005 }),
+            ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }),
+            ("curMission", new[] { 3002 }), ("mAmount", new[] { 1 }), ("mContent", new[] { 11003 }));
+        foreach (int kill in new[] { 1, 2 }) MissionManager.instance.CheckMonsterMission(11003);
+        Assert.Equal(0, MissionManager.instance.mAmount[Array.IndexOf(MissionManager.instance.curMission, 3002)]);
+
+        Play("tap Canvas/Mission", "wait 2", "tap Clients/Client1");
+        Assert.Equal("Priestess", TextOf("Request/Name"));
+        Play("tap Request/Claim");
+        Assert.Equal("Priest joined the crew!", Box);
+        Assert.Equal(new[] { 1001, 1002, 1003, 1005, 1004 }, Saved("crews"));
+        Assert.Equal("Priest", TextOf("List/Crew1004/Name"));
+
+        Play("tap MsgBox/Box/Yes", "tap Clients/Client1");
+        Assert.Equal("Wandering Lancer", TextOf("Request/Name"));
+        Play("tap Request/Claim");
+        Assert.Equal(("Got 10 Skill stone", 10), (Box, LobyWallet("Stone")));
+        Assert.Equal(5, Saved("crews").Length);
+        Assert.Empty(Host.Errors);
+    }
+}
