@@ -148,9 +148,9 @@ public static class Commands
         Input.SetTouches(new UnityEngine.Touch { position = b, phase = TouchPhase.Ended, tapCount = 1 });
         Input.SetMouse(b, false);
         data.pointerEnter = to;
+        if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.pointerUpHandler);
         if (to != null) ExecuteEvents.Execute(to, data, ExecuteEvents.dropHandler);
         if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.endDragHandler);
-        if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.pointerUpHandler);
         Host.Frame();
         Input.SetTouches();
         EventSystem.pointerOverUI = false;

@@ -20,7 +20,12 @@ public abstract class GameTest : IDisposable
         Debug.Sink = Log.Add;
     }
 
-    protected void Start(bool remotePatch = false) => Boot.Start(remotePatch);
+    // The same random draws each run, whatever ran before.
+    protected void Start(bool remotePatch = false)
+    {
+        UnityEngine.Random.InitState(7);
+        Boot.Start(remotePatch);
+    }
 
     // Types each line as a player would, returning what the commands print.
     protected string Play(params string[] lines) => string.Concat(lines.Select(Commands.Run));

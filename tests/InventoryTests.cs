@@ -141,13 +141,14 @@ public class InventoryTests : GameTest
 
         // The return stone: the leader casts, then the lobby, where the saved inventory is read back.
         var saved = Saved("inventorySlots");
+        int boosts = Saved("inventoryNums")[2];
         Play("tap " + S(4));
         Assert.Equal(("Return stone", "Return"), (TextOf("Tip/Name"), TextOf("Tip/Action/Text")));
         Play("tap Tip/Action", "wait 1");
         Assert.True(Commands.Find("Player/center/CastBar").GetComponent<Image>().enabled);
         Assert.True(WaitUntil(() => Scene == "Loby", 15));
         Assert.Equal(saved, ItemManager.instance.inventorySlots);
-        Assert.Equal((1015, 1, 19), (ItemManager.instance.gold, ItemManager.instance.inventoryNums[2], saved[4]));
+        Assert.Equal((1015, boosts, 19), (ItemManager.instance.gold, ItemManager.instance.inventoryNums[2], saved[4]));
         Assert.Empty(Host.Errors);
     }
 
