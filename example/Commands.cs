@@ -169,7 +169,8 @@ public static class Commands
         {
             sb.Append(PathOf(root.transform)).Append(" at ").Append(root.transform.position.ToString()).Append('\n');
             foreach (var s in root.GetComponentsInChildren<Slider>()) sb.Append(PathOf(s.transform)).Append(" value ").Append(s.value.ToString("0.##", Inv)).Append('\n');
-            foreach (var i in root.GetComponentsInChildren<Image>()) if (i.sprite != null) sb.Append(PathOf(i.transform)).Append(" sprite ").Append(i.sprite.name).Append('\n');
+            foreach (var i in root.GetComponentsInChildren<Image>()) if (i.enabled && i.sprite != null) sb.Append(PathOf(i.transform)).Append(" sprite ").Append(i.sprite.name).Append('\n');
+            foreach (var r in root.GetComponentsInChildren<SpriteRenderer>()) if (r.enabled && r.sprite != null) sb.Append(PathOf(r.transform)).Append(" sprite ").Append(r.sprite.name).Append('\n');
         }
         return sb.ToString();
     }

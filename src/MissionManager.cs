@@ -1083,7 +1083,7 @@ public class MissionManager : MonoBehaviour
 //로컬 미션 - 메인 미션 진행 상황에 따른 진행보상 획득 여부
     public void AddAllCrew()
     {
-        int[] crew = {1001, 1002, 1003, 1004, 1005, 1007};
+        int[] crew = {1001, 1002, 1003, 1004, 1005, 1006, 1007};
         crews = crew;
     }
 
