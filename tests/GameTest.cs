@@ -30,6 +30,15 @@ public abstract class GameTest : IDisposable
     // Types each line as a player would, returning what the commands print.
     protected string Play(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
+    // A first start: the patch screen's tap, then the prologue's pages, up to the lobby.
+    protected void PlayThroughPrologue()
+    {
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 1");
+        for (int page = 0; page < 3 && Scene == "Prologue"; page++) Play("wait 7", "tap Canvas/Next", "wait 1");
+        Assert.True(WaitUntil(() => Scene == "Loby", 10));
+    }
+
     protected bool Logged(string text) => Log.Any(l => l.Contains(text));
 
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

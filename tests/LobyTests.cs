@@ -224,10 +224,7 @@ public class LobyTests : GameTest
     public void AFirstVisitWalksTheTutorialStepsOnTheDefaultsOfNeverSavedKeys()
     {
         Start();
-        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
-        Play("tap Canvas/TouchText", "wait 1");
-        for (int page = 0; page < 3 && Scene == "Prologue"; page++) Play("wait 7", "tap Canvas/Next", "wait 1");
-        Assert.True(WaitUntil(() => Scene == "Loby", 10));
+        PlayThroughPrologue();
 
         // Never-saved arrays read as the game's defaults: no buy options yet, no party chosen, only zone 801 open.
         Assert.True(WaitUntil(() => Shown("Focus/TextBox/Text"), 15));

@@ -8,6 +8,7 @@
 // "Request/Accept", "Request/Decline", "Request/Cancel", "Request/Claim". `swipe` or `touch` on the map pans it or
 // returns to the home panel; `key Escape` closes the message box. Developer tools: "Dev/Wipe", "Dev/Open".
 using System.Collections.Generic;
+using static B;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -16,15 +17,6 @@ public static class LobyScene
 {
     public static void Register() => Host.RegisterScene("Loby", Build);
 
-    static Sprite Art(string name) => new Sprite { name = name };
-    static GameObject UI(string name, Transform p, float x = 0, float y = 0)
-    {
-        var g = B.UI(name, p);
-        g.transform.localPosition = new Vector3(x, y);
-        return g;
-    }
-    static Text Txt(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Text>();
-    static Image Img(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Image>();
     // The lobby's collider buttons (OnMouseDown/Up) are tagged "UI", as ClickLobyManager sorts its hits by tag.
     static T Hit<T>(GameObject g, float w, float h) where T : Component
     {
@@ -216,25 +208,7 @@ public static class LobyScene
         click.crewSwipe = crewPanel.transform.Find("List");
     }
 
-    // A lobby slot (Slot.UseType.Loby, so the main game's inventory prefab is not it): the icon (child 0), count, level,
-    // selection frame and carried icon; SlotPointer (Prefabs.cs) passes taps and drags to ItemDrag.
-    static GameObject NewSlot(string name, Transform p, float x, float y, Slot.EquipType type)
-    {
-        var g = UI(name, p, x, y);
-        g.AddComponent<ItemParams>();
-        g.AddComponent<Image>().sprite = Art("slot_fill");
-        var s = g.AddComponent<Slot>();
-        s.useType = Slot.UseType.Loby;
-        s.equipType = type;
-        Img("Icon", g.transform);
-        s.itemSum = Txt("Count", g.transform, 20, -20);
-        s.levText = Txt("Level", g.transform, -20, 20);
-        s.selectFrame = Img("Select", g.transform);
-        s.defaultImg = Art("slot_default"); s.emptyBase = Art("slot_empty");
-        g.AddComponent<ItemDrag>().img = B.Inactive(Img("Carried", g.transform).gameObject).transform;
-        g.AddComponent<SlotPointer>();
-        return g;
-    }
+    static GameObject NewSlot(string name, Transform p, float x, float y, Slot.EquipType type) => B.NewSlot(name, p, x, y, type, Slot.UseType.Loby);
 
     static CrewControl BuildCrew(GameObject panel, ClickLobyManager click)
     {

@@ -1,5 +1,6 @@
 // The start scenes as the engine would load them: "Patch" (the first scene: the patch screen and the managers that
 // live across scenes), "Prologue" and "Loading". Art is placeholder sprites by name.
+using static B;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -14,7 +15,6 @@ public static class PatchScenes
     }
 
     static Transform NewCanvas() => B.UI<Canvas>("Canvas", null).transform;
-    static Sprite Art(string name) => new Sprite { name = name };
 
     // Taps: "Canvas/TouchText" once the bar is full and "Touch to Start." blinks.
     static void Patch(bool remotePatch)

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using static B;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -42,7 +43,6 @@ public static class Prefabs
     }
 
     static string Str(Dictionary<string, object> row, string key) => row.TryGetValue(key, out var v) ? v.ToString().Trim() : "";
-    static Sprite Art(string name) => new Sprite { name = name };
     static GameObject Go(string name, Transform parent, float y = 0) => B.Go(name, parent, new Vector3(0, y, 0));
     static ParticleSystem Particles(GameObject go, bool loop, float time = 0.5f)
     {

@@ -11,6 +11,7 @@
 // "Inventory/slot_0_0".., "Tip/Action"; drag "Joystick to Joystick/Up" (or Down, Left, Right), "OptionPanel/BGM to BGM/Max"
 // (or Min; "OptionPanel/Sound" too).
 using System.Collections.Generic;
+using static B;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -44,15 +45,6 @@ public static class ZoneScenes
         foreach (var z in Zones) { var zone = z; Host.RegisterScene(SceneOf(z.id), () => Zone(zone)); }
     }
 
-    static Sprite Art(string name) => new Sprite { name = name };
-    static GameObject UI(string name, Transform p, float x = 0, float y = 0)
-    {
-        var g = B.UI(name, p);
-        g.transform.localPosition = new Vector3(x, y);
-        return g;
-    }
-    static Text Txt(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Text>();
-    static Image Img(string name, Transform p, float x = 0, float y = 0) => UI(name, p, x, y).AddComponent<Image>();
     static Button Btn(string name, Transform p, float x, float y, UnityAction click)
     {
         var b = B.Button(name, p, click);
@@ -409,25 +401,7 @@ public static class ZoneScenes
         }
     }
 
-    // An equipment slot: the icon (child 0), count, level and selection frame; ItemDrag carries its icon (SlotPointer:
-    // the pointer events an EventTrigger would send it).
-    static GameObject NewSlot(string name, Transform p, float x, float y, Slot.EquipType type)
-    {
-        var g = UI(name, p, x, y);
-        g.AddComponent<ItemParams>();
-        g.AddComponent<Image>().sprite = Art("slot_fill");
-        var s = g.AddComponent<Slot>();
-        s.useType = Slot.UseType.Main;
-        s.equipType = type;
-        Img("Icon", g.transform);
-        s.itemSum = Txt("Count", g.transform, 20, -20);
-        s.levText = Txt("Level", g.transform, -20, 20);
-        s.selectFrame = Img("Select", g.transform);
-        s.defaultImg = Art("slot_default"); s.emptyBase = Art("slot_empty");
-        g.AddComponent<ItemDrag>().img = B.Inactive(Img("Drag", g.transform).gameObject).transform;
-        g.AddComponent<SlotPointer>();
-        return g;
-    }
+    static GameObject NewSlot(string name, Transform p, float x, float y, Slot.EquipType type) => B.NewSlot(name, p, x, y, type, Slot.UseType.Main);
 
     // ---------------------------------------------------------------- a zone
     static readonly Vector3 Center = new Vector3(24, 0, 108), Gate = new Vector3(24, 0, 124);
