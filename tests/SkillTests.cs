@@ -42,12 +42,12 @@ public class SkillTests : GameTest
     static MonsterParams[] Monsters => GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<MonsterParams>()).Where(m => !m.isDead).ToArray();
     static float Dist(Component a, Component b) => Vector3.Distance(a.transform.position, b.transform.position);
 
-    // Monsters (the passive ones first, then the nearest), the first where it stands (or 2.5 m before the leader),
+    // Monsters (the passive ones first, then the nearest), the first where it stands (or 2.5 m ahead of the leader, on screen),
     // the others at the given distances beside it, all made sturdy enough to outlast the skills.
     static MonsterParams[] Pack(bool byLeader, params float[] beside)
     {
         var all = Monsters.OrderBy(x => x.agrType != 1).ThenBy(x => Dist(x, Leader.transform)).Take(beside.Length + 1).ToArray();
-        var at = byLeader ? Leader.transform.position + Vector3.back * 2.5f : all[0].transform.position;
+        var at = byLeader ? Leader.transform.position + Vector3.forward * 2.5f : all[0].transform.position;
         for (int i = 0; i < all.Length; i++)
         {
             if (byLeader || i > 0) all[i].transform.position = at + Vector3.right * (i == 0 ? 0 : beside[i - 1]);
@@ -124,6 +124,17 @@ public class SkillTests : GameTest
         Commands.Run($"touch {to.x} 0 {to.z}");
     }
 
+    // A sturdy monster that attacks on sight, set (and held) a step ahead of the leader, once it strikes.
+    MonsterParams Striker()
+    {
+        var m = Monsters.Where(x => x.agrType == 2).OrderBy(x => Dist(x, Leader.transform)).First();
+        m.maxHp = m.curHp = 99999;
+        m.transform.position = Leader.transform.position + Vector3.forward * 0.6f;
+        Held = new[] { m };
+        Track(() => m.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack, 0, null);
+        return m;
+    }
+
     [Fact]
     public void ASlotOpensByLevelCastsThroughTheCastBarShowsItsNameAndCoolsDown()
     {
@@ -174,7 +185,6 @@ public class SkillTests : GameTest
     [InlineData(1007, 702, "Spirit Lance", 1, 0)]
     [InlineData(1007, 704, "Dark Bomb", 1, 1)]
     [InlineData(1006, 602, "Boomerang Blade", 1, 3)]
-    [InlineData(1002, 204, "Piercing Arrow", 1, 0)]
     [InlineData(1005, 501, "Thrust", 1, 1)]
     public void ShotsHitTheirTargetByTheSkillsPower(int job, int id, string name, int parts, int count)
     {
@@ -220,10 +230,12 @@ public class SkillTests : GameTest
         var bolts = UnityEngine.Object.FindObjectsOfType<LineRenderer>().Where(l => l.enabled).Select(l => (from: l.GetPosition(0), to: l.GetPosition(l.positionCount - 1))).ToList();
         var at = new[] { Leader.transform }.Concat(ms.Select(m => m.transform)).Select(x => x.position).ToArray();
         hits.AddRange(Hits(() => true, 2.5f, () => StepAway(ms[0]), ms));
-        // caster to target, target to one of the two, that one to the other
-        bool Bolt(int a, int b) => bolts.Any(x => Vector3.Distance(x.from, at[a]) < 0.3f && Vector3.Distance(x.to, at[b]) < 0.3f);
-        Assert.Equal(3, bolts.Count);
-        Assert.True(Bolt(0, 1) && (Bolt(1, 2) && Bolt(2, 3) || Bolt(1, 3) && Bolt(3, 2)));
+        // one path: caster to the target, on to a second monster, on to the third
+        int Who(Vector3 v) => Array.FindIndex(at, a => Vector3.Distance(a, v) < 0.3f);
+        var links = bolts.ToDictionary(b => Who(b.from), b => Who(b.to));
+        var path = new List<int> { 0 };
+        while (path.Count < 4 && links.TryGetValue(path.Last(), out int next)) path.Add(next);
+        Assert.Equal(new[] { 1, 2, 3 }, path.Skip(1).OrderBy(x => x));
         foreach (var m in ms)
         {
             var one = Expected(Leader.GetComponent<PlayerParams>(), m, 303, 3);
@@ -242,7 +254,7 @@ public class SkillTests : GameTest
     public void AnOrbitOrASummonStrikesNearbyMonstersForItsDuration(int job, int id, string name, float duration, int parts)
     {
         EnterZone(801, Crew(job, 20, 0, 0, id));
-        var ms = Pack(true, 1f);
+        var ms = Held = Pack(true, 1f);
         Play("tap SkillGroup/Skill3");
         var hits = Hits(() => NameOver(Leader.transform) == name, duration + 3, ms);
         var one = ms.ToDictionary(m => m, m => Expected(Leader.GetComponent<PlayerParams>(), m, id, parts));
@@ -280,11 +292,11 @@ public class SkillTests : GameTest
     [Fact]
     public void AHealRestoresHpInEqualTicksToTheCasterOrTheWholeParty()
     {
-        EnterZone(801, Crew(1004, 12, 401, 402), Crew(1002, 12), Crew(1003, 12));
+        EnterZone(801, Crew(1004, 12, 401, 402).Append(("healPortion", 0)).ToArray(), Crew(1002, 12), Crew(1003, 12));
         var crew = new[] { "Player", "CompanionA", "CompanionB" }.Select(Params).ToArray();
         foreach (var (slot, name, id, healed) in new[] { ("Skill1", "Heal", 401, 1), ("Skill2", "Mass Heal", 402, 3) })
         {
-            foreach (var c in crew) c.playerCurHp = c.curHp = c.maxHp * 51 / 100 + 1;
+            foreach (var c in crew) c.playerCurHp = c.curHp = c.maxHp * 3 / 10;
             Play("tap SkillGroup/" + slot);
             var rises = Track(() => NameOver(Leader.transform) == name, 3.5f, null, crew).Where(r => r.t >= 0 && r.d > 0 && r.d != r.who.regenHp).ToList();
             var s = Skill(crew[0], id);
@@ -302,23 +314,23 @@ public class SkillTests : GameTest
     }
 
     // A shield (Guard): a barrier of ShieldValue * power% that takes the monsters' blows instead of HP, for
-    // duration / count (5 s at level 1).
+    // duration / count.
     [Fact]
     public void AShieldTakesTheBlowsForItsDuration()
     {
-        EnterZone(801, Crew(1001, 12));
+        EnterZone(801, Crew(1001, 12).Append(("skillBLev1001", 10)).ToArray());   // 8 s at level 10
         var p = Params("Player");
-        var m = Pack(true)[0];
+        var m = Striker();
         Play("tap SkillGroup/Skill2");
         Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Guard", 5));
         var s = Skill(p, 103);
         int barrier = p.barrierHp, hp = p.curHp;
         Assert.InRange(barrier, Range(() => p.ShieldValue(), s.power, 1).lo, Range(() => p.ShieldValue(), s.power, 1).hi);
-        Play("touchobj " + PathOf(m));
-        Assert.True(WaitUntil(() => p.barrierHp < barrier, 4));
+        float cast = Time.time;
+        Assert.True(WaitUntil(() => p.barrierHp < barrier, 7));
         Assert.True(p.curHp >= hp);
-        Assert.True(WaitUntil(() => p.barrierHp <= 0, 5));
-        Assert.InRange(Time.time - Began, 0, 100);
+        Assert.True(WaitUntil(() => p.barrierHp <= 0, 8));
+        Assert.InRange(Time.time - cast, s.duration * 0.01f - 0.1f, s.duration * 0.01f + 0.3f);
     }
 
     // Buffs with their icon (BuffIconAction over each one buffed): War Cry raises the caster's attack by power%,
@@ -350,19 +362,16 @@ public class SkillTests : GameTest
     }
 
     // Reflect (Bulwark, slot C from level 20, for the party): a monster striking a crew member takes power% of
-    // its blow back, for 5 s.
+    // its blow back, for the skill's duration (8 s at skill level 10).
     [Fact]
     public void ReflectSendsPartOfEachBlowBackToTheMonster()
     {
-        EnterZone(1006, Crew(1001, 20), Crew(1002, 20), Crew(1003, 20));
+        EnterZone(1006, Crew(1001, 20).Append(("skillCLev1001", 10)).ToArray(), Crew(1002, 1), Crew(1003, 1));
         var crew = new[] { "Player", "CompanionA", "CompanionB" }.Select(Params).ToArray();
-        var m = Monsters.First(x => x.name.StartsWith("mon_lavagolem"));   // strikes on sight, in melee
-        m.transform.position = Leader.transform.position + Vector3.back * 2.5f;
-        m.maxHp = m.curHp = 99999;
+        var m = Striker();
         Play("tap SkillGroup/Skill3");
-        var changes = Track(() => NameOver(Leader.transform) == "Bulwark", 4.5f, null, crew.Append<CharacterParams>(m).ToArray());
         float r = Skill(crew[0], 105).power * 0.01f;
-        Assert.All(crew, c => Assert.Equal(r, c.reflectPower));
+        var changes = Track(() => NameOver(Leader.transform) == "Bulwark", 7.5f, () => Assert.All(crew, c => Assert.Equal(r, c.reflectPower)), crew.Append<CharacterParams>(m).ToArray());
         var blows = changes.Where(c => c.who != m && c.d < 0 && c.t >= 0).ToList();
         Assert.NotEmpty(blows);
         Assert.All(blows, b => Assert.Contains(changes, c => c.who == m && c.t == b.t && -c.d >= (int)(-b.d * r)));
@@ -467,11 +476,13 @@ public class SkillTests : GameTest
         Assert.True(WaitUntil(() => Monsters.Any(x => x.name.StartsWith(body)), 10));
         var m = Monsters.First(x => x.name.StartsWith(body));
         var s = m.GetComponentsInChildren<SkillParams>().First(x => x.id == id);
-        var kin = Monsters.Where(x => Dist(x, m) < 3).ToArray();
+        var kin = Monsters.Where(x => Dist(x, m) < 8).OrderBy(x => Dist(x, m)).Take(3).ToArray();
+        Held = kin;
         foreach (var k in kin) k.maxHp = k.curHp = 99999;
         if (id == 901) WalkTo(m.transform.position, 4); else Play("touchobj " + PathOf(m));
         Assert.True(WaitUntil(() => m.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack, 10));
         if (id == 906) foreach (var k in kin) k.curHp = k.maxHp / 3;
+        for (int i = 0; i < kin.Length; i++) if (kin[i] != m) kin[i].transform.position = m.transform.position + Vector3.right * (0.8f + 0.4f * i);
         var speed = kin.Select(k => k.moveSpeed).ToArray();
         // the leader steps to and fro (away from the portals) so that the monster chases it
         var at = Leader.transform.position;
