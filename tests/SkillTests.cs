@@ -124,7 +124,7 @@ public class SkillTests : GameTest
         Commands.Run($"touch {to.x} 0 {to.z}");
     }
 
-    // A sturdy monster that attacks on sight, set (and held) a step ahead of the leader, once it strikes.
+    // A sturdy monster that attacks on sight, set a step ahead of the leader (held there till it strikes).
     MonsterParams Striker()
     {
         var m = Monsters.Where(x => x.agrType == 2).OrderBy(x => Dist(x, Leader.transform)).First();
@@ -132,6 +132,7 @@ public class SkillTests : GameTest
         m.transform.position = Leader.transform.position + Vector3.forward * 0.6f;
         Held = new[] { m };
         Track(() => m.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack, 0, null);
+        Held = new MonsterParams[0];
         return m;
     }
 
@@ -369,6 +370,7 @@ public class SkillTests : GameTest
         EnterZone(1006, Crew(1001, 20).Append(("skillCLev1001", 10)).ToArray(), Crew(1002, 1), Crew(1003, 1));
         var crew = new[] { "Player", "CompanionA", "CompanionB" }.Select(Params).ToArray();
         var m = Striker();
+        Held = new[] { m };
         Play("tap SkillGroup/Skill3");
         float r = Skill(crew[0], 105).power * 0.01f;
         var changes = Track(() => NameOver(Leader.transform) == "Bulwark", 7.5f, () => Assert.All(crew, c => Assert.Equal(r, c.reflectPower)), crew.Append<CharacterParams>(m).ToArray());
@@ -386,7 +388,7 @@ public class SkillTests : GameTest
     {
         EnterZone(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray());
         var p = Params("Player");
-        var m = Pack(true)[0];
+        var m = Striker();
         Play("tap SkillGroup/Skill2");
         Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
         var s = Skill(p, 703);
@@ -476,6 +478,7 @@ public class SkillTests : GameTest
         Assert.True(WaitUntil(() => Monsters.Any(x => x.name.StartsWith(body)), 10));
         var m = Monsters.First(x => x.name.StartsWith(body));
         var s = m.GetComponentsInChildren<SkillParams>().First(x => x.id == id);
+        if (id != 901) Assert.True(WaitUntil(() => Monsters.Count(x => Dist(x, m) < 8) >= 3, 15));   // its pack
         var kin = Monsters.Where(x => Dist(x, m) < 8).OrderBy(x => Dist(x, m)).Take(3).ToArray();
         Held = kin;
         foreach (var k in kin) k.maxHp = k.curHp = 99999;
