@@ -396,8 +396,12 @@ public class SkillTests : GameTest
         Assert.Equal((s.power, 1 + s.dPower * 0.01f, s.dCount, s.dDuration * 0.01f, 3), (e.rate, e.powerRate, e.count, e.duTime, e.ccType));
         Assert.Equal("skill703", p.GetComponent<ActionSkillIcon>().buffImgs[0].sprite.name);
         var (lo, hi) = Range(() => p.SkillAttackValue(m), (int)(e.powerRate * 100), e.count);
-        Play("touchobj " + PathOf(m));
-        var ticks = Hits(() => m.curCcState == 3, e.duTime + 0.3f, () => StepAway(m), m).TakeLast(e.count).ToList();
+        // the leader strikes it (tapped again whenever the leader lets go) until a blow poisons it
+        var ticks = Hits(() =>
+        {
+            if (Leader.GetComponent<PlayerFSM>().curEnemy == null) Commands.Run("touchobj " + PathOf(m));
+            return m.curCcState == 3;
+        }, e.duTime + 0.3f, () => StepAway(m), m).TakeLast(e.count).ToList();
         for (int i = 0; i < e.count; i++) Assert.InRange(ticks[i].t, (i + 1) * e.duTime / e.count - 0.05f, (i + 1) * e.duTime / e.count + 0.1f);
         Assert.All(ticks, t => Assert.InRange(t.hp, lo, hi));
         Assert.Single(ticks.Select(t => t.hp).Distinct());
