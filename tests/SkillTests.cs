@@ -112,6 +112,8 @@ public class SkillTests : GameTest
         var rolls = Enumerable.Range(0, 400).Select(_ => roll()).ToArray();
         return ((int)(rolls.Min() * power * 0.01f) / split, (int)(rolls.Max() * power * 0.01f) / split);
     }
+    // Whether a time falls on a beat of the given gap, from 0 (each beat a frame or so late, as WaitForSeconds is).
+    static bool OnBeat(float t, float gap) { int k = (int)Math.Round(t / gap); return t - k * gap > -0.05f && t - k * gap < 0.05f + 0.04f * k; }
     // A drop of HP made of a whole number of the skill's hits (hits landing in one frame add up).
     static bool Whole(int drop, (int lo, int hi) one) => Enumerable.Range(1, 12).Any(k => drop >= k * one.lo && drop <= k * one.hi);
     static SkillParams Skill(Component who, int id) => UnityEngine.Object.FindObjectsOfType<SkillParams>().First(s => s.id == id && s.GetComponent<SkillSlot>().player == who.gameObject);
@@ -124,13 +126,15 @@ public class SkillTests : GameTest
         Commands.Run($"touch {to.x} 0 {to.z}");
     }
 
-    // A sturdy monster that attacks on sight, set a step ahead of the leader (held there till it strikes).
+    // A sturdy monster set a step ahead of the leader (held there till it strikes): one that attacks on sight,
+    // or else one the leader strikes first.
     MonsterParams Striker()
     {
-        var m = Monsters.Where(x => x.agrType == 2).OrderBy(x => Dist(x, Leader.transform)).First();
+        var m = Monsters.OrderBy(x => x.agrType != 2).ThenBy(x => Dist(x, Leader.transform)).First();
         m.maxHp = m.curHp = 99999;
         m.transform.position = Leader.transform.position + Vector3.forward * 0.6f;
         Held = new[] { m };
+        if (m.agrType != 2) Commands.Run("touchobj " + PathOf(m));
         Track(() => m.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack, 0, null);
         Held = new MonsterParams[0];
         return m;
@@ -299,7 +303,7 @@ public class SkillTests : GameTest
         {
             foreach (var c in crew) c.playerCurHp = c.curHp = c.maxHp * 3 / 10;
             Play("tap SkillGroup/" + slot);
-            var rises = Track(() => NameOver(Leader.transform) == name, 3.5f, null, crew).Where(r => r.t >= 0 && r.d > 0 && r.d != r.who.regenHp).ToList();
+            var rises = Track(() => NameOver(Leader.transform) == name, 3.5f, null, crew).Where(r => r.d > 0 && OnBeat(r.t, 1)).ToList();
             var s = Skill(crew[0], id);
             var (lo, hi) = Range(() => crew[0].HealValue(), s.power, s.count);
             foreach (var c in crew.Take(healed))
@@ -388,7 +392,7 @@ public class SkillTests : GameTest
     {
         EnterZone(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray());
         var p = Params("Player");
-        var m = Striker();
+        var m = Pack(true)[0];
         Play("tap SkillGroup/Skill2");
         Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
         var s = Skill(p, 703);
@@ -397,14 +401,16 @@ public class SkillTests : GameTest
         Assert.Equal("skill703", p.GetComponent<ActionSkillIcon>().buffImgs[0].sprite.name);
         var (lo, hi) = Range(() => p.SkillAttackValue(m), (int)(e.powerRate * 100), e.count);
         // the leader strikes it (tapped again whenever the leader lets go) until a blow poisons it
+        Held = new[] { m };
         var ticks = Hits(() =>
         {
             if (Leader.GetComponent<PlayerFSM>().curEnemy == null) Commands.Run("touchobj " + PathOf(m));
             return m.curCcState == 3;
-        }, e.duTime + 0.3f, () => StepAway(m), m).TakeLast(e.count).ToList();
-        for (int i = 0; i < e.count; i++) Assert.InRange(ticks[i].t, (i + 1) * e.duTime / e.count - 0.05f, (i + 1) * e.duTime / e.count + 0.1f);
-        Assert.All(ticks, t => Assert.InRange(t.hp, lo, hi));
-        Assert.Single(ticks.Select(t => t.hp).Distinct());
+        }, e.duTime + 0.3f, () => StepAway(m), m);
+        // count equal ticks on the beat of duTime / count (a blow landing after the step away may come between)
+        var tick = ticks.Where(h => h.t > 0.5f && OnBeat(h.t, e.duTime / e.count)).GroupBy(h => h.hp).OrderByDescending(g => g.Count()).First();
+        Assert.Equal(e.count, tick.Count());
+        Assert.InRange(tick.Key, lo, hi);
     }
 
     // The auto-skill toggle (saved): while the leader plays by itself, each member's first slot casts on its own
@@ -449,7 +455,7 @@ public class SkillTests : GameTest
 
         priest.playerCurHp = priest.curHp = priest.maxHp * 51 / 100 + 1;
         Play("tap TabB/Skill7");
-        var rises = Track(() => NameOver(priest.transform) == "Heal", 3.5f, null, priest).Where(r => r.t >= 0 && r.d > 0 && r.d != priest.regenHp).ToList();
+        var rises = Track(() => NameOver(priest.transform) == "Heal", 3.5f, null, priest).Where(r => r.d > 0 && OnBeat(r.t, 1)).ToList();
         var s = Skill(priest, 401);
         Assert.Equal(3, rises.Count);
         Assert.All(rises, r => Assert.InRange(r.d, Range(() => priest.HealValue(), s.power, s.count).lo, Range(() => priest.HealValue(), s.power, s.count).hi));
