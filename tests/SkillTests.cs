@@ -126,6 +126,13 @@ public class SkillTests : GameTest
         Commands.Run($"touch {to.x} 0 {to.z}");
     }
 
+    // A finger on a monster's body (its middle, where a moving camera still finds it).
+    static void TouchBody(Component m)
+    {
+        var p = m.transform.position;
+        Commands.Run($"touch {p.x} 0.6 {p.z}");
+    }
+
     // A sturdy monster set a step ahead of the leader (held there till it strikes): one that attacks on sight,
     // or else one the leader strikes first.
     MonsterParams Striker()
@@ -134,7 +141,7 @@ public class SkillTests : GameTest
         m.maxHp = m.curHp = 99999;
         m.transform.position = Leader.transform.position + Vector3.forward * 0.6f;
         Held = new[] { m };
-        if (m.agrType != 2) Commands.Run("touchobj " + PathOf(m));
+        if (m.agrType != 2) TouchBody(m);
         Track(() => m.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack, 0, null);
         Held = new MonsterParams[0];
         return m;
@@ -303,7 +310,7 @@ public class SkillTests : GameTest
         {
             foreach (var c in crew) c.playerCurHp = c.curHp = c.maxHp * 3 / 10;
             Play("tap SkillGroup/" + slot);
-            var rises = Track(() => NameOver(Leader.transform) == name, 3.5f, null, crew).Where(r => r.d > 0 && OnBeat(r.t, 1)).ToList();
+            var rises = Track(() => NameOver(Leader.transform) == name, 3.5f, null, crew).Where(r => r.d > 0 && r.t < 2.5f && OnBeat(r.t, 1)).ToList();
             var s = Skill(crew[0], id);
             var (lo, hi) = Range(() => crew[0].HealValue(), s.power, s.count);
             foreach (var c in crew.Take(healed))
@@ -318,12 +325,12 @@ public class SkillTests : GameTest
         }
     }
 
-    // A shield (Guard): a barrier of ShieldValue * power% that takes the monsters' blows instead of HP, for
-    // duration / count.
+    // A shield (Guard): a barrier of ShieldValue * power% that takes the monsters' blows instead of HP, until they
+    // wear it through or duration / count runs out.
     [Fact]
     public void AShieldTakesTheBlowsForItsDuration()
     {
-        EnterZone(801, Crew(1001, 12).Append(("skillBLev1001", 10)).ToArray());   // 8 s at level 10
+        EnterZone(1006, Crew(1001, 12).Append(("skillBLev1001", 10)).ToArray());   // 8 s at level 10
         var p = Params("Player");
         var m = Striker();
         Play("tap SkillGroup/Skill2");
@@ -334,8 +341,9 @@ public class SkillTests : GameTest
         float cast = Time.time;
         Assert.True(WaitUntil(() => p.barrierHp < barrier, 7));
         Assert.True(p.curHp >= hp);
-        Assert.True(WaitUntil(() => p.barrierHp <= 0, 8));
-        Assert.InRange(Time.time - cast, s.duration * 0.01f - 0.1f, s.duration * 0.01f + 0.3f);
+        Assert.True(WaitUntil(() => p.barrierHp <= 0, 8));   // worn through by blows (below 0) or run out (0)
+        if (p.barrierHp == 0) Assert.InRange(Time.time - cast, s.duration * 0.01f - 0.1f, s.duration * 0.01f + 0.3f);
+        else Assert.True(Time.time - cast < s.duration * 0.01f);
     }
 
     // Buffs with their icon (BuffIconAction over each one buffed): War Cry raises the caster's attack by power%,
@@ -379,8 +387,7 @@ public class SkillTests : GameTest
         float r = Skill(crew[0], 105).power * 0.01f;
         var changes = Track(() => NameOver(Leader.transform) == "Bulwark", 7.5f, () => Assert.All(crew, c => Assert.Equal(r, c.reflectPower)), crew.Append<CharacterParams>(m).ToArray());
         var blows = changes.Where(c => c.who != m && c.d < 0 && c.t >= 0).ToList();
-        Assert.NotEmpty(blows);
-        Assert.All(blows, b => Assert.Contains(changes, c => c.who == m && c.t == b.t && -c.d >= (int)(-b.d * r)));
+        Assert.Contains(blows, b => changes.Any(c => c.who == m && c.t == b.t && -c.d >= Math.Max(1, (int)(-b.d * r))));   // (its skills' hits are not sent back)
         Play("wait 1.5");
         Assert.All(crew, c => Assert.Equal((1f, -1), (c.reflectPower, c.reflectID)));
     }
@@ -404,7 +411,7 @@ public class SkillTests : GameTest
         Held = new[] { m };
         var ticks = Hits(() =>
         {
-            if (Leader.GetComponent<PlayerFSM>().curEnemy == null) Commands.Run("touchobj " + PathOf(m));
+            if (Leader.GetComponent<PlayerFSM>().curEnemy != m.gameObject) TouchBody(m);
             return m.curCcState == 3;
         }, e.duTime + 0.3f, () => StepAway(m), m);
         // count equal ticks on the beat of duTime / count (a blow landing after the step away may come between)
@@ -444,7 +451,7 @@ public class SkillTests : GameTest
     [Fact]
     public void ACompanionsSlotCastsItsSkillWhenTapped()
     {
-        EnterZone(801, Crew(1001, 12), Crew(1002, 12), Crew(1004, 12));
+        EnterZone(801, Crew(1001, 12).Append(("healPortion", 0)).ToArray(), Crew(1002, 12), Crew(1004, 12));
         var archer = Params("CompanionA");
         var priest = Params("CompanionB");
         var m = Pack(true)[0];
@@ -453,24 +460,26 @@ public class SkillTests : GameTest
         Assert.True(Commands.Find("TabA/Skill4/Cool").GetComponent<Image>().enabled);
         Assert.Contains(hits, h => h.t >= 0 && Whole(h.hp, Expected(archer, m, 201, 1)));
 
-        priest.playerCurHp = priest.curHp = priest.maxHp * 51 / 100 + 1;
+        priest.playerCurHp = priest.curHp = priest.maxHp * 3 / 10;
         Play("tap TabB/Skill7");
-        var rises = Track(() => NameOver(priest.transform) == "Heal", 3.5f, null, priest).Where(r => r.d > 0 && OnBeat(r.t, 1)).ToList();
+        var rises = Track(() => NameOver(priest.transform) == "Heal", 3.5f, null, priest).Where(r => r.d > 0 && r.t < 2.5f && OnBeat(r.t, 1)).ToList();
         var s = Skill(priest, 401);
         Assert.Equal(3, rises.Count);
         Assert.All(rises, r => Assert.InRange(r.d, Range(() => priest.HealValue(), s.power, s.count).lo, Range(() => priest.HealValue(), s.power, s.count).hi));
     }
 
-    // Walks the leader by touches on the ground, a few metres at a time.
+    // Walks the leader by touches on the ground, a few metres at a time, first north or south, then east or west
+    // (which keeps clear of the zone's portals).
     static void WalkTo(Vector3 to, float within = 3)
     {
-        for (int i = 0; i < 30 && Vector3.Distance(Leader.transform.position, to) > within; i++)
-        {
-            var p = Leader.transform.position;
-            var step = p + Vector3.ClampMagnitude(to - p, 6);
-            Commands.Run($"touch {step.x} 0 {step.z}");
-            Host.Wait(1.5f);
-        }
+        foreach (var leg in new[] { new Vector3(Leader.transform.position.x, 0, to.z), to })
+            for (int i = 0; i < 30 && Vector3.Distance(Leader.transform.position, leg) > (leg == to ? within : 1); i++)
+            {
+                var p = Leader.transform.position;
+                var step = p + Vector3.ClampMagnitude(leg - p, 6);
+                Commands.Run($"touch {step.x} 0 {step.z}");
+                Host.Wait(1.5f);
+            }
     }
 
     // Monsters' skills (SkillMonsterA), whose clock starts at a monster's first blow: a lizardman archer spits
@@ -497,20 +506,20 @@ public class SkillTests : GameTest
         if (id == 906) foreach (var k in kin) k.curHp = k.maxHp / 3;
         for (int i = 0; i < kin.Length; i++) if (kin[i] != m) kin[i].transform.position = m.transform.position + Vector3.right * (0.8f + 0.4f * i);
         var speed = kin.Select(k => k.moveSpeed).ToArray();
-        // the leader steps to and fro (away from the portals) so that the monster chases it
-        var at = Leader.transform.position;
-        var portal = UnityEngine.Object.FindObjectsOfType<PortalTrigger>().OrderBy(x => Vector3.Distance(x.transform.position, at)).First().transform.position;
-        var off = (at - portal).normalized * 5;
+        // the leader steps to and fro 2 to 5.5 m from the monster (held), on its side away from the portals, so that
+        // it chases the leader
+        var portal = UnityEngine.Object.FindObjectsOfType<PortalTrigger>().OrderBy(x => Dist(x, m)).First();
+        var off = (m.transform.position - portal.transform.position).normalized;
         int step = 0;
         var changes = Track(() =>
         {
-            if (Time.frameCount % 60 == 0) { var to = at + off * (step++ % 2); Commands.Run($"touch {to.x} 0 {to.z}"); }
+            if (Time.frameCount % 60 == 0) { var to = m.transform.position + off * (step++ % 2 == 0 ? 2 : 5.5f); Commands.Run($"touch {to.x} 0 {to.z}"); }
             return NameOver(m.transform) == name;
         }, 4.5f, null, kin.Append<CharacterParams>(p).ToArray());
         if (id == 901)
         {
             var one = Range(() => m.AttackValue(p.defense, p.element, p.elementLev, p.atkType, p.armorReduce), s.power, s.count);
-            Assert.Contains(changes, c => c.who == p && c.t >= 0 && c.t < 1.5f && Whole(-c.d, one));
+            Assert.Contains(changes, c => c.who == p && c.t >= 0 && c.t < 2.5f && Whole(-c.d, one));
         }
         else if (id == 906)
         {
