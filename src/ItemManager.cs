@@ -841,6 +841,7 @@ public class ItemManager : MonoBehaviour
         if (ConfigManager.instance.dMon)
         {
             DataManager.instance.ResetDailyMon();
+            MissionManager.instance.ResetLocalMission();
         }
 
         // 튜토리얼 체크

@@ -77,6 +77,7 @@ public class MessageTool : MonoBehaviour {
 
     /// <summary>
     /// true: 게임 종료 확인 창. 이미 떠 있으면 닫기만 (뒤로가기 두 번, 시간은 GameManager 가 되돌림).
+    /// 다른 질문이 떠 있으면 그 질문과 멈춘 시간을 그대로 둔다.
     /// false: 떠 있는 창을 닫는다 (아니오).
     /// </summary>
     public void SetTurnOffBox(bool show)
@@ -89,6 +90,11 @@ public class MessageTool : MonoBehaviour {
         if (isTurnOff && box.activeSelf)
         {
             InitMessageBox();
+            return;
+        }
+        if (answer != null && box.activeSelf)
+        {
+            GameManager.instance.PauseTime();   // 다른 질문(던전 리셋, 구매, 판매)은 그대로, 시간도 되돌림
             return;
         }
         ShowBox(TextManager.instance.GetLocalText(txtTurnOff), TurnOffAnswer);

@@ -187,16 +187,16 @@ public class PortalButton : MonoBehaviour {
     private void OnMouseUp()
     {
         // 튜토리얼, 포탈 패널 가동, 스왑에 대한 조건
+        // While the lobby panel is open, only the Crew view lets portals be selected.
+        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.LobyUI.Crew)
+        {
+            return;
+        }
         if (TutorialLoby.instance.CheckPause(this) == false)
         {
             return;
         }
         if (cLobyManager.CheckIsSwipe())
-        {
-            return;
-        }
-        // While the panels move, a portal reacts only when the map (Default) is being opened.
-        if (LobyPanel.instance.GetIsRun() && LobyPanel.instance.GetOrderUI() != LobyPanel.LobyUI.Default)
         {
             return;
         }

@@ -69,6 +69,7 @@ public static class ZoneScenes
         camGo.AddComponent<CameraControl>().cameraType = CameraControl.Type.Zone;
         var fade = camGo.AddComponent<FadeInOut>();
         fade.fadeSetting._fadeIn = true;
+        fade.fadeSetting._fadeOut = true;
         B.Go("ScreenBoard", camGo.transform, new Vector3(0, 0, 2));
         B.Go("EventSystem", null, typeof(EventSystem));
         B.Go("EffectContainer");
