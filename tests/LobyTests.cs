@@ -120,6 +120,20 @@ public class LobyTests : GameTest
     }
 
     [Fact]
+    public void TheStoresButtonsAnswerUnpaidAndOnlyAPaidPurchaseGivesItsStones()
+    {
+        EnterLoby(("skillStone", 3));
+        Play("tap Canvas/Trade", "wait 2", "tap Products/NoAds");
+        Assert.Equal("This product is not available.", Message);
+        Assert.False(ItemDataManager.instance.buyOptions[1]);
+        Assert.Equal(3, Wallet("Stone"));
+        Play("tap MsgBox/Box/Yes");
+        UnityEngine.Purchasing.Store.SetPaid("Stones");
+        Play("tap Products/Stones");
+        Assert.Equal(23, Wallet("Stone"));
+    }
+
+    [Fact]
     public void TheAutoPlayPassRunsTwelveHoursFromItsPurchase()
     {
         EnterLoby(("gold", 5000));

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using static B;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 public static class LobyScene
@@ -312,7 +313,7 @@ public static class LobyScene
         tt.restoreBtn = Btn("Restore", panel.transform, 0, -280, null).gameObject;
         Label(tt.restoreBtn.transform);
 
-        // name, kind, item id, name text, amount, its handler (null: real money, the store pays nothing here)
+        // name, kind, item id, name text, amount, its handler (null: real money, the store's own button below)
         var shopList = new (string name, ProductParam.ProdType type, int id, int nid, int num, UnityAction buy)[]
         {
             ("Potion", ProductParam.ProdType.Default, 21, 9021, 100, tt.RunSlotA),
@@ -337,6 +338,14 @@ public static class LobyScene
             pr.prodAmt = Txt("Amount", b.transform, 60);
             if (i == 0) pr.tagTxt = Txt("Tag", b.transform, -120, 20);
             tt.prodSlots.Add(b.gameObject);
+        }
+        // The store's buttons: the inspector points their events at BuyIAPResource (-1 for a failed purchase).
+        foreach (var (name, index) in new[] { ("NoAds", 1), ("Stones", 2) })
+        {
+            var iap = products.Find(name).gameObject.AddComponent<IAPButton>();
+            iap.productId = name;
+            iap.onPurchaseComplete.AddListener(_ => tt.BuyIAPResource(index));
+            iap.onPurchaseFailed.AddListener((_, __) => tt.BuyIAPResource(-1));
         }
 
         var ci = craftGo.AddComponent<CraftItem>();
