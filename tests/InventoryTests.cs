@@ -171,6 +171,7 @@ public class InventoryTests : GameTest
         // Back in the zone no second box comes.
         Play("tap OptionButton", "wait 1", "tap OptionPanel/Lobby");
         Assert.True(WaitUntil(() => Scene == "Loby", 15));
+        Play("wait 2");   // the lobby's panels settle
         ToZone();
         Play("wait 3");
         Assert.DoesNotContain(4505, Saved("inventorySlots"));
