@@ -53,20 +53,29 @@ public static class Commands
     static PointerEventData Pointer(GameObject target, Vector2 position) =>
         new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerPress = target, pointerEnter = target, clickCount = 1 };
 
-    static Vector2 ScreenOf(GameObject go)
+    // A UI object on the screen's canvas stands at its screen pixel; any other object stands in the world.
+    static bool OnCanvas(GameObject go) => go.transform.root.GetComponent<Canvas>() != null;
+
+    static Vector3 ScreenOf(GameObject go)
     {
-        if (go.transform is RectTransform || Camera.main == null) return go.transform.position;
+        if (OnCanvas(go) || Camera.main == null) return go.transform.position;
         return Camera.main.WorldToScreenPoint(go.transform.position);
     }
 
+    static bool OnScreen(Vector2 s) => s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height;
+
     static string Tap(GameObject go)
     {
+        // A player taps only what is on the screen; a world object is touched there, as on a device.
+        bool ui = OnCanvas(go);
+        Vector3 s = ScreenOf(go);
+        if (!OnScreen(s) || !ui && Camera.main != null && s.z <= 0) return "off the screen: " + PathOf(go.transform) + "\n";
+        if (!ui) { Touch(go.transform.position); return ""; }
         // A UI object is hit only through its own enabled Graphic, as Unity's raycaster does.
         var g = go.GetComponent<Graphic>();
         if (g != null && (!g.enabled || !g.raycastTarget)) return "not tappable: " + PathOf(go.transform) + "\n";
-        var data = Pointer(go, ScreenOf(go));
-        bool ui = go.transform is RectTransform;
-        EventSystem.pointerOverUI = ui;
+        var data = Pointer(go, s);
+        EventSystem.pointerOverUI = true;
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Host.Frame();

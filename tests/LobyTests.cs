@@ -76,9 +76,10 @@ public class LobyTests : GameTest
         Assert.Equal("Remaining: 9", TextOf("Main/Remain"));
         Assert.Equal(4, Wallet("RedGem"));
 
-        Play("tap Spec/Close", "wait 1", "tap List/Crew1002/Expand", "wait 2", "tap Main/Lead", "wait 1", "tap Spec/Close", "wait 1",
-            "tap List/Crew1003", "tap List/Crew1001");
-        Assert.Equal(new[] { 1002, 1003, 1001 }, DataManager.instance.selectedJob);
+        // Crew 1002 joins, then leads (the old leader stays in the party); crew 1003 joins. The list has scrolled 1001 off the screen.
+        Play("tap Spec/Close", "wait 1", "tap List/Crew1002", "tap List/Crew1002/Expand", "wait 2", "tap Main/Lead", "wait 1", "tap Spec/Close", "wait 1",
+            "tap List/Crew1003");
+        Assert.Equal(new[] { 1002, 1001, 1003 }, DataManager.instance.selectedJob);
         Assert.True(Shown("Crew1002/Leader") && Shown("Crew1003/Member") && !Shown("Crew1001/Leader"));
     }
 
@@ -199,10 +200,10 @@ public class LobyTests : GameTest
     public void AnOpenZoneEntersMainWithItsSceneWhileAClosedZoneOrAnUnknownSceneGoesNowhere()
     {
         EnterLoby();
-        Play("tap Zone1011/Portal", "wait 1");
+        Play("swipe 640 600 640 200", "wait 1", "tap Zone1011/Portal", "wait 1");   // the map pans up to the far zone
         Assert.Equal("Not found yet", TextOf("PortalPanel/Frame/Unknown"));
         // A zone next to an open one can be seen, but its play button refuses it.
-        Play("tap Zone1004/Portal", "wait 1");
+        Play("swipe 640 200 640 600", "wait 1", "tap Zone1004/Portal", "wait 1");
         Assert.Equal(("Whispering Forest", "Open"), (TextOf("PortalPanel/Frame/Name"), TextOf("Play/Text")));
         Play("tap PortalPanel/Frame/Play", "wait 2");
         Assert.True(Logged("reject zone move"));

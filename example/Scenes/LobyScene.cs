@@ -196,7 +196,7 @@ public static class LobyScene
         tuto.portalBtns = new List<PortalButton> { portals[0] };
 
         // The developer buttons (DevTest): "Dev/Wipe" deletes every save, "Dev/Open" opens every zone and crew member.
-        var dev = UI("Dev", canvas, 1220, 40).AddComponent<DevTest>();
+        var dev = UI("Dev", canvas, 580, -320).AddComponent<DevTest>();   // the screen's bottom right corner
         Btn("Wipe", dev.transform, 0, 0, dev.InitPlayerPrefs); Btn("Open", dev.transform, 0, 40, dev.DevMode);
 
         // The screen fade of the main camera, over everything.
@@ -382,7 +382,7 @@ public static class LobyScene
             cards.Add(b);
         }
         mc.unknownF = Art("npc_unknown");
-        var sel = UI("Request", p, 150, 0);
+        var sel = UI("Request", p, 150, -720);   // below the screen until a client is chosen
         mc.selectClient = sel;
         mc.selectActPos = new Vector3(150, 0, 0);
         var s = sel.transform;
