@@ -31,6 +31,7 @@ public static class Commands
             }
         }
         catch (CommandError e) { return e.Message + "\n"; }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) { return "malformed command: " + line.Trim() + "\n"; }
     }
 
     class CommandError : Exception { public CommandError(string m) : base(m) { } }

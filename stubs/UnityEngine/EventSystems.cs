@@ -86,11 +86,13 @@ namespace UnityEngine.EventSystems
         static T[] Handlers<T>(GameObject target) where T : IEventSystemHandler =>
             target == null ? new T[0] : target.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).Cast<T>().ToArray();
 
-        // Calls functor on every handler of T on target; false if there was none.
+        // Calls functor on every handler of T on target; false if there was none. As in Unity, a handler's exception is logged and the rest go on.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             var hs = Handlers<T>(target);
-            foreach (var h in hs) functor(h, eventData);
+            foreach (var h in hs)
+                try { functor(h, eventData); }
+                catch (System.Exception e) { Host.Report(e); }
             return hs.Length > 0;
         }
         public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Length > 0;
