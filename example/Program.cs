@@ -16,6 +16,7 @@ public static class Program
         {
             if (line.Trim() == "quit") break;
             Console.Write(Commands.Run(line));
+            if (UnityEngine.Application.quitRequested) break;   // the game quit, as a device ends the app
         }
         UnityEngine.PlayerPrefs.Save();
         return 0;
