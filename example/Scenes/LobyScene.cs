@@ -171,14 +171,7 @@ public static class LobyScene
         // The tutorial's pointer and speech box, then its nine focus points (TutorialLoby): the mission button,
         // client 1, the accept button, the crew button, crews 1002 and 1003, zone 801's portal and the play button
         // as the camera sees them, and client 2.
-        var focus = UI("Focus", canvas).AddComponent<FocusTool>();
-        focus.focusImg = Img("Ring", focus.transform).gameObject;
-        var box = UI("TextBox", focus.transform).AddComponent<TextBoxTool>();
-        box.leftArrow = Img("Left", box.transform, -150).gameObject; box.rightArrow = Img("Right", box.transform, 150).gameObject;
-        box.upArrow = Img("Up", box.transform, 0, 60).gameObject; box.DownArrow = Img("Down", box.transform, 0, -60).gameObject;
-        box.comment = Txt("Text", box.transform);
-        box.magRate = 100; box.speed = 1;
-        focus.textBox = box;
+        var focus = Focus(canvas);
         // A mark where the camera, standing at seenFrom, shows a point of the map.
         Transform OnScreen(string name, Vector3 world, Vector3 seenFrom)
         {

@@ -300,15 +300,7 @@ public static class ZoneScenes
         Member(compB, 2, tabs[2], equip, skills.GetRange(6, 3));
 
         // The zone tutorial's pointer, its speech box and its nine focus points.
-        var focus = UI("Focus", canvas, 640, 360).AddComponent<FocusTool>();
-        focus.focusImg = Img("Ring", focus.transform).gameObject;
-        var box = UI("TextBox", focus.transform).AddComponent<TextBoxTool>();
-        box.leftArrow = Img("Left", box.transform, -150).gameObject; box.rightArrow = Img("Right", box.transform, 150).gameObject;
-        box.upArrow = Img("Up", box.transform, 0, 60).gameObject; box.DownArrow = Img("Down", box.transform, 0, -60).gameObject;
-        box.comment = Txt("Text", box.transform);
-        box.magRate = 100; box.speed = 1;
-        focus.textBox = box;
-        tuto.fTool = focus;
+        tuto.fTool = Focus(canvas, 640, 360);
         tuto.fPos = new List<Transform> { UI("MoveMark", canvas, 640, 420).transform, UI("MonsterMark", canvas, 640, 480).transform,
             skills[6].transform, bp.invenBtn.transform, bp.missionBtn.transform, mp.mButtons[0].transform, ui.minimap.transform,
             leaderTab.transform, equip.transform };
