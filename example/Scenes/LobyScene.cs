@@ -172,14 +172,7 @@ public static class LobyScene
         // The tutorial's pointer and speech box, then its nine focus points (TutorialLoby): the mission button,
         // client 1, the accept button, the crew button, crews 1002 and 1003, zone 801's portal and the play button
         // as the camera sees them, and client 2.
-        var focus = UI("Focus", canvas).AddComponent<FocusTool>();
-        focus.focusImg = Img("Ring", focus.transform).gameObject;
-        var box = UI("TextBox", focus.transform).AddComponent<TextBoxTool>();
-        box.leftArrow = Img("Left", box.transform, -150).gameObject; box.rightArrow = Img("Right", box.transform, 150).gameObject;
-        box.upArrow = Img("Up", box.transform, 0, 60).gameObject; box.DownArrow = Img("Down", box.transform, 0, -60).gameObject;
-        box.comment = Txt("Text", box.transform);
-        box.magRate = 100; box.speed = 1;
-        focus.textBox = box;
+        var focus = Focus(canvas);
         // A mark where the camera, standing at seenFrom, shows a point of the map.
         Transform OnScreen(string name, Vector3 world, Vector3 seenFrom)
         {
@@ -197,7 +190,7 @@ public static class LobyScene
         tuto.portalBtns = new List<PortalButton> { portals[0] };
 
         // The developer buttons (DevTest): "Dev/Wipe" deletes every save, "Dev/Open" opens every zone and crew member.
-        var dev = UI("Dev", canvas, 1220, 40).AddComponent<DevTest>();
+        var dev = UI("Dev", canvas, 580, -320).AddComponent<DevTest>();   // the screen's bottom right corner
         Btn("Wipe", dev.transform, 0, 0, dev.InitPlayerPrefs); Btn("Open", dev.transform, 0, 40, dev.DevMode);
 
         // The screen fade of the main camera, over everything.
@@ -391,7 +384,7 @@ public static class LobyScene
             cards.Add(b);
         }
         mc.unknownF = Art("npc_unknown");
-        var sel = UI("Request", p, 150, 0);
+        var sel = UI("Request", p, 150, -720);   // below the screen until a client is chosen
         mc.selectClient = sel;
         mc.selectActPos = new Vector3(150, 0, 0);
         var s = sel.transform;
