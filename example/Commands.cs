@@ -67,6 +67,7 @@ public static class Commands
         var data = Pointer(go, ScreenOf(go));
         bool ui = go.transform is RectTransform;
         EventSystem.pointerOverUI = ui;
+        Input.SetMouse(data.position, Input.GetMouseButton(0));
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Host.Frame();

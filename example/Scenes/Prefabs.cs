@@ -1,11 +1,13 @@
 // The prefabs and assets the game loads by path (Resources.Load) or instantiates from a prefab field, built in code
 // where Unity would load them from the project: crew and monster bodies (from the tables), skill effects, drops,
-// damage numbers, weather overlays and zone colours. Paths and shapes: notes/prefabs.md. Art is blank placeholders.
+// damage numbers, weather overlays and zone colours. Art is blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static B;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -253,7 +255,7 @@ public static class Prefabs
     });
 
     // Inventory.OriginSlot: one inventory slot (Slot, ItemParams, ItemDrag) with its icon as child 0, the count and level
-    // texts, the selection frame and the carried icon; SlotPointer stands for the EventTrigger that calls ItemDrag.
+    // texts, the selection frame and the carried icon; its EventTrigger calls ItemDrag.
     static void InventorySlot() => Host.RegisterPrefab(InvenSlot, () =>
     {
         var go = B.UI("slot", null);
@@ -267,18 +269,24 @@ public static class Prefabs
         slot.defaultImg = Art("slotEmpty"); slot.emptyBase = Art("slotBase");
         ((RectTransform)go.transform).sizeDelta = new Vector2(80, 80);
         go.AddComponent<ItemDrag>().img = B.Inactive(B.Image("Carried", go.transform).gameObject).transform;
-        go.AddComponent<SlotPointer>();
+        DragTrigger(go);
         return go;
     });
-}
 
-// An inventory slot's pointer events, as the slot prefab's EventTrigger calls ItemDrag; ItemDrag reads the pointer from
-// Input.mousePosition, which follows the pointer here as it does on a device.
-public class SlotPointer : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDragHandler, IPointerUpHandler
-{
-    ItemDrag At(PointerEventData e) { Input.SetMouse(e.position, Input.GetMouseButton(0)); return GetComponent<ItemDrag>(); }
-    public void OnPointerDown(PointerEventData e) => At(e).Down();
-    public void OnDrag(PointerEventData e) => At(e).Drag();
-    public void OnEndDrag(PointerEventData e) => At(e).DragEnd();
-    public void OnPointerUp(PointerEventData e) => At(e).Up();
+    // A slot's EventTrigger: pointer down, drag, end of drag and pointer up call its ItemDrag.
+    public static void DragTrigger(GameObject slot)
+    {
+        var drag = slot.GetComponent<ItemDrag>();
+        var trigger = slot.AddComponent<EventTrigger>();
+        void On(EventTriggerType id, UnityAction call)
+        {
+            var e = new EventTrigger.Entry { eventID = id };
+            UnityEventTools.AddVoidPersistentListener(e.callback, call);
+            trigger.triggers.Add(e);
+        }
+        On(EventTriggerType.PointerDown, drag.Down);
+        On(EventTriggerType.Drag, drag.Drag);
+        On(EventTriggerType.EndDrag, drag.DragEnd);
+        On(EventTriggerType.PointerUp, drag.Up);
+    }
 }

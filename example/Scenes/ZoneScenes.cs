@@ -331,7 +331,6 @@ public static class ZoneScenes
         s.value = value;
         s.onValueChanged.AddListener(save);
         UI("Min", s.transform, -100); UI("Max", s.transform, 100);
-        s.gameObject.AddComponent<SliderPointer>();
     }
 
     static PlayerTab Tab(string name, Transform p, float y, PlayerTab.PlayerType type)
@@ -549,16 +548,4 @@ public static class ZoneScenes
         s.monContainer = mons;
         return s;
     }
-}
-
-// A slider's pointer, as Unity's Slider takes it: the value follows the finger along its width.
-public class SliderPointer : MonoBehaviour, IPointerDownHandler, IDragHandler
-{
-    void At(PointerEventData e)
-    {
-        float half = ((RectTransform)transform).sizeDelta.x / 2;
-        GetComponent<Slider>().normalizedValue = Mathf.InverseLerp(transform.position.x - half, transform.position.x + half, e.position.x);
-    }
-    public void OnPointerDown(PointerEventData e) => At(e);
-    public void OnDrag(PointerEventData e) => At(e);
 }

@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine's UnityEngine.EventSystems (no Unity here): no raycasting; the host says whether
 // the pointer is over UI (EventSystem.pointerOverUI) and dispatches taps and drags with ExecuteEvents.
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -67,6 +70,30 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+
+    public enum EventTriggerType { PointerDown, PointerUp, Drag, EndDrag }
+
+    // Runs the callbacks of its entries for the pointer events that reach it.
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        [SerializeField] List<Entry> m_Delegates = new List<Entry>();
+        public List<Entry> triggers => m_Delegates;
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var e in m_Delegates.ToArray()) if (e.eventID == id) e.callback.Invoke(eventData);
+        }
+        public void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
+    }
 
     public static class ExecuteEvents
     {

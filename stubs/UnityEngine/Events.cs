@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine's UnityEngine.Events (no Unity here): plain lists of runtime listeners.
-// Listeners added in code are not serialized, so an instantiated copy starts with none, as in Unity.
+// Stand-in for the Unity engine's UnityEngine.Events (no Unity here): plain lists of listeners.
+// Listeners added in code (AddListener) are not serialized, so an instantiated copy starts with none, as in Unity;
+// persistent ones (UnityEventTools, as a scene or prefab is made) are copied with it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -14,10 +16,16 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         readonly List<Delegate> calls = new List<Delegate>();
+        // Persistent listeners: an object's method without parameters, called whatever the event passes; an
+        // instantiated copy calls its own copy of the object.
+        [Serializable] class PersistentCall { public Object target; public string methodName; }
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        internal void AddPersistent(UnityAction call) => m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
         protected void Add(Delegate d) { if (d != null) calls.Add(d); }
         protected void Remove(Delegate d) => calls.Remove(d);
-        // A snapshot: listeners added or removed while invoking take effect from the next Invoke.
-        protected Delegate[] Calls() => calls.ToArray();
+        // A snapshot, persistent listeners first as in Unity: listeners added or removed while invoking take effect from the next Invoke.
+        protected Delegate[] Calls() =>
+            m_PersistentCalls.Where(p => p.target).Select(p => Delegate.CreateDelegate(typeof(UnityAction), p.target, p.methodName)).Concat(calls).ToArray();
         public void RemoveAllListeners() => calls.Clear();
         public int GetPersistentEventCount() => 0;
     }
@@ -35,7 +43,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls()) c(arg0); }
+        public void Invoke(T0 arg0) { foreach (var c in Calls()) if (c is UnityAction<T0> a) a(arg0); else ((UnityAction)c)(); }
     }
 
     [Serializable]
@@ -52,5 +60,14 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> c in Calls()) c(arg0, arg1, arg2); }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    // The editor's tool that adds a persistent listener, as a scene or prefab is made.
+    public static class UnityEventTools
+    {
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.AddPersistent(call);
     }
 }

@@ -119,7 +119,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // A pointer pressed or dragged on it sets the value where it is along the slider's width.
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue;
@@ -146,6 +147,15 @@ namespace UnityEngine.UI
             if (v == m_Value) return;
             m_Value = v;
             if (notify) m_OnValueChanged.Invoke(v);
+        }
+        public void OnPointerDown(PointerEventData eventData) => UpdateDrag(eventData);
+        public void OnDrag(PointerEventData eventData) => UpdateDrag(eventData);
+        void UpdateDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            var rect = (RectTransform)transform;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, null, out Vector2 p);
+            normalizedValue = Mathf.InverseLerp(rect.rect.x, rect.rect.x + rect.rect.width, p.x);
         }
     }
 }
