@@ -100,7 +100,7 @@ public static class LobyScene
         var im = B.Go("ItemManager", null, typeof(ItemParams)).AddComponent<ItemManager>();
         im.useType = ItemManager.UseType.Loby;
         var bgm = B.Go("BGM", null, typeof(AudioSource));
-        bgm.GetComponent<AudioSource>().clip = new AudioClip { name = "bgm_loby", length = 120 };
+        bgm.GetComponent<AudioSource>().clip = new AudioClip { name = "bgm_loby" };
         bgm.AddComponent<BGMControler>();
 
         var canvas = B.UI<Canvas>("Canvas", null).transform;

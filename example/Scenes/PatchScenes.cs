@@ -57,7 +57,7 @@ public static class PatchScenes
         B.Go("SkillManager", null, typeof(SkillManager));
         var sound = B.Go("SoundManager", null, typeof(AudioSource), typeof(SoundManager)).GetComponent<SoundManager>();
         foreach (var f in new[] { "criticalHit", "hitSound", "teleport", "enemyAttack", "enemyDie", "enemyDisappear", "pickUp", "levelUp" })
-            B.Set(sound, f, new AudioClip { name = f, length = 0.5f });
+            B.Set(sound, f, new AudioClip { name = f });
     }
 
     // Taps: "Canvas/Next" when it blinks: text page, first picture, second picture, then "Loby".

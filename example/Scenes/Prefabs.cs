@@ -69,7 +69,7 @@ public static class Prefabs
         {
             var clip = new AnimationClip { name = name + "_" + states[i], isLooping = loops.Contains(states[i]), length = loops.Contains(states[i]) ? 1f : 0.5f };
             if (states[i] == "Attack") clip.AddEvent(new AnimationEvent { time = 0f, functionName = hitEvent, intParameter = 1 });
-            c.AddState(states[i], clip, param, i + 1, states[i] == "Attack" || states[i].StartsWith("Skill") ? speed : null);
+            c.AddState(clip, param, i + 1, states[i] == "Attack" || states[i].StartsWith("Skill") ? speed : null);
         }
         return c;
     }

@@ -447,13 +447,13 @@ public static class ZoneScenes
         var clouds = B.Go("Clouds", null, new Vector3(24, 20, 130), typeof(MeshRenderer));
         clouds.AddComponent<MovingUvSelf>();
         var ambient = B.Go("Ambient", null, typeof(AudioSource));
-        ambient.GetComponent<AudioSource>().clip = new AudioClip { name = "ambient_" + z.id, length = 60 };
+        ambient.GetComponent<AudioSource>().clip = new AudioClip { name = "ambient_" + z.id };
         ambient.AddComponent<ReloadShaderToEditor>();
 
         // The zone's base: its settings, BGM and entrances.
         var zb = B.Go("ZoneBase", null, Gate, typeof(ZoneParam));
         var bgm = zb.AddComponent<AudioSource>();
-        bgm.clip = new AudioClip { name = "bgm_" + z.id, length = 120 };
+        bgm.clip = new AudioClip { name = "bgm_" + z.id };
         bgm.loop = true;
         var zi = zb.AddComponent<ZoneInit>();
         var ent = B.Go("Entrances").transform;

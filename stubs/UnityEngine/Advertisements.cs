@@ -16,7 +16,6 @@ namespace UnityEngine.Advertisements
         public static bool IsReady() => true;
         public static bool IsReady(string placementId) => true;
         public static void Show() => Show(null, null);
-        public static void Show(string placementId) => Show(placementId, null);
         public static void Show(string placementId, ShowOptions showOptions)
         {
             Debug.Log("Ad shown: " + (placementId ?? "default placement"));

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
     public class AnimationEvent
     {
-        public float time, floatParameter;
-        public string functionName, stringParameter;
+        public float time;
+        public string functionName;
         public int intParameter;
     }
 
@@ -24,7 +24,7 @@ namespace UnityEngine
     // runs at the Animator's speed times the float `speedParameter` if named (1 while that parameter is unset).
     public class AnimatorState
     {
-        public string name, parameter, speedParameter;
+        public string parameter, speedParameter;
         public int value;
         public AnimationClip clip;
     }
@@ -32,13 +32,8 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public List<AnimatorState> states = new List<AnimatorState>();
-        public AnimationClip[] animationClips => states.Where(s => s.clip != null).Select(s => s.clip).ToArray();
-        public AnimatorState AddState(string name, AnimationClip clip, string parameter = null, int value = 0, string speedParameter = null)
-        {
-            var s = new AnimatorState { name = name, clip = clip, parameter = parameter, value = value, speedParameter = speedParameter };
-            states.Add(s);
-            return s;
-        }
+        public void AddState(AnimationClip clip, string parameter, int value, string speedParameter) =>
+            states.Add(new AnimatorState { clip = clip, parameter = parameter, value = value, speedParameter = speedParameter });
     }
 
     public class Animator : Behaviour
@@ -47,16 +42,12 @@ namespace UnityEngine
         public float speed = 1f;
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public AnimatorState currentState { get; private set; }
         public float currentTime { get; private set; }
 
         public void SetInteger(string name, int value) => ints[name] = value;
         public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 
         // Called by Host once a frame after Update: every active, enabled Animator advances.
         public static void StepAll(float deltaTime)

@@ -31,7 +31,7 @@ namespace UnityEngine
         public static RuntimePlatform Platform = Enum.TryParse(Env("UNITY_PLATFORM", "Android"), true, out RuntimePlatform p) ? p : RuntimePlatform.Android;
         static string Env(string name, string fallback) => Environment.GetEnvironmentVariable(name) is string v && v.Length > 0 ? v : fallback;
 
-        public static event Action BeforeFrame, PhysicsStep, AfterFrame;
+        public static event Action PhysicsStep, AfterFrame;
         // Unity logs an exception thrown by a script and goes on; the errors are kept here too, for the tests.
         public static readonly List<Exception> Errors = new List<Exception>();
         internal static void Report(Exception e) { Errors.Add(e); Debug.LogException(e); }
@@ -48,11 +48,9 @@ namespace UnityEngine
             objects.Clear(); scenes.Clear(); Errors.Clear(); running.Clear(); assets.Clear(); destroyQueue.Clear(); sceneOps.Clear(); loadedScenes.Clear();
             ActiveSceneName = ""; CurrentBuildScene = null; deferred = null;
             Time.Reset(); PlayerPrefs.Reload(); Input.ResetInput(); Resources.ClearCache();
-            SceneManager.ClearEvents();
         }
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
-        public static bool HasScene(string name) => scenes.ContainsKey(name);
         public static void RegisterAsset(string path, Object asset)
         {
             if (asset is GameObject go)
@@ -88,9 +86,6 @@ namespace UnityEngine
             if (!awake) return result;
             if (result is GameObject g) foreach (var mb in g.GetComponentsInChildren<MonoBehaviour>(true)) if (!mine.Contains(mb)) mine.Add(mb);
             foreach (var mb in mine) AwakeIfActive(mb);
-            // An AudioSource set to play on awake starts when its object comes into a scene.
-            var sources = result is GameObject r ? r.GetComponentsInChildren<AudioSource>() : objects.Where(o => o.sceneName == CurrentBuildScene && o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<AudioSource>()).ToArray();
-            foreach (var src in sources) if (src.playOnAwake && src.enabled) src.Play();
             return result;
         }
 
@@ -164,7 +159,6 @@ namespace UnityEngine
         public static void Frame(float dt = FrameTime)
         {
             Time.Advance(dt);
-            BeforeFrame?.Invoke();
             foreach (var mb in Behaviours()) if (!mb.started && Live(mb)) { mb.started = true; Messages.Call(mb, "Start"); }
             foreach (var mb in Behaviours()) if (Live(mb)) Messages.Call(mb, "FixedUpdate");
             RunCoroutines(Coroutine.Phase.Fixed);
@@ -194,15 +188,14 @@ namespace UnityEngine
             return list;
         }
 
-        internal class InvokeCall { public string name; public float due, repeat; }
+        internal class InvokeCall { public string name; public float due; }
         static void RunInvokes()
         {
             foreach (var mb in objects.ToList().Where(o => !o.destroyed && !o.IsPrefabPart).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
                 foreach (var call in mb.invokes.ToList())
                 {
                     if (call.due > Time.time || mb.destroyed || !mb.invokes.Contains(call)) continue;
-                    if (call.repeat >= 0) call.due += Math.Max(call.repeat, 1e-3f); else mb.invokes.Remove(call);
-                    if (!mb.gameObject.activeInHierarchy && call.repeat >= 0) continue;
+                    mb.invokes.Remove(call);
                     Messages.Call(mb, call.name);
                 }
         }
@@ -233,7 +226,7 @@ namespace UnityEngine
             {
                 foreach (var go in objects.ToList())
                     if (!go.destroyed && go.transform.parent == null && go.sceneName != DontDestroyScene && !go.isPrefab) DestroyNow(go);
-                foreach (var s in loadedScenes.ToList()) { loadedScenes.Remove(s); SceneManager.RaiseUnloaded(new Scene(s)); }
+                loadedScenes.Clear();
                 destroyQueue.RemoveAll(d => !Object.Alive(d.obj));
             }
             loadedScenes.Add(name);
@@ -242,12 +235,11 @@ namespace UnityEngine
             CurrentBuildScene = name;
             try { WithDeferredAwake(() => { build(); return 0; }); }
             finally { CurrentBuildScene = outer; }
-            SceneManager.RaiseLoaded(new Scene(name), mode);
         }
         internal static void UnloadSceneNow(string name)
         {
             foreach (var go in objects.ToList()) if (!go.destroyed && go.transform.parent == null && go.sceneName == name) DestroyNow(go);
-            if (loadedScenes.Remove(name)) SceneManager.RaiseUnloaded(new Scene(name));
+            loadedScenes.Remove(name);
             if (ActiveSceneName == name) ActiveSceneName = loadedScenes.FirstOrDefault() ?? "";
         }
     }
@@ -269,8 +261,6 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => !p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => p(); }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -278,9 +268,7 @@ namespace UnityEngine
         public virtual bool isDone => done;
         public float progress { get; protected set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        protected internal void SetDone() { progress = 1f; done = true; completed?.Invoke(this); }
+        protected internal void SetDone() { progress = 1f; done = true; }
         internal void SetProgress(float p) => progress = p;
     }
 
@@ -342,13 +330,9 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad => time;
-        public static float fixedDeltaTime { get; set; } = Host.FrameTime;
-        public static float fixedTime => time;
         public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -361,50 +345,32 @@ namespace UnityEngine
     public static class Debug
     {
         public static Action<string> Sink = Console.WriteLine;
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Sink(message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarning(object message) => Log(message);
-        public static void LogWarning(object message, Object context) => Log(message);
         public static void LogError(object message) => Log(message);
-        public static void LogError(object message, Object context) => Log(message);
         public static void LogException(Exception e) => Log(e.ToString());
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void Assert(bool condition) { if (!condition) Log("Assertion failed"); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
+    public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23 }
 
     public static class Application
     {
         public static string persistentDataPath => Host.PersistentDataPath;
         public static string streamingAssetsPath => Host.StreamingAssetsPath;
-        public static string dataPath => AppContext.BaseDirectory;
         public static RuntimePlatform platform => Host.Platform;
         public static SystemLanguage systemLanguage => Host.Language;
         public static string version => "1.0";
         public static int targetFrameRate { get; set; } = 30;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool quitRequested { get; private set; }
-        public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
+        public static void Quit() => Debug.Log("Application.Quit");
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
     public static class Screen
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     // Kept in <persistentDataPath>/playerprefs.txt, written at the end of each frame that changed it.
@@ -444,7 +410,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) dirty = true; }
         public static void DeleteAll() { Data.Clear(); dirty = true; }
     }
 
@@ -454,36 +419,17 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         public TextAsset(byte[] bytes, string name) { data = bytes; this.name = name; }
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
     }
-    public class Texture : Object { public int width { get; set; } = 64; public int height { get; set; } = 64; }
-    public class Texture2D : Texture { public Texture2D(int w, int h) { width = w; height = h; } }
-    public class RenderTexture : Texture { }
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; set; }
-        public Rect rect { get; set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
-    }
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+    public class Sprite : Object { }
     public class Material : Object
     {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { color = source.color; shader = source.shader; mainTexture = source.mainTexture; name = source.name; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
-        public Shader shader { get; set; }
+        public Material(Material source) { color = source.color; name = source.name; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
         public Vector2 mainTextureOffset { get; set; }
-        public int renderQueue { get; set; }
-        public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetColor(string name, Color value) { props[name] = value; if (name == "_Color") color = value; }
-        public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : color;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        public void SetTextureOffset(string name, Vector2 value) => props[name] = value;
-        public bool HasProperty(string name) => true;
+        // Shader properties are not kept: nothing is drawn.
+        public void SetFloat(string name, float value) { }
+        public void SetColor(string name, Color value) { if (name == "_Color") color = value; }
     }
 
     public static class Resources
@@ -498,9 +444,7 @@ namespace UnityEngine
         static Sprite[] Sheet(string file)
         {
             if (sheets.TryGetValue(file, out var s)) return s;
-            var tex = new Texture2D(64, 64) { name = Path.GetFileNameWithoutExtension(file) };
-            return sheets[file] = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0)
-                .Select(n => new Sprite { name = n, texture = tex, rect = new Rect(0, 0, 64, 64) }).ToArray();
+            return sheets[file] = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).Select(n => new Sprite { name = n }).ToArray();
         }
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
@@ -521,7 +465,6 @@ namespace UnityEngine
             return null;
         }
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             var list = new List<Object>();
@@ -533,7 +476,6 @@ namespace UnityEngine
             list.AddRange(Host.AssetsUnder(path.TrimEnd('/') + "/"));
             return list.Where(type.IsInstanceOfType).ToArray();
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
     }
 }
 
@@ -545,23 +487,11 @@ namespace UnityEngine.SceneManagement
         public Scene(string name) { this.name = name; }
         public string name { get; }
         public bool isLoaded => Host.loadedScenes.Contains(name);
-        public bool IsValid() => name != null;
-        public int buildIndex => -1;
-        public string path => name;
-        public GameObject[] GetRootGameObjects() { var n = name; return Host.AllObjects.Where(g => g.transform.parent == null && g.sceneName == n).ToArray(); }
     }
     public static class SceneManager
     {
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static int sceneCount => Host.loadedScenes.Count;
-        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; }
-        internal static void RaiseLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
-        internal static void RaiseUnloaded(Scene s) => sceneUnloaded?.Invoke(s);
         public static Scene GetActiveScene() => new Scene(Host.ActiveSceneName);
         public static Scene GetSceneByName(string name) => new Scene(name);
-        public static Scene GetSceneAt(int i) => new Scene(Host.loadedScenes[i]);
-        public static bool SetActiveScene(Scene s) { if (!s.isLoaded) return false; Host.ActiveSceneName = s.name; return true; }
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(string name, LoadSceneMode mode) => Host.QueueSceneOp(() => Host.LoadSceneNow(name, mode));
         public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);

@@ -1,9 +1,6 @@
-namespace UnityEngine { }
-namespace UnityEngine.UI { }
-namespace UnityEngine.Events { }
-namespace UnityEngine.EventSystems { }
-namespace UnityEngine.SceneManagement { }
-namespace UnityEngine.Networking { }
-namespace UnityEngine.Rendering { }
-namespace UnityEngine.Advertisements { }
-namespace PlayerTab_ { }
+// Namespaces the game names in a using directive but takes no type from: a namespace reaches another assembly only
+// through a type in it, so each gets one of Unity's types here (src/ReloadShaderToEditor.cs: using UnityEngine.Rendering).
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On }
+}

@@ -4,7 +4,6 @@
 // asked and any other host fails as a network error. No request leaves this machine.
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -13,7 +12,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] bytes;
         public byte[] data => bytes;
-        public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
     }
 
     public class DownloadHandlerAssetBundle : DownloadHandler

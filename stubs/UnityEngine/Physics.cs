@@ -6,23 +6,16 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true;
-        public Vector3 velocity;
-        public void MovePosition(Vector3 position) => transform.position = position;
+        public bool isKinematic;
     }
 
     // A world shape is a core (point, segment or box) grown by a radius.
@@ -37,17 +30,17 @@ namespace UnityEngine
         internal Vector3 Scale { get { var s = transform.lossyScale; return new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)); } }
         internal float Distance(Vector3 p) => (p - Core(p)).magnitude - Radius;
         // Round shapes: sphere tracing along the ray inside its span over the bounds; an origin inside gives no hit.
-        internal virtual bool Cast(Ray ray, float max, out float t, out Vector3 n)
+        internal virtual bool Cast(Ray ray, float max, out float t)
         {
-            n = Vector3.zero; t = 0;
+            t = 0;
             var b = bounds;
-            if (Distance(ray.origin) <= 0 || !Physics.Slab(ray.origin - b.center, ray.direction, b.extents, out float t0, out float t1, out _) || t0 > max) return false;
+            if (Distance(ray.origin) <= 0 || !Physics.Slab(ray.origin - b.center, ray.direction, b.extents, out float t0, out float t1) || t0 > max) return false;
             t = Mathf.Max(t0, 0f);
             for (int i = 0; i < 200 && t <= Mathf.Min(t1, max) + 1e-3f; i++)
             {
                 Vector3 p = ray.GetPoint(t);
                 float d = Distance(p);
-                if (d < 1e-4f) { n = (p - Core(p)).normalized; return true; }
+                if (d < 1e-4f) return true;
                 t += d;
             }
             return false;
@@ -115,71 +108,58 @@ namespace UnityEngine
                 return new Bounds(transform.TransformPoint(center), e * 2);
             }
         }
-        internal override bool Cast(Ray ray, float max, out float t, out Vector3 n)
+        internal override bool Cast(Ray ray, float max, out float t)
         {
-            Quaternion r = transform.rotation, inv = Quaternion.Inverse(r);
-            n = Vector3.zero;
-            if (!Physics.Slab(inv * (ray.origin - transform.TransformPoint(center)), inv * ray.direction, Half, out t, out _, out int axis) || t <= 0 || t > max) return false;
-            Vector3 ln = Vector3.zero; ln[axis] = (inv * ray.direction)[axis] > 0 ? -1 : 1;
-            n = r * ln;
-            return true;
+            Quaternion inv = Quaternion.Inverse(transform.rotation);
+            return Physics.Slab(inv * (ray.origin - transform.TransformPoint(center)), inv * ray.direction, Half, out t, out _) && t > 0 && t <= max;
         }
     }
 
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Player", "Portal" };
-        public int value { get; set; }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(names, layerName);
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
-        public static bool queriesHitTriggers = true;
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static IEnumerable<Collider> Live(int mask, QueryTriggerInteraction q)
-        {
-            bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
-            return Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (triggers || !c.isTrigger) && (mask & 1 << c.gameObject.layer) != 0);
-        }
+        // Queries hit triggers too, as Unity's default (Physics.queriesHitTriggers).
+        static IEnumerable<Collider> Live(int mask) =>
+            Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (mask & 1 << c.gameObject.layer) != 0);
 
-        // Ray against an axis-aligned box of half size h centred at the origin: entry, exit and the entry axis.
-        internal static bool Slab(Vector3 o, Vector3 d, Vector3 h, out float t0, out float t1, out int axis)
+        // Ray against an axis-aligned box of half size h centred at the origin: entry and exit.
+        internal static bool Slab(Vector3 o, Vector3 d, Vector3 h, out float t0, out float t1)
         {
-            t0 = float.NegativeInfinity; t1 = float.PositiveInfinity; axis = 0;
+            t0 = float.NegativeInfinity; t1 = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
                 if (Mathf.Abs(d[i]) < 1e-9f) { if (Mathf.Abs(o[i]) > h[i]) return false; continue; }
                 float a = (-h[i] - o[i]) / d[i], b = (h[i] - o[i]) / d[i];
                 if (a > b) (a, b) = (b, a);
-                if (a > t0) { t0 = a; axis = i; }
+                t0 = Mathf.Max(t0, a);
                 t1 = Mathf.Min(t1, b);
             }
             return t0 <= t1 && t1 >= 0;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default;
             bool any = false;
-            foreach (var c in Live(layerMask, queryTriggerInteraction))
-                if (c.Cast(ray, maxDistance, out float t, out Vector3 n) && (!any || t < hitInfo.distance))
+            foreach (var c in Live(layerMask))
+                if (c.Cast(ray, maxDistance, out float t) && (!any || t < hitInfo.distance))
                 {
                     any = true;
-                    hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = c };
+                    hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = c };
                 }
             return any;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Raycast(new Ray(origin, direction), out hitInfo);
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Live(layerMask, queryTriggerInteraction).Where(c => c.Distance(position) <= radius).ToArray();
+        public static Collider[] OverlapSphere(Vector3 position, float radius) => Live(AllLayers).Where(c => c.Distance(position) <= radius).ToArray();
 
         // Distance between two shapes: alternating projection between the convex cores.
         static bool Overlap(Collider a, Collider b)
@@ -193,7 +173,7 @@ namespace UnityEngine
         // Run once a frame after FixedUpdate: OnTriggerEnter to both sides of each new pair (one a trigger, one with a Rigidbody).
         internal static void StepTriggers()
         {
-            var all = Live(AllLayers, QueryTriggerInteraction.Collide).ToArray();
+            var all = Live(AllLayers).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             var entered = new List<(Collider, Collider)>();
             for (int i = 0; i < all.Length; i++)
