@@ -77,6 +77,7 @@ public static class Commands
         if (g != null && (!g.enabled || !g.raycastTarget)) return "not tappable: " + PathOf(go.transform) + "\n";
         var data = Pointer(go, s);
         EventSystem.pointerOverUI = true;
+        Input.SetMouse(data.position, Input.GetMouseButton(0));
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Host.Frame();

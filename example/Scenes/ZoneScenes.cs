@@ -324,7 +324,6 @@ public static class ZoneScenes
         s.value = value;
         s.onValueChanged.AddListener(save);
         UI("Min", s.transform, -100); UI("Max", s.transform, 100);
-        s.gameObject.AddComponent<SliderPointer>();
     }
 
     static PlayerTab Tab(string name, Transform p, float y, PlayerTab.PlayerType type)
@@ -441,13 +440,13 @@ public static class ZoneScenes
         var clouds = B.Go("Clouds", null, new Vector3(24, 20, 130), typeof(MeshRenderer));
         clouds.AddComponent<MovingUvSelf>();
         var ambient = B.Go("Ambient", null, typeof(AudioSource));
-        ambient.GetComponent<AudioSource>().clip = new AudioClip { name = "ambient_" + z.id, length = 60 };
+        ambient.GetComponent<AudioSource>().clip = new AudioClip { name = "ambient_" + z.id };
         ambient.AddComponent<ReloadShaderToEditor>();
 
         // The zone's base: its settings, BGM and entrances.
         var zb = B.Go("ZoneBase", null, Gate, typeof(ZoneParam));
         var bgm = zb.AddComponent<AudioSource>();
-        bgm.clip = new AudioClip { name = "bgm_" + z.id, length = 120 };
+        bgm.clip = new AudioClip { name = "bgm_" + z.id };
         bgm.loop = true;
         var zi = zb.AddComponent<ZoneInit>();
         var ent = B.Go("Entrances").transform;
@@ -542,16 +541,4 @@ public static class ZoneScenes
         s.monContainer = mons;
         return s;
     }
-}
-
-// A slider's pointer, as Unity's Slider takes it: the value follows the finger along its width.
-public class SliderPointer : MonoBehaviour, IPointerDownHandler, IDragHandler
-{
-    void At(PointerEventData e)
-    {
-        float half = ((RectTransform)transform).sizeDelta.x / 2;
-        GetComponent<Slider>().normalizedValue = Mathf.InverseLerp(transform.position.x - half, transform.position.x + half, e.position.x);
-    }
-    public void OnPointerDown(PointerEventData e) => At(e);
-    public void OnDrag(PointerEventData e) => At(e);
 }
