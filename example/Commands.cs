@@ -71,7 +71,12 @@ public static class Commands
         bool ui = OnCanvas(go);
         Vector3 s = ScreenOf(go);
         if (!OnScreen(s) || !ui && Camera.main != null && s.z <= 0) return "off the screen: " + PathOf(go.transform) + "\n";
-        if (!ui) { Touch(go.transform.position); return ""; }
+        // A world object, or a collider on a canvas the camera sees (the lobby's buttons), is touched there.
+        if (!ui || go.GetComponent<Collider>() != null && go.transform.root.GetComponent<Canvas>().renderMode == RenderMode.ScreenSpaceCamera)
+        {
+            Press(s, s);
+            return "";
+        }
         // A UI object is hit only through its own enabled Graphic, as Unity's raycaster does.
         var g = go.GetComponent<Graphic>();
         if (g != null && (!g.enabled || !g.raycastTarget)) return "not tappable: " + PathOf(go.transform) + "\n";

@@ -1,6 +1,6 @@
 // The lobby ("Loby") as the engine would load it. The map lies in the world's XY plane 10 units in front of the camera;
-// the UI canvas is screen space (a UI object's position is its screen pixel) and sits behind the map, so touches
-// through the camera reach the map ("Terrain") and its portals ("Portal"), never the UI (taps reach the UI).
+// the UI canvas is screen space (a UI object's position is its screen pixel) seen by the camera, so touches through the
+// camera reach its colliders ("UI": the lobby's buttons, the crew list) before the map ("Terrain") and its portals.
 // Taps: "Canvas/Trade", "Canvas/Crew", "Canvas/Mission", "Canvas/Save"; "Zone801/Portal", "PortalPanel/Frame/Play";
 // "List/Crew1002", "Crew1002/Expand", "Main/Lead", "Spec/SkillTab", "Spec/MainTab", "Skill/Skill2", "Skill2/Up",
 // "Equip/Weapon1", "Main/Enhance", "Spec/Close"; "Products/Potion" (Potion2, Potion3, AutoPlay, Gold, Inventory, Seed,
@@ -105,6 +105,7 @@ public static class LobyScene
         bgm.AddComponent<BGMControler>();
 
         var canvas = B.UI<Canvas>("Canvas", null).transform;
+        canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;   // its colliders ("UI") stand before the map
         canvas.position = new Vector3(640, 360, 500);
         var loby = canvas.gameObject.AddComponent<LobyPanel>();
         loby.checkClick = click;

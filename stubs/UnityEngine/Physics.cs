@@ -150,12 +150,25 @@ namespace UnityEngine
             hitInfo = default;
             bool any = false;
             foreach (var c in Live(layerMask))
-                if (c.Cast(ray, maxDistance, out float t) && (!any || t < hitInfo.distance))
+                if (CastOn(c, ray, maxDistance, out float t) && (!any || t < hitInfo.distance || t == 0))
                 {
                     any = true;
                     hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = c };
                 }
             return any;
+        }
+        // A collider on a Screen Space - Camera canvas (a UI object's position is its screen pixel) stands just before the
+        // main camera: a ray from it hits the collider where the ray's screen point falls inside (the later drawn on top).
+        // One on another canvas is not in the world.
+        static bool CastOn(Collider c, Ray ray, float max, out float t)
+        {
+            var canvas = c.transform.root.GetComponent<Canvas>();
+            if (canvas == null) return c.Cast(ray, max, out t);
+            t = 0;
+            if (canvas.renderMode != RenderMode.ScreenSpaceCamera || Camera.main == null) return false;
+            Vector3 s = Camera.main.WorldToScreenPoint(ray.GetPoint(1));
+            Bounds b = c.bounds;
+            return s.x >= b.min.x && s.x <= b.max.x && s.y >= b.min.y && s.y <= b.max.y;
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Raycast(new Ray(origin, direction), out hitInfo);
 
