@@ -30,6 +30,51 @@ public abstract class GameTest : IDisposable
     // Types each line as a player would, returning what the commands print.
     protected string Play(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
+    // The day count ConfigManager keeps: whole days since 2018-05-16.
+    protected static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
+
+    // A save past the tutorials (checked today) with the first three crews, all in the party, plus the given keys (an int
+    // or an int[] each); then the start and a tap into the lobby.
+    protected void EnterLoby(params (string key, object value)[] saved)
+    {
+        PlayerPrefs.SetInt("checkDay", Today);
+        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
+        PlayerPrefsX.SetIntArray("selectedJob", new[] { 1001, 1002, 1003 });
+        foreach (var (key, value) in saved)
+            if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefsX.SetIntArray(key, (int[])value);
+        Start();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 2");
+        Assert.Equal("Loby", Scene);
+        Assert.Empty(Host.Errors);
+    }
+
+    // The same with the first zones open, then the zone's portal into "main" (ToZone).
+    protected void EnterZone(int zone, params (string key, object value)[] saved)
+    {
+        EnterLoby(saved.Prepend(("openZone", new[] { 801, 1004, 1005, 1006, 2001 })).ToArray());
+        ToZone(zone);
+    }
+
+    // From the lobby through a zone's portal: "main" with the zone's scene beside it, once the party is in (or a box asks).
+    protected void ToZone(int zone)
+    {
+        Play("tap Zone" + zone + "/Portal", "wait 1", "tap PortalPanel/Frame/Play");
+        Assert.True(WaitUntil(() => InZone(zone), 15));
+        Assert.True(WaitUntil(() => GameManager.instance.playerLoaded || Time.timeScale == 0, 10));
+        Play("wait 1");
+    }
+
+    // A saved inventory of ten slots (id and count; a gear's count is its capacity), nothing enhanced.
+    protected static void SaveInventory(params (int id, int n)[] items)
+    {
+        var slots = items.Concat(Enumerable.Repeat((0, 0), 10 - items.Length)).ToArray();
+        PlayerPrefsX.SetIntArray("inventorySlots", slots.Select(s => s.Item1).ToArray());
+        PlayerPrefsX.SetIntArray("inventoryNums", slots.Select(s => s.Item2).ToArray());
+        PlayerPrefsX.SetIntArray("inventoryExps", new int[10]);
+        PlayerPrefsX.SetIntArray("inventoryStats", new int[10]);
+    }
+
     // A first start: the patch screen's tap, then the prologue's pages, up to the lobby.
     protected void PlayThroughPrologue()
     {
@@ -40,6 +85,15 @@ public abstract class GameTest : IDisposable
     }
 
     protected bool Logged(string text) => Log.Any(l => l.Contains(text));
+
+    protected bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
+    // The message box's text (null while it is hidden), and the message line of the zone's screen.
+    protected string Box => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
+    protected static string Message => TextOf("Canvas/Message");
+    // A figure of the wallet: the lobby's wallet panel, or the zone's.
+    protected static int Wallet(string name) => int.Parse(TextOf((Scene == "Loby" ? "WalletPanel/" : "Wallet/") + name));
+
+    protected static bool InZone(int zone) => Scene == "main" && UnityEngine.SceneManagement.SceneManager.GetSceneByName(ZoneScenes.SceneOf(zone)).isLoaded;
 
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 

@@ -10,43 +10,10 @@ using Xunit;
 
 public class InventoryTests : GameTest
 {
-    static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
-
-    // A save past the tutorials with a party of three, these inventory slots (id, count: a gear's count is its
-    // capacity) and keys (int or int[]); then the start, the lobby and, for a zone, zone 801 through its portal.
-    void Enter(bool zone, (int id, int n)[] items, params (string key, object value)[] saved)
-    {
-        PlayerPrefs.SetInt("checkDay", Today);
-        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
-        PlayerPrefsX.SetIntArray("selectedJob", new[] { 1001, 1002, 1003 });
-        var slots = items.Concat(Enumerable.Repeat((0, 0), 10 - items.Length)).ToArray();
-        PlayerPrefsX.SetIntArray("inventorySlots", slots.Select(s => s.Item1).ToArray());
-        PlayerPrefsX.SetIntArray("inventoryNums", slots.Select(s => s.Item2).ToArray());
-        PlayerPrefsX.SetIntArray("inventoryExps", new int[10]);
-        PlayerPrefsX.SetIntArray("inventoryStats", new int[10]);
-        foreach (var (key, value) in saved)
-            if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefsX.SetIntArray(key, (int[])value);
-        Start();
-        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
-        Play("tap Canvas/TouchText", "wait 2");
-        if (zone) ToZone();
-    }
-
-    void ToZone()
-    {
-        Play("tap Zone801/Portal", "wait 1", "tap PortalPanel/Frame/Play");
-        Assert.True(WaitUntil(() => Scene == "main" && SceneManager.GetSceneByName("Zone801").isLoaded, 15));
-        Play("wait 3");
-    }
-
     // Inventory slot k of the 2 x 5 grid (one upgrade) and what the screen shows.
     static string S(int k) => "Inventory/slot_" + k / 2 + "_" + k % 2;
     static string Icon(string path) => Commands.Find(path + "/Icon").GetComponent<Image>().sprite?.name;
-    static int Wallet(string name) => int.Parse(TextOf("Wallet/" + name));
     static int[] Saved(string key) => PlayerPrefsX.GetIntArray(key);
-    static string Message => TextOf("Canvas/Message");
-    bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
-    string Box => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
     static GameObject Player => GameObject.FindWithTag("Player");
 
     // The mission button's alpha over a second: it blinks while a reward waits.
@@ -62,8 +29,8 @@ public class InventoryTests : GameTest
     public void TheInventoryShowsItsStacksAndADragEquipsSwapsUnequipsMergesOrIsRefused()
     {
         // A level 5 leader saved at 1 HP comes back at a quarter and drinks from the potion counter.
-        Enter(true, new[] { (19, 1), (1402, 8), (41, 90), (0, 0), (802, 8), (41, 20), (1401, 6) },
-            ("level1001", 5), ("curExp1001", 1), ("playerCurHp1001", 1));
+        SaveInventory((19, 1), (1402, 8), (41, 90), (0, 0), (802, 8), (41, 20), (1401, 6));
+        EnterZone(801, ("level1001", 5), ("curExp1001", 1), ("playerCurHp1001", 1));
         var leader = Player.GetComponent<PlayerParams>();
         Assert.True(WaitUntil(() => leader.curHp > leader.maxHp / 2, 5));
         Assert.True(Wallet("Potion") < 100);
@@ -108,7 +75,8 @@ public class InventoryTests : GameTest
     [Fact]
     public void AnItemTipShowsItsStatsAndItsActionScrapsSellsUsesOrOpensThenTheStoneTakesThePartyHome()
     {
-        Enter(true, new[] { (41, 3), (3402, 8), (31, 2), (91, 1), (19, 1) }, ("gold", 1000));
+        SaveInventory((41, 3), (3402, 8), (31, 2), (91, 1), (19, 1));
+        EnterZone(801, ("gold", 1000));
         Play("tap InvenButton", "wait 1", "tap " + S(1));
         Assert.Equal(("Common Plate armor", "(Heavy armor)", "Scrap"), (TextOf("Tip/Name"), TextOf("Tip/Type"), TextOf("Tip/Action/Text")));
         Assert.StartsWith("Defense: 12\nHP: 80\n", TextOf("Tip/Spec"));
@@ -156,7 +124,8 @@ public class InventoryTests : GameTest
     public void ALostCrewMemberComesBackOnceAsABoxWhoseCardAwakensHim()
     {
         // The lancer's client (255) was claimed long ago, yet the lancer is not in the crew.
-        Enter(true, new[] { (19, 1) }, ("clrMission", new[] { 3031, 3032, 255 }));
+        SaveInventory((19, 1));
+        EnterZone(801, ("clrMission", new[] { 3031, 3032, 255 }));
         Play("wait 2", "tap InvenButton", "wait 1");
         Assert.Equal(new[] { 19, 4505 }, Saved("inventorySlots").Take(2));
         Assert.Equal("1005", Icon(S(1)));
@@ -171,7 +140,7 @@ public class InventoryTests : GameTest
         // Back in the zone no second box comes.
         Play("tap OptionButton", "wait 1", "tap OptionPanel/Lobby");
         Assert.True(WaitUntil(() => Scene == "Loby", 15));
-        ToZone();
+        ToZone(801);
         Play("wait 3");
         Assert.DoesNotContain(4505, Saved("inventorySlots"));
         Assert.Empty(Host.Errors);
@@ -182,7 +151,8 @@ public class InventoryTests : GameTest
     {
         // One rabbit left for the village chief's last work (3002 is done); the Burning Canyon was opened
         // (1202, a random box); one random box was got before (2001 wants two).
-        Enter(true, new[] { (19, 1) }, ("level1001", 25), ("level1002", 25), ("level1003", 25),
+        SaveInventory((19, 1));
+        EnterZone(801, ("level1001", 25), ("level1002", 25), ("level1003", 25),
             ("curMission", new[] { 3001, 1202 }), ("mAmount", new[] { 1, 0 }), ("mContent", new[] { 11001, 1006 }),
             ("mReady", new[] { 3001, 1202 }), ("clrMission", new[] { 3002 }), ("getItems", new[] { 91 }), ("getItemNums", new[] { 1 }));
         Play("tap MissionButton", "wait 1");
@@ -230,8 +200,8 @@ public class InventoryTests : GameTest
     public void StacksTakeOnlyWhatFitsAndAFullInventoryRefusesAPickUpAndAMissionItem()
     {
         // Ten slots: fangs at 98 of 99, then nine pieces of gear; a box is waiting for the Burning Canyon.
-        Enter(true, new[] { (41, 98), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6) },
-            ("curMission", new[] { 1202 }), ("mAmount", new[] { 0 }), ("mContent", new[] { 1006 }), ("mReady", new[] { 1202 }));
+        SaveInventory((41, 98), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6));
+        EnterZone(801, ("curMission", new[] { 1202 }), ("mAmount", new[] { 0 }), ("mContent", new[] { 1006 }), ("mReady", new[] { 1202 }));
         ItemManager.instance.AddBoxItem(41);
         Assert.Equal(("Got 1 Monster fang", 99), (Message, Saved("inventoryNums")[0]));
         foreach (int id in new[] { 41, 801 })
@@ -252,7 +222,8 @@ public class InventoryTests : GameTest
     public void EnhanceAddsFourExpAPointOfCapacityAndTheTierRisesAtItsThresholdThenNoCapacityStopsIt()
     {
         // The guardian's mace at 12 exp (tier 2 runs from 4 to 16) with one point of capacity left.
-        Enter(false, new (int, int)[0], ("redZem", 10),
+        SaveInventory();
+        EnterLoby(("redZem", 10),
             ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 12, 0, 0, 0, 0, 0, 0, 0 }),
             ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
         Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
@@ -263,21 +234,20 @@ public class InventoryTests : GameTest
         int exp = Saved("EquipmentExps1001")[0];
         Assert.Equal(exp == 16 ? "+3" : "+4", TextOf("Tip/Level"));
         Assert.Contains(exp, new[] { 16, 40 });
-        Assert.Equal((8, 0), (LobyWallet("RedGem"), Saved("EquipmentCaps1001")[0]));
+        Assert.Equal((8, 0), (Wallet("RedGem"), Saved("EquipmentCaps1001")[0]));
 
         Play("wait 2", "tap Main/Enhance", "wait 1");
         Assert.Equal("This item cannot be enhanced.", Box);
-        Assert.Equal((8, exp), (LobyWallet("RedGem"), Saved("EquipmentExps1001")[0]));
+        Assert.Equal((8, exp), (Wallet("RedGem"), Saved("EquipmentExps1001")[0]));
         Assert.Empty(Host.Errors);
     }
-
-    static int LobyWallet(string name) => int.Parse(TextOf("WalletPanel/" + name));
 
     [Fact]
     public void AKillCountsDownToZeroAndNoFurtherAndACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
     {
         // The priestess's and the lancer's works are done; the lancer is already in the crew.
-        Enter(false, new (int, int)[0], ("crews", new[] { 1001, 1002, 1003, 1005 }),
+        SaveInventory();
+        EnterLoby(("crews", new[] { 1001, 1002, 1003, 1005 }),
             ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }),
             ("curMission", new[] { 3002 }), ("mAmount", new[] { 1 }), ("mContent", new[] { 11003 }));
         foreach (int kill in new[] { 1, 2 }) MissionManager.instance.CheckMonsterMission(11003);
@@ -293,7 +263,7 @@ public class InventoryTests : GameTest
         Play("tap MsgBox/Box/Yes", "tap Clients/Client1");
         Assert.Equal("Wandering Lancer", TextOf("Request/Name"));
         Play("tap Request/Claim");
-        Assert.Equal(("Got 10 Skill stone", 10), (Box, LobyWallet("Stone")));
+        Assert.Equal(("Got 10 Skill stone", 10), (Box, Wallet("Stone")));
         Assert.Equal(5, Saved("crews").Length);
         Assert.Empty(Host.Errors);
     }

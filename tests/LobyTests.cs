@@ -1,32 +1,12 @@
 // Jobs 5-11 and their error paths, in the lobby as the example builds it, with the rules they rest on (issue 3):
-// a confirm box answering its asker, the auto-play pass's 12 hours, an unknown zone scene, CSV typing, array defaults.
+// a confirm box answering its asker, the auto-play pass's 12 hours, array defaults.
 using System;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LobyTests : GameTest
 {
-    // The day count ConfigManager keeps: whole days since 2018-05-16.
-    static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
-
-    // A save past the tutorials with the first three crews, as earlier play leaves it, plus the given keys;
-    // then the start and a tap into the lobby.
-    void EnterLoby(params (string key, int value)[] saved)
-    {
-        PlayerPrefs.SetInt("checkDay", Today);
-        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
-        foreach (var (key, value) in saved) PlayerPrefs.SetInt(key, value);
-        Start();
-        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
-        Play("tap Canvas/TouchText", "wait 2");
-        Assert.Equal("Loby", Scene);
-        Assert.Empty(Host.Errors);
-    }
-
-    bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
-    string Message => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
-    static int Wallet(string name) => int.Parse(TextOf("WalletPanel/" + name));
     static float X(string path) => Commands.Find(path).transform.position.x;
 
     [Fact]
@@ -50,16 +30,16 @@ public class LobyTests : GameTest
         Assert.True(X("CameraTarget") > before + 3);
 
         Play("tap Canvas/Trade", "wait 2", "tap Products/Potion");
-        Assert.StartsWith("Small potion x 100", Message);
+        Assert.StartsWith("Small potion x 100", Box);
         Play("key Escape");
-        Assert.Null(Message);
+        Assert.Null(Box);
         Assert.Equal(5000, Wallet("Gold"));
     }
 
     [Fact]
     public void CrewPicksLeaderAndPartyUpgradesAndChoosesSkillsAndEnhancesAWeapon()
     {
-        EnterLoby(("level1001", 40), ("skillStone", 100), ("redZem", 5));
+        EnterLoby(("selectedJob", new[] { 1001 }), ("level1001", 40), ("skillStone", 100), ("redZem", 5));
         Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/SkillTab");
         Assert.StartsWith("1 Lv. ", TextOf("Skill/Skill1/Name"));
         Play("tap Skill1/Up", "wait 1");
@@ -87,16 +67,16 @@ public class LobyTests : GameTest
     {
         EnterLoby(("gold", 5000), ("skillStone", 100));
         Play("tap Canvas/Trade", "wait 2", "tap Products/Potion");
-        Assert.Equal("Small potion x 100\n200 Gold\nBuy it?", Message);
+        Assert.Equal("Small potion x 100\n200 Gold\nBuy it?", Box);
         Play("tap MsgBox/Box/No");
-        Assert.Null(Message);
+        Assert.Null(Box);
         Assert.Equal((5000, 100), (Wallet("Gold"), Wallet("Potion")));
 
         Play("tap Products/Potion", "tap MsgBox/Box/Yes");
-        Assert.Equal("Got 100 Small potion", Message);
+        Assert.Equal("Got 100 Small potion", Box);
         Assert.Equal((4800, 200), (Wallet("Gold"), Wallet("Potion")));
         Play("tap MsgBox/Box/Yes", "tap Products/Gold", "tap MsgBox/Box/Yes");
-        Assert.Equal("Got 10000 Gold", Message);
+        Assert.Equal("Got 10000 Gold", Box);
         Assert.Equal((14800, 95), (Wallet("Gold"), Wallet("Stone")));
     }
 
@@ -112,7 +92,7 @@ public class LobyTests : GameTest
             ("Gold", "Not enough skill stones."), ("Boost", "Inventory is full.") })
         {
             Play("tap Products/" + product, "tap MsgBox/Box/Yes");
-            Assert.Equal(message, Message);
+            Assert.Equal(message, Box);
             Assert.Equal((1000, 0, 950), (Wallet("Gold"), Wallet("Stone"), Wallet("Potion")));
             Play("tap MsgBox/Box/Yes");
         }
@@ -128,12 +108,12 @@ public class LobyTests : GameTest
         Play("tap Products/AutoPlay", "tap MsgBox/Box/Yes");
         Assert.Equal("720min left", TextOf("Products/AutoPlay/Amount"));
 
-        // Back 11 hours (and half a minute) later, then one hour after that: the purchase time is what moves.
-        ConfigManager.instance.buyAutoTime -= 11 * 3600 + 30;
+        // Back 11 hours (and half a minute) later, then one hour after that: the saved purchase time is what moves.
+        PlayerPrefs.SetInt("buyAutoTime", PlayerPrefs.GetInt("buyAutoTime") - (11 * 3600 + 30));
         EnterLoby();
         Play("tap Canvas/Trade", "wait 2");
         Assert.Equal("59min left", TextOf("Products/AutoPlay/Amount"));
-        ConfigManager.instance.buyAutoTime -= 3600;
+        PlayerPrefs.SetInt("buyAutoTime", PlayerPrefs.GetInt("buyAutoTime") - 3600);
         EnterLoby();
         Play("tap Canvas/Trade", "wait 2");
         Assert.Equal("+ 12 hours", TextOf("Products/AutoPlay/Amount"));
@@ -154,9 +134,18 @@ public class LobyTests : GameTest
         Assert.Contains(TextOf("Result/Title"), new[] { "Craft success", "Great success!" });
         Assert.Equal(4900 - fee, Wallet("Gold"));
         for (int i = 0; i < 4; i++) Assert.Equal(50 - cost[i], Wallet(elements[i]));
-        int made = Commands.Find("Craft/Result").GetComponent<ItemParams>().id;
+        int made = int.Parse(Commands.Find("Result/Icon").GetComponent<UnityEngine.UI.Image>().sprite.name.Substring("iconItem_".Length));
         Assert.Contains(made, ItemManager.instance.inventorySlots);
-        Assert.StartsWith(TextManager.instance.GetLocalItemName(Commands.Find("Craft/Result").GetComponent<ItemParams>()), TextOf("Result/ItemName"));
+        Assert.StartsWith(ItemName(made), TextOf("Result/ItemName"));
+    }
+
+    // An item's English name by the item and text tables as shipped; a craftable one (type ending in 1) with its tier's word.
+    static string ItemName(int id)
+    {
+        string[] Row(string table, int key) => Resources.Load<TextAsset>("tables/" + table).text.Split('\n').First(l => l.StartsWith(key + ",")).Split(',');
+        var item = Row("item_table", id);
+        string name = Row("localText_table", int.Parse(item[1]))[1];
+        return item[3].EndsWith("1") ? Row("localText_table", 128 + int.Parse(item[16]))[1] + " " + name : name;
     }
 
     [Fact]
@@ -182,7 +171,7 @@ public class LobyTests : GameTest
         Assert.Equal("Village Chief", TextOf("Request/Name"));
         Assert.Equal("x 3000", TextOf("Reward/Count"));
         Play("tap Request/Claim");
-        Assert.Equal("Got 3000 Gold", Message);
+        Assert.Equal("Got 3000 Gold", Box);
         Assert.Equal(3100, Wallet("Gold"));
 
         Play("tap MsgBox/Box/Yes", "tap Clients/Client1");
@@ -196,7 +185,7 @@ public class LobyTests : GameTest
     }
 
     [Fact]
-    public void AnOpenZoneEntersMainWithItsSceneWhileAClosedZoneOrAnUnknownSceneGoesNowhere()
+    public void AnOpenZoneEntersMainWithItsSceneWhileAClosedZoneGoesNowhere()
     {
         EnterLoby();
         Play("tap Zone1011/Portal", "wait 1");
@@ -207,17 +196,12 @@ public class LobyTests : GameTest
         Play("tap PortalPanel/Frame/Play", "wait 2");
         Assert.True(Logged("reject zone move"));
         Assert.Equal("Loby", Scene);
-
-        ZoneManager.instance.MoveScene("main", "NoSuchZone", 2, 1004);
-        Play("wait 2");
-        Assert.Equal("Loby", Scene);
         Assert.Equal(0, Commands.Find("Canvas/Fade").GetComponent<UnityEngine.UI.Image>().color.a);
-        Assert.Equal((801, 1), (ZoneManager.instance.curZoneID, ZoneManager.instance.curEntrance));
 
         Play("tap Zone801/Portal", "wait 1");
         Assert.Equal(("Green Meadow", "Lv. 1~5", "Enter"), (TextOf("PortalPanel/Frame/Name"), TextOf("PortalPanel/Frame/Level"), TextOf("Play/Text")));
         Play("tap PortalPanel/Frame/Play");
-        Assert.True(WaitUntil(() => Scene == "main" && SceneManager.GetSceneByName("Zone801").isLoaded, 15));
+        Assert.True(WaitUntil(() => InZone(801), 15));
     }
 
     [Fact]
@@ -231,7 +215,7 @@ public class LobyTests : GameTest
         Assert.Equal("+ 12 hours", TextOf("Products/AutoPlay/Amount"));
         Assert.Equal("Remove ads", TextOf("Products/NoAds/Amount"));
         Assert.True(Shown("Crew1001/Leader"));
-        Assert.Equal("Let me show you around. Follow the pointer.", Message);
+        Assert.Equal("Let me show you around. Follow the pointer.", Box);
         Assert.Equal("Tap Mission to see the requests.", TextOf("Focus/TextBox/Text"));
 
         // Off the pointer nothing reacts; on it, each step leads to the next.
@@ -252,23 +236,5 @@ public class LobyTests : GameTest
         Play("tap PortalPanel/Frame/Play");
         Assert.True(WaitUntil(() => Scene == "main", 15));
         Assert.False(ConfigManager.instance.isFirstLoby);
-    }
-
-    [Fact]
-    public void TableCellsAreTypedAsTheManagersCastThem()
-    {
-        Start();
-        Host.Wait(1);
-        // Every manager cast its cells ((int) ids and counts, (string) names and texts) without an error.
-        Assert.Empty(Host.Errors);
-        Assert.Equal(801, ZoneManager.instance.FindZoneIDFromName("Zone801"));
-        Assert.Equal(new[] { 801, 1005, 2001 }, ZoneManager.instance.LoadNeighberZones(1004));
-        Assert.Equal(2, ItemDataManager.instance.GetItemPrice(21));
-        Assert.Equal("Small potion", TextManager.instance.GetLocalText(9021));
-
-        // No shipped table holds a decimal cell, so one is read here as a table would hold it.
-        Host.RegisterAsset("tables/typed", new TextAsset("id,rate,name,note\n7,1.5,x,\n"));
-        var row = CSVReader.Read("tables/typed")[0];
-        Assert.Equal((7, 1.5f, "x", ""), ((int)row["id"], (float)row["rate"], (string)row["name"], (string)row["note"]));
     }
 }

@@ -30,21 +30,21 @@ public class StartTests : GameTest
     [Fact]
     public void AfterTheTutorialARestartGoesStraightToTheLobbyAndANewDayResetsTheGift()
     {
-        Start();
-        Host.Wait(1);
-        ConfigManager.instance.TutorialEnd();
-        int today = ConfigManager.instance.checkDay;
-        Assert.NotEqual(0, today);
-        ConfigManager.instance.checkDay = today - 1;
-        PlayerPrefs.Save();
-
-        Log.Clear();
+        // A save past the tutorial, last played yesterday.
+        PlayerPrefs.SetInt("checkDay", Today - 1);
+        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
         Start();
         Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
-        Assert.Equal(today, ConfigManager.instance.checkDay);
+        Assert.Equal(Today, PlayerPrefs.GetInt("checkDay"));
         Assert.True(Logged("daily gift: True"));
         Play("tap Canvas/TouchText", "wait 1");
         Assert.Equal("Loby", Scene);
+
+        // Again the same day: no gift.
+        Log.Clear();
+        Start();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Assert.True(Logged("daily gift: False"));
     }
 
     [Fact]
