@@ -84,6 +84,21 @@ public abstract class GameTest : IDisposable
         Assert.True(WaitUntil(() => Scene == "Loby", 10));
     }
 
+    // Walks the leader by touches on the ground, a few metres at a time (the camera looks north: southward only a few
+    // metres show below the party), first north or south, then east or west (which keeps clear of the zone's portals).
+    protected static void WalkTo(Vector3 to, float within = 3)
+    {
+        var leader = GameObject.FindWithTag("Player").transform;
+        foreach (var leg in new[] { new Vector3(leader.position.x, 0, to.z), to })
+            for (int i = 0; i < 30 && Vector3.Distance(leader.position, leg) > (leg == to ? within : 1); i++)
+            {
+                var p = leader.position;
+                var step = p + Vector3.ClampMagnitude(leg - p, leg.z < p.z - 1 ? 4 : 6);
+                Commands.Run($"touch {step.x} 0 {step.z}");
+                Host.Wait(1.5f);
+            }
+    }
+
     protected bool Logged(string text) => Log.Any(l => l.Contains(text));
 
     protected bool Shown(string path) => !Play("show " + path).StartsWith("no active object");

@@ -168,14 +168,23 @@ public class InventoryTests : GameTest
         Assert.Equal(("Got 30 Land element", 30), (Message, Wallet("Land")));
         Assert.False(Blinking());
 
-        // Out of the gate's peace the field fills; the leader kills a rabbit: the work is done and the button blinks.
+        // Out of the gate's peace the field fills; the leader kills a rabbit: the work is done and the button blinks. A
+        // second rabbit counts no further.
         Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 2");
-        Assert.True(WaitUntil(() => Rabbit() != null, 60));
-        var rabbit = Rabbit();
-        Play("touchobj " + Commands.PathOf(rabbit.transform));
-        Assert.True(WaitUntil(() => rabbit.isDead, 40));
+        for (int kill = 0; kill < 2; kill++)
+        {
+            Assert.True(WaitUntil(() => Rabbit() != null, 60));
+            var rabbit = Rabbit();
+            // touched again while the party has no target (as a player taps again)
+            Assert.True(WaitUntil(() =>
+            {
+                if (GameManager.instance.focusEnemy == null && Time.frameCount % 30 == 0) Commands.Run("touchobj " + Commands.PathOf(rabbit.transform));
+                return rabbit.isDead;
+            }, 40));
+        }
         Play("wait 4");
         Assert.True(Blinking());
+        Assert.Equal(0, Saved("mAmount")[0]);
         Play("tap MissionButton", "wait 1");
         Assert.Equal("Hunt 10 rabbits (Complete)", TextOf("Missions/Mission1/Text"));
 
@@ -193,8 +202,10 @@ public class InventoryTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
+    // The nearest rabbit on the screen (ahead of the party: the camera looks north).
     static MonsterParams Rabbit() => GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<MonsterParams>())
-        .FirstOrDefault(m => m != null && m.index == 11001 && !m.isDead && m.gameObject.activeInHierarchy);
+        .Where(m => m != null && m.index == 11001 && !m.isDead && m.gameObject.activeInHierarchy && m.transform.position.z > Player.transform.position.z - 2)
+        .OrderBy(m => Vector3.Distance(m.transform.position, Player.transform.position)).FirstOrDefault();
 
     [Fact]
     public void StacksTakeOnlyWhatFitsAndAFullInventoryRefusesAPickUpAndAMissionItem()
@@ -243,15 +254,12 @@ public class InventoryTests : GameTest
     }
 
     [Fact]
-    public void AKillCountsDownToZeroAndNoFurtherAndACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
+    public void ACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
     {
         // The priestess's and the lancer's works are done; the lancer is already in the crew.
         SaveInventory();
         EnterLoby(("crews", new[] { 1001, 1002, 1003, 1005 }),
-            ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }),
-            ("curMission", new[] { 3002 }), ("mAmount", new[] { 1 }), ("mContent", new[] { 11003 }));
-        foreach (int kill in new[] { 1, 2 }) MissionManager.instance.CheckMonsterMission(11003);
-        Assert.Equal(0, MissionManager.instance.mAmount[Array.IndexOf(MissionManager.instance.curMission, 3002)]);
+            ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }));
 
         Play("tap Canvas/Mission", "wait 2", "tap Clients/Client1");
         Assert.Equal("Priestess", TextOf("Request/Name"));

@@ -518,20 +518,6 @@ public class SkillTests : GameTest
         Assert.All(rises, r => Assert.True(PriestsHeal.Times(v => (int)(v * 1.5f) / 3).Holds(r.d)));   // power 150%, over 3
     }
 
-    // Walks the leader by touches on the ground, a few metres at a time, first north or south, then east or west
-    // (which keeps clear of the zone's portals).
-    static void WalkTo(Vector3 to, float within = 3)
-    {
-        foreach (var leg in new[] { new Vector3(Leader.transform.position.x, 0, to.z), to })
-            for (int i = 0; i < 30 && Vector3.Distance(Leader.transform.position, leg) > (leg == to ? within : 1); i++)
-            {
-                var p = Leader.transform.position;
-                var step = p + Vector3.ClampMagnitude(leg - p, 6);
-                Commands.Run($"touch {step.x} 0 {step.z}");
-                Host.Wait(1.5f);
-            }
-    }
-
     // Monsters' skills (SkillMonsterA, skill level 1), whose clock starts at a monster's first blow: a lizardman archer
     // spits at the crew when chasing it from 3 m or more, an imp shaman below half HP heals its kind within 4 m, and a
     // lizard captain rallies its kind within 5 m with Battle Cry (speed), each by the skill's power. The party's average
