@@ -85,12 +85,13 @@ public abstract class GameTest : IDisposable
     }
 
     // Walks the leader by touches on the ground, a few metres at a time (the camera looks north: southward only a few
-    // metres show below the party), first north or south, then east or west (which keeps clear of the zone's portals).
+    // metres show below the party), first north or south, then east or west (which keeps clear of the zone's portals);
+    // it stops when the leader leaves the scene (a portal).
     protected static void WalkTo(Vector3 to, float within = 3)
     {
         var leader = GameObject.FindWithTag("Player").transform;
         foreach (var leg in new[] { new Vector3(leader.position.x, 0, to.z), to })
-            for (int i = 0; i < 30 && Vector3.Distance(leader.position, leg) > (leg == to ? within : 1); i++)
+            for (int i = 0; i < 30 && leader && Vector3.Distance(leader.position, leg) > (leg == to ? within : 1); i++)
             {
                 var p = leader.position;
                 var step = p + Vector3.ClampMagnitude(leg - p, leg.z < p.z - 1 ? 4 : 6);

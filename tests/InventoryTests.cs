@@ -2,9 +2,9 @@
 // input in "main" and the lobby as the example builds them; then the rules they rest on (stacks and the full inventory,
 // enhance tiers, a mission's count and its payout) and their refusals.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -168,20 +168,21 @@ public class InventoryTests : GameTest
         Assert.Equal(("Got 30 Land element", 30), (Message, Wallet("Land")));
         Assert.False(Blinking());
 
-        // Out of the gate's peace the field fills; the leader kills a rabbit: the work is done and the button blinks. A
-        // second rabbit counts no further.
-        Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 2");
-        for (int kill = 0; kill < 2; kill++)
+        // Out of the gate's peace the party plays by itself (the auto button) until it has killed two rabbits: the first
+        // finishes the work (the button blinks), the second counts no further.
+        Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 3", "tap AutoButton");
+        var alive = new Dictionary<MonsterParams, bool>();
+        int rabbits = 0;
+        Assert.True(WaitUntil(() =>
         {
-            Assert.True(WaitUntil(() => Rabbit() != null, 60));
-            var rabbit = Rabbit();
-            // touched again while the party has no target (as a player taps again)
-            Assert.True(WaitUntil(() =>
+            foreach (var m in UnityEngine.Object.FindObjectsOfType<MonsterParams>().Where(m => m.index == 11001))
             {
-                if (GameManager.instance.focusEnemy == null && Time.frameCount % 30 == 0) Commands.Run("touchobj " + Commands.PathOf(rabbit.transform));
-                return rabbit.isDead;
-            }, 40));
-        }
+                if (alive.TryGetValue(m, out bool was) && was && m.isDead) rabbits++;
+                alive[m] = !m.isDead;
+            }
+            return rabbits >= 2;
+        }, 120), rabbits + " rabbits killed");
+        Play("tap AutoButton");
         Play("wait 4");
         Assert.True(Blinking());
         Assert.Equal(0, Saved("mAmount")[0]);
@@ -201,11 +202,6 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { 3002, 1202, 2001, 3001 }, Saved("clrMission"));
         Assert.Empty(Host.Errors);
     }
-
-    // The nearest rabbit on the screen (ahead of the party: the camera looks north).
-    static MonsterParams Rabbit() => GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<MonsterParams>())
-        .Where(m => m != null && m.index == 11001 && !m.isDead && m.gameObject.activeInHierarchy && m.transform.position.z > Player.transform.position.z - 2)
-        .OrderBy(m => Vector3.Distance(m.transform.position, Player.transform.position)).FirstOrDefault();
 
     [Fact]
     public void StacksTakeOnlyWhatFitsAndAFullInventoryRefusesAPickUpAndAMissionItem()

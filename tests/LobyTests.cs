@@ -188,7 +188,7 @@ public class LobyTests : GameTest
     public void AnOpenZoneEntersMainWithItsSceneWhileAClosedZoneGoesNowhere()
     {
         EnterLoby();
-        Play("tap Zone1011/Portal", "wait 1");
+        Play("tap Zone2002/Portal", "wait 1");
         Assert.Equal("Not found yet", TextOf("PortalPanel/Frame/Unknown"));
         // A zone next to an open one can be seen, but its play button refuses it.
         Play("tap Zone1004/Portal", "wait 1");

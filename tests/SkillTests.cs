@@ -289,11 +289,12 @@ public class SkillTests : GameTest
         var path = new List<int> { 0 };
         while (path.Count < 4 && links.TryGetValue(path.Last(), out int next)) path.Add(next);
         Assert.Equal(new[] { 1, 2, 3 }, path.Skip(1).OrderBy(x => x));
+        // (the bolts share the caster's target, so a hit may land with the figures of another monster struck)
+        var any = ms.Select(m => Hit(1003, 12, m, 60, 3)).ToArray();
         foreach (var m in ms)
         {
-            var one = Hit(1003, 12, m, 60, 3);
             Assert.Equal(5, hits.Count(h => h.m == m));
-            Assert.All(hits.Where(h => h.m == m), h => Assert.True(one.Holds(h.hp), h.hp + " not " + one));
+            Assert.All(hits.Where(h => h.m == m), h => Assert.True(any.Any(f => f.Holds(h.hp)), h.hp + " not " + string.Join(", ", any.Select(f => f.ToString()))));
         }
         Assert.All(UnityEngine.Object.FindObjectsOfType<LineRenderer>(), l => Assert.False(l.enabled));
     }
@@ -311,9 +312,10 @@ public class SkillTests : GameTest
         var ms = Held = Pack(true, 1f);
         Play("tap SkillGroup/Skill3");
         var hits = Hits(() => NameOver(Leader.transform) == name, duration + 3, ms);
-        var one = ms.ToDictionary(m => m, m => Hit(job, 20, m, power, split));
+        // (the effect's actors share the caster's target, so a hit may land with the figures of another monster struck)
+        var any = ms.Select(m => Hit(job, 20, m, power, split)).ToArray();
         Assert.True(hits.Count >= 3, hits.Count + " hits");
-        Assert.All(hits, h => Assert.True(h.t < duration + 1 && one[h.m].Whole(h.hp), h.t + " s: " + h.hp));
+        Assert.All(hits, h => Assert.True(h.t < duration + 1 && any.Any(f => f.Whole(h.hp)), h.t + " s: " + h.hp));
     }
 
     // Damage over time, under the state it sets (curCcState): a charge that faints and stuns (AddCCState, cc 5) and a
@@ -330,9 +332,13 @@ public class SkillTests : GameTest
         MonsterFSM.State? state = null;   // the monster's state as the skill's cc lands on it
         Action seen = () => { if (state == null && m.curCcState == cc) state = fsm.currentState; };
         Host.AfterFrame += seen;
-        Play("tap SkillGroup/Skill1");
-        var hits = Hits(() => NameOver(Leader.transform) == name, over + 2.5f, () => StepAway(m), m);
-        Host.AfterFrame -= seen;
+        List<(float t, MonsterParams m, int hp)> hits;
+        try
+        {
+            Play("tap SkillGroup/Skill1");
+            hits = Hits(() => NameOver(Leader.transform) == name, over + 2.5f, () => StepAway(m), m);
+        }
+        finally { Host.AfterFrame -= seen; }
         var hit = hits[0];
         var dots = hits.Skip(1).ToList();
         Assert.True(Hit(job, 12, m, power, 1).Holds(hit.hp), hit.hp + " not " + Hit(job, 12, m, power, 1));
