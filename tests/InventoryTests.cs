@@ -2,51 +2,18 @@
 // input in "main" and the lobby as the example builds them; then the rules they rest on (stacks and the full inventory,
 // enhance tiers, a mission's count and its payout) and their refusals.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class InventoryTests : GameTest
 {
-    static int Today => (DateTime.Now - new DateTime(2018, 5, 16)).Days;
-
-    // A save past the tutorials with a party of three, these inventory slots (id, count: a gear's count is its
-    // capacity) and keys (int or int[]); then the start, the lobby and, for a zone, zone 801 through its portal.
-    void Enter(bool zone, (int id, int n)[] items, params (string key, object value)[] saved)
-    {
-        PlayerPrefs.SetInt("checkDay", Today);
-        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
-        PlayerPrefsX.SetIntArray("selectedJob", new[] { 1001, 1002, 1003 });
-        var slots = items.Concat(Enumerable.Repeat((0, 0), 10 - items.Length)).ToArray();
-        PlayerPrefsX.SetIntArray("inventorySlots", slots.Select(s => s.Item1).ToArray());
-        PlayerPrefsX.SetIntArray("inventoryNums", slots.Select(s => s.Item2).ToArray());
-        PlayerPrefsX.SetIntArray("inventoryExps", new int[10]);
-        PlayerPrefsX.SetIntArray("inventoryStats", new int[10]);
-        foreach (var (key, value) in saved)
-            if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefsX.SetIntArray(key, (int[])value);
-        Start();
-        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
-        Play("tap Canvas/TouchText", "wait 2");
-        if (zone) ToZone();
-    }
-
-    void ToZone()
-    {
-        Play("tap Zone801/Portal", "wait 1", "tap PortalPanel/Frame/Play");
-        Assert.True(WaitUntil(() => Scene == "main" && SceneManager.GetSceneByName("Zone801").isLoaded, 15));
-        Play("wait 3");
-    }
-
     // Inventory slot k of the 2 x 5 grid (one upgrade) and what the screen shows.
     static string S(int k) => "Inventory/slot_" + k / 2 + "_" + k % 2;
     static string Icon(string path) => Commands.Find(path + "/Icon").GetComponent<Image>().sprite?.name;
-    static int Wallet(string name) => int.Parse(TextOf("Wallet/" + name));
     static int[] Saved(string key) => PlayerPrefsX.GetIntArray(key);
-    static string Message => TextOf("Canvas/Message");
-    bool Shown(string path) => !Play("show " + path).StartsWith("no active object");
-    string Box => Shown("MsgBox/Box") ? TextOf("MsgBox/Box/Text") : null;
     static GameObject Player => GameObject.FindWithTag("Player");
 
     // The mission button's alpha over a second: it blinks while a reward waits.
@@ -62,8 +29,8 @@ public class InventoryTests : GameTest
     public void TheInventoryShowsItsStacksAndADragEquipsSwapsUnequipsMergesOrIsRefused()
     {
         // A level 5 leader saved at 1 HP comes back at a quarter and drinks from the potion counter.
-        Enter(true, new[] { (19, 1), (1402, 8), (41, 90), (0, 0), (802, 8), (41, 20), (1401, 6) },
-            ("level1001", 5), ("curExp1001", 1), ("playerCurHp1001", 1));
+        SaveInventory((19, 1), (1402, 8), (41, 90), (0, 0), (802, 8), (41, 20), (1401, 6));
+        EnterZone(801, ("level1001", 5), ("curExp1001", 1), ("playerCurHp1001", 1));
         var leader = Player.GetComponent<PlayerParams>();
         Assert.True(WaitUntil(() => leader.curHp > leader.maxHp / 2, 5));
         Assert.True(Wallet("Potion") < 100);
@@ -108,7 +75,8 @@ public class InventoryTests : GameTest
     [Fact]
     public void AnItemTipShowsItsStatsAndItsActionScrapsSellsUsesOrOpensThenTheStoneTakesThePartyHome()
     {
-        Enter(true, new[] { (41, 3), (3402, 8), (31, 2), (91, 1), (19, 1) }, ("gold", 1000));
+        SaveInventory((41, 3), (3402, 8), (31, 2), (91, 1), (19, 1));
+        EnterZone(801, ("gold", 1000));
         Play("tap InvenButton", "wait 1", "tap " + S(1));
         Assert.Equal(("Common Plate armor", "(Heavy armor)", "Scrap"), (TextOf("Tip/Name"), TextOf("Tip/Type"), TextOf("Tip/Action/Text")));
         Assert.StartsWith("Defense: 12\nHP: 80\n", TextOf("Tip/Spec"));
@@ -156,7 +124,8 @@ public class InventoryTests : GameTest
     public void ALostCrewMemberComesBackOnceAsABoxWhoseCardAwakensHim()
     {
         // The lancer's client (255) was claimed long ago, yet the lancer is not in the crew.
-        Enter(true, new[] { (19, 1) }, ("clrMission", new[] { 3031, 3032, 255 }));
+        SaveInventory((19, 1));
+        EnterZone(801, ("clrMission", new[] { 3031, 3032, 255 }));
         Play("wait 2", "tap InvenButton", "wait 1");
         Assert.Equal(new[] { 19, 4505 }, Saved("inventorySlots").Take(2));
         Assert.Equal("1005", Icon(S(1)));
@@ -172,7 +141,7 @@ public class InventoryTests : GameTest
         Play("tap OptionButton", "wait 1", "tap OptionPanel/Lobby");
         Assert.True(WaitUntil(() => Scene == "Loby", 15));
         Play("wait 2");   // the lobby's panels settle
-        ToZone();
+        ToZone(801);
         Play("wait 3");
         Assert.DoesNotContain(4505, Saved("inventorySlots"));
         Assert.Empty(Host.Errors);
@@ -183,7 +152,8 @@ public class InventoryTests : GameTest
     {
         // One rabbit left for the village chief's last work (3002 is done); the Burning Canyon was opened
         // (1202, a random box); one random box was got before (2001 wants two).
-        Enter(true, new[] { (19, 1) }, ("level1001", 25), ("level1002", 25), ("level1003", 25),
+        SaveInventory((19, 1));
+        EnterZone(801, ("level1001", 25), ("level1002", 25), ("level1003", 25),
             ("curMission", new[] { 3001, 1202 }), ("mAmount", new[] { 1, 0 }), ("mContent", new[] { 11001, 1006 }),
             ("mReady", new[] { 3001, 1202 }), ("clrMission", new[] { 3002 }), ("getItems", new[] { 91 }), ("getItemNums", new[] { 1 }));
         Play("tap MissionButton", "wait 1");
@@ -199,14 +169,24 @@ public class InventoryTests : GameTest
         Assert.Equal(("Got 30 Land element", 30), (Message, Wallet("Land")));
         Assert.False(Blinking());
 
-        // Out of the gate's peace the field fills; the leader kills a rabbit: the work is done and the button blinks.
-        Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 2");
-        Assert.True(WaitUntil(() => Rabbit() != null, 60));
-        var rabbit = Rabbit();
-        Play("touchobj " + Commands.PathOf(rabbit.transform));
-        Assert.True(WaitUntil(() => rabbit.isDead, 40));
+        // Out of the gate's peace the party plays by itself (the auto button) until it has killed two rabbits: the first
+        // finishes the work (the button blinks), the second counts no further.
+        Play("tap MissionButton", "wait 1", "touch 24 0 136", "wait 3", "tap AutoButton");
+        var alive = new Dictionary<MonsterParams, bool>();
+        int rabbits = 0;
+        Assert.True(WaitUntil(() =>
+        {
+            foreach (var m in UnityEngine.Object.FindObjectsOfType<MonsterParams>().Where(m => m.index == 11001))
+            {
+                if (alive.TryGetValue(m, out bool was) && was && m.isDead) rabbits++;
+                alive[m] = !m.isDead;
+            }
+            return rabbits >= 2;
+        }, 120), rabbits + " rabbits killed");
+        Play("tap AutoButton");
         Play("wait 4");
         Assert.True(Blinking());
+        Assert.Equal(0, Saved("mAmount")[0]);
         Play("tap MissionButton", "wait 1");
         Assert.Equal("Hunt 10 rabbits (Complete)", TextOf("Missions/Mission1/Text"));
 
@@ -224,15 +204,12 @@ public class InventoryTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    static MonsterParams Rabbit() => GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<MonsterParams>())
-        .FirstOrDefault(m => m != null && m.index == 11001 && !m.isDead && m.gameObject.activeInHierarchy);
-
     [Fact]
     public void StacksTakeOnlyWhatFitsAndAFullInventoryRefusesAPickUpAndAMissionItem()
     {
         // Ten slots: fangs at 98 of 99, then nine pieces of gear; a box is waiting for the Burning Canyon.
-        Enter(true, new[] { (41, 98), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6) },
-            ("curMission", new[] { 1202 }), ("mAmount", new[] { 0 }), ("mContent", new[] { 1006 }), ("mReady", new[] { 1202 }));
+        SaveInventory((41, 98), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6), (801, 6));
+        EnterZone(801, ("curMission", new[] { 1202 }), ("mAmount", new[] { 0 }), ("mContent", new[] { 1006 }), ("mReady", new[] { 1202 }));
         ItemManager.instance.AddBoxItem(41);
         Assert.Equal(("Got 1 Monster fang", 99), (Message, Saved("inventoryNums")[0]));
         foreach (int id in new[] { 41, 801 })
@@ -253,7 +230,8 @@ public class InventoryTests : GameTest
     public void EnhanceAddsFourExpAPointOfCapacityAndTheTierRisesAtItsThresholdThenNoCapacityStopsIt()
     {
         // The guardian's mace at 12 exp (tier 2 runs from 4 to 16) with one point of capacity left.
-        Enter(false, new (int, int)[0], ("redZem", 10),
+        SaveInventory();
+        EnterLoby(("redZem", 10),
             ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 12, 0, 0, 0, 0, 0, 0, 0 }),
             ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
         Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
@@ -264,25 +242,21 @@ public class InventoryTests : GameTest
         int exp = Saved("EquipmentExps1001")[0];
         Assert.Equal(exp == 16 ? "+3" : "+4", TextOf("Tip/Level"));
         Assert.Contains(exp, new[] { 16, 40 });
-        Assert.Equal((8, 0), (LobyWallet("RedGem"), Saved("EquipmentCaps1001")[0]));
+        Assert.Equal((8, 0), (Wallet("RedGem"), Saved("EquipmentCaps1001")[0]));
 
         Play("wait 2", "tap Main/Enhance", "wait 1");
         Assert.Equal("This item cannot be enhanced.", Box);
-        Assert.Equal((8, exp), (LobyWallet("RedGem"), Saved("EquipmentExps1001")[0]));
+        Assert.Equal((8, exp), (Wallet("RedGem"), Saved("EquipmentExps1001")[0]));
         Assert.Empty(Host.Errors);
     }
 
-    static int LobyWallet(string name) => int.Parse(TextOf("WalletPanel/" + name));
-
     [Fact]
-    public void AKillCountsDownToZeroAndNoFurtherAndACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
+    public void ACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
     {
         // The priestess's and the lancer's works are done; the lancer is already in the crew.
-        Enter(false, new (int, int)[0], ("crews", new[] { 1001, 1002, 1003, 1005 }),
-            ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }),
-            ("curMission", new[] { 3002 }), ("mAmount", new[] { 1 }), ("mContent", new[] { 11003 }));
-        foreach (int kill in new[] { 1, 2 }) MissionManager.instance.CheckMonsterMission(11003);
-        Assert.Equal(0, MissionManager.instance.mAmount[Array.IndexOf(MissionManager.instance.curMission, 3002)]);
+        SaveInventory();
+        EnterLoby(("crews", new[] { 1001, 1002, 1003, 1005 }),
+            ("rClients", new[] { 253, 255 }), ("rClients2", new[] { 3022, 3032 }), ("clrMission", new[] { 3021, 3022, 3031, 3032 }));
 
         Play("tap Canvas/Mission", "wait 2", "tap Clients/Client1");
         Assert.Equal("Priestess", TextOf("Request/Name"));
@@ -294,7 +268,7 @@ public class InventoryTests : GameTest
         Play("tap MsgBox/Box/Yes", "tap Clients/Client1");
         Assert.Equal("Wandering Lancer", TextOf("Request/Name"));
         Play("tap Request/Claim");
-        Assert.Equal(("Got 10 Skill stone", 10), (Box, LobyWallet("Stone")));
+        Assert.Equal(("Got 10 Skill stone", 10), (Box, Wallet("Stone")));
         Assert.Equal(5, Saved("crews").Length);
         Assert.Empty(Host.Errors);
     }
