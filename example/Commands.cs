@@ -71,8 +71,7 @@ public static class Commands
         bool ui = OnCanvas(go);
         Vector3 s = ScreenOf(go);
         if (!OnScreen(s) || !ui && Camera.main != null && s.z <= 0) return "off the screen: " + PathOf(go.transform) + "\n";
-        // A world object, or a collider on a canvas the camera sees (the lobby's buttons), is touched there.
-        if (!ui || go.GetComponent<Collider>() != null && go.transform.root.GetComponent<Canvas>().renderMode == RenderMode.ScreenSpaceCamera)
+        if (!ui)
         {
             Press(s, s);
             return "";
@@ -83,12 +82,25 @@ public static class Commands
         var data = Pointer(go, s);
         EventSystem.pointerOverUI = true;
         Input.SetMouse(data.position, Input.GetMouseButton(0));
+        // A collider on a canvas the camera sees (the lobby's buttons) is under a finger too: the frame's touch handling
+        // (ClickLobyManager) sees the press on it before the button acts, as the panels behind it would keep the ray
+        // on the UI once the button hides itself (this scene has no panel backdrops).
+        bool seen = go.GetComponent<Collider>() != null && go.transform.root.GetComponent<Canvas>().renderMode == RenderMode.ScreenSpaceCamera;
+        if (seen)
+        {
+            Input.SetTouches(new UnityEngine.Touch { position = data.position, phase = TouchPhase.Began, tapCount = 1 });
+            Input.SetMouse(data.position, true);
+            Host.Frame();
+            Input.SetTouches(new UnityEngine.Touch { position = data.position, phase = TouchPhase.Ended, tapCount = 1 });
+            Input.SetMouse(data.position, false);
+        }
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Host.Frame();
         if (go != null) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
         if (go != null) go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
         if (go != null) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+        if (seen) Input.SetTouches();
         Host.Frame();
         EventSystem.pointerOverUI = false;
         return "";
