@@ -24,6 +24,9 @@ public class LobyTests : GameTest
         Play("tap Canvas/Save", "wait 2");
         Assert.Equal(640, X("Canvas/HomePanel"));
         Assert.Equal("Green Meadow", TextOf("PortalPanel/Frame/Name"));
+        Play("tap Canvas/Trade", "wait 2");   // a tap on the lobby's buttons puts the zone's popup away
+        Assert.StartsWith("off the screen", Play("tap PortalPanel/Frame/Play"));
+        Play("tap Canvas/Save", "wait 2");
 
         float before = X("CameraTarget");
         Play("swipe 900 360 300 360", "wait 1");
