@@ -68,7 +68,8 @@ public static class Commands
     static string Tap(GameObject go)
     {
         // A player taps only what is on the screen; a world object is touched there, as on a device.
-        bool ui = OnCanvas(go);
+        var canvas = go.transform.root.GetComponent<Canvas>();
+        bool ui = canvas != null;
         Vector3 s = ScreenOf(go);
         if (!OnScreen(s) || !ui && Camera.main != null && s.z <= 0) return "off the screen: " + PathOf(go.transform) + "\n";
         if (!ui)
@@ -85,14 +86,12 @@ public static class Commands
         // A collider on a canvas the camera sees (the lobby's buttons) is under a finger too: the frame's touch handling
         // (ClickLobyManager) sees the press on it before the button acts, as the panels behind it would keep the ray
         // on the UI once the button hides itself (this scene has no panel backdrops).
-        bool seen = go.GetComponent<Collider>() != null && go.transform.root.GetComponent<Canvas>().renderMode == RenderMode.ScreenSpaceCamera;
+        bool seen = go.GetComponent<Collider>() != null && canvas.renderMode == RenderMode.ScreenSpaceCamera;
         if (seen)
         {
-            Input.SetTouches(new UnityEngine.Touch { position = data.position, phase = TouchPhase.Began, tapCount = 1 });
-            Input.SetMouse(data.position, true);
+            Finger(data.position, TouchPhase.Began);
             Host.Frame();
-            Input.SetTouches(new UnityEngine.Touch { position = data.position, phase = TouchPhase.Ended, tapCount = 1 });
-            Input.SetMouse(data.position, false);
+            Finger(data.position, TouchPhase.Ended);
         }
         ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
@@ -117,12 +116,18 @@ public static class Commands
 
     static void Swipe(Vector2 from, Vector2 to) => Press(from, to);
 
+    // One finger on the screen at p, in that phase; the mouse follows it, pressed until it ends.
+    static void Finger(Vector2 p, TouchPhase phase, Vector2 delta = default)
+    {
+        Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = delta, phase = phase, tapCount = 1 });
+        Input.SetMouse(p, phase != TouchPhase.Ended);
+    }
+
     static void Press(Vector2 from, Vector2 to)
     {
         EventSystem.pointerOverUI = false;
         int steps = from == to ? 0 : 5;
-        Input.SetTouches(new UnityEngine.Touch { position = from, phase = TouchPhase.Began, tapCount = 1 });
-        Input.SetMouse(from, true);
+        Finger(from, TouchPhase.Began);
         // Unity sends OnMouseDown/OnMouseUp to the collider under the pointer.
         GameObject pressed = Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(from), out RaycastHit hit) ? hit.collider.gameObject : null;
         if (pressed != null) pressed.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
@@ -131,13 +136,11 @@ public static class Commands
         for (int i = 1; i <= steps; i++)
         {
             Vector2 p = Vector2.Lerp(from, to, i / (float)steps);
-            Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = p - last, phase = TouchPhase.Moved, tapCount = 1 });
-            Input.SetMouse(p, true);
+            Finger(p, TouchPhase.Moved, p - last);
             Host.Frame();
             last = p;
         }
-        Input.SetTouches(new UnityEngine.Touch { position = to, phase = TouchPhase.Ended, tapCount = 1 });
-        Input.SetMouse(to, false);
+        Finger(to, TouchPhase.Ended);
         if (pressed != null) pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
         Host.Frame();
         Input.SetTouches();
@@ -157,8 +160,7 @@ public static class Commands
         data.pointerDrag = from;
         EventSystem.pointerOverUI = true;
         // The finger is on the screen too: touches and the mouse follow the drag.
-        Input.SetTouches(new UnityEngine.Touch { position = a, phase = TouchPhase.Began, tapCount = 1 });
-        Input.SetMouse(a, true);
+        Finger(a, TouchPhase.Began);
         ExecuteEvents.Execute(from, data, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(from, data, ExecuteEvents.beginDragHandler);
         Host.Frame();
@@ -168,13 +170,11 @@ public static class Commands
             data.delta = p - data.position;
             data.position = p;
             data.dragging = true;
-            Input.SetTouches(new UnityEngine.Touch { position = p, deltaPosition = data.delta, phase = TouchPhase.Moved, tapCount = 1 });
-            Input.SetMouse(p, true);
+            Finger(p, TouchPhase.Moved, data.delta);
             if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.dragHandler);
             Host.Frame();
         }
-        Input.SetTouches(new UnityEngine.Touch { position = b, phase = TouchPhase.Ended, tapCount = 1 });
-        Input.SetMouse(b, false);
+        Finger(b, TouchPhase.Ended);
         data.pointerEnter = to;
         if (from != null) ExecuteEvents.Execute(from, data, ExecuteEvents.pointerUpHandler);
         if (to != null) ExecuteEvents.Execute(to, data, ExecuteEvents.dropHandler);
