@@ -444,13 +444,14 @@ public class Slot : MonoBehaviour
         // Progress is saved before recomputing so TipPanel can animate the bar from the old fill
         // to the new one.
         preProgress = (float)curExp / nextExp;
-        var tierLev = 0;
+        var tierLev = 10;
         for (int i = 1; i < 12; i++)
         {
             var requriedExp = (2 * (Mathf.Pow(i, 3) - i) / 3);
 
-            // With exp at or above the i = 11 threshold (880) no break happens, so tierLev stays 0
-            // and curExp and nextExp keep their old values.
+            // With exp at or above the i = 11 threshold (880), which a bonus roll at tier 10 reaches,
+            // no break happens, so the tier stays at the top (10, "Max") and curExp and nextExp
+            // keep their old values.
             if (requriedExp > exp)
             {
                 tierLev = i - 1;

@@ -251,6 +251,21 @@ public class InventoryTests : GameTest
     }
 
     [Fact]
+    public void AnItemSavedPastTheLastThresholdLoadsAtMaxAndTakesNoMoreEnhance()
+    {
+        // Tier 10 runs from 660 exp; its lucky roll jumps to the next threshold, 880, and that is saved.
+        SaveInventory();
+        EnterLoby(("redZem", 10),
+            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 880, 0, 0, 0, 0, 0, 0, 0 }),
+            ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
+        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+        Assert.Equal(("Max", "Max"), (TextOf("Tip/Level"), TextOf("Equip/Weapon1/Level")));
+        Play("tap Main/Enhance", "wait 1");
+        Assert.Equal((880, 1), (Saved("EquipmentExps1001")[0], Saved("EquipmentCaps1001")[0]));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void ACrewRewardAddsTheCrewOrTenStonesWhenAlreadyThere()
     {
         // The priestess's and the lancer's works are done; the lancer is already in the crew.
