@@ -287,9 +287,14 @@ public class TipPanel : MonoBehaviour
         {
             mTool.ButtonNo();
         }
+        // The previous slot's listeners are removed before the new slot's are added, so only the
+        // shown slot calls ApplyEnhanceTip, once per event.
+        if(targetSlot != null)
+        {
+            targetSlot.levUpEvent.RemoveListener(ApplyEnhanceTip);
+            targetSlot.enchantEvent.RemoveListener(ApplyEnhanceTip);
+        }
         targetSlot = slot;
-        // Listeners are added every time the panel opens and none are removed here, so a slot
-        // opened more than once calls ApplyEnhanceTip once per added listener.
         targetSlot.levUpEvent.AddListener(ApplyEnhanceTip);
         targetSlot.enchantEvent.AddListener(ApplyEnhanceTip);
 

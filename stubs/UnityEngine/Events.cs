@@ -21,6 +21,7 @@ namespace UnityEngine.Events
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         internal void AddPersistent(UnityAction call) => m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
         protected void Add(Delegate d) { if (d != null) calls.Add(d); }
+        protected void Remove(Delegate d) => calls.RemoveAll(c => c.Equals(d));
         // A snapshot, persistent listeners first as in Unity: listeners added while invoking take effect from the next Invoke.
         protected Delegate[] Calls() =>
             m_PersistentCalls.Where(p => p.target).Select(p => Delegate.CreateDelegate(typeof(UnityAction), p.target, p.methodName)).Concat(calls).ToArray();
@@ -30,6 +31,7 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction c in Calls()) c(); }
     }
 
