@@ -79,21 +79,23 @@ public class ActionSkillIcon : MonoBehaviour
     }
 
     /// <summary>
-    /// A skill name takes priority: it cuts off a running hit pop-up, while hit and drain calls are
-    /// dropped while isHit is set.
+    /// A skill name takes priority: it cuts off a running hit, drain or earlier skill pop-up, while
+    /// hit and drain calls are dropped while isHit is set.
     /// </summary>
     public void ShowSkillAction(int id)
     {
         if(isHit)
         {
             StopCoroutine("OnceHit");
+            StopCoroutine("OnceDrain");
+            StopCoroutine("OnceIcon");
             if (actHitFrame != null)
             {
                 actHitFrame.SetActive(false);
             }
         }
         isHit = true;
-        StartCoroutine(OnceIcon(id));
+        StartCoroutine("OnceIcon", id);
     }
 
     public void ShowHitAction()
