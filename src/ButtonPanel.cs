@@ -244,6 +244,7 @@ public class ButtonPanel : MonoBehaviour
         isBlink = run;
         if(isBlink)
         {
+            StopCoroutine("MissionBtnBlink");
             StartCoroutine("MissionBtnBlink");
         }
     }
