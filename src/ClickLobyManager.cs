@@ -108,7 +108,7 @@ public class ClickLobyManager : MonoBehaviour
                         }
                     }
                     //터치가 떠지면 종료하고 다시 터치 가능하게
-                    else if (touch.phase == TouchPhase.Ended )
+                    else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                     {
                         checkSwipe = false;
                         isCrewSwipe = false;
