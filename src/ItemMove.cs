@@ -50,6 +50,7 @@ public class ItemMove : MonoBehaviour
 				SoundManager.instance.PlayPickUpSound();
 				player.GetComponent<PlayerFSM>().ShowGetEffect();
 				RemoveFromWorld();
+				return;
 			}
 
 			// Speed grows every frame while homing, so an item catches a moving player.
