@@ -43,6 +43,7 @@ public class NoticeControl : MonoBehaviour
             else
                 txtMessage.color = normalC;
 
+            StopCoroutine("FadeInMessageText");
             StartCoroutine("FadeInMessageText");
         }
     }
@@ -55,6 +56,7 @@ public class NoticeControl : MonoBehaviour
         else
             txtMessage.color = normalC;
 
+        StopCoroutine("FadeInMessageText");
         StartCoroutine("FadeInMessageText");
     }
 
