@@ -63,6 +63,7 @@ public class ActionIcon : MonoBehaviour
         }
         else
         {
+            StopCoroutine("OnceIcon");
             ContinuedIcon();
         }
     }
