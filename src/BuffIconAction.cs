@@ -25,6 +25,8 @@ public class BuffIconAction : MonoBehaviour
     {
         duration = dTime;
         isShow = true;
+        iconBf.enabled = true;
+        StopCoroutine("SetTime");
         StartCoroutine("SetTime");
     }
 
