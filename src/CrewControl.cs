@@ -444,6 +444,7 @@ public class CrewControl : MonoBehaviour {
 				}
 
 				lSlot.skillImg.sprite = param.icon;
+				lSlot.isLock = false;
 				lSlot.skillName.text = curParam.SkillLevs[i].ToString()+ " Lv. " + TextManager.instance.GetLocalText(param.nameIndex) + " (" + str + ")";
 				if(param.power == 0){
 					lSlot.skillComment.text = TextManager.instance.GetLocalText(param.cmtIndex) + " ("+ param.duration *0.01f + "')";
