@@ -129,12 +129,15 @@ public class EnvWeather : MonoBehaviour
                     break;
             }
 
-            scrBoard.transform.position = playerBoard.transform.position;
-            Quaternion cameraQ = Camera.main.transform.localRotation;
-            scrBoard.transform.rotation = Camera.main.transform.localRotation;
-            // Copies the camera's local rotation, then tilts the effect 30 degrees.
-            scrBoard.transform.Rotate(-30f, 0f, 0f);
-            scrBoard.transform.parent = playerBoard;
+            if (scrBoard != null)
+            {
+                scrBoard.transform.position = playerBoard.transform.position;
+                Quaternion cameraQ = Camera.main.transform.localRotation;
+                scrBoard.transform.rotation = Camera.main.transform.localRotation;
+                // Copies the camera's local rotation, then tilts the effect 30 degrees.
+                scrBoard.transform.Rotate(-30f, 0f, 0f);
+                scrBoard.transform.parent = playerBoard;
+            }
         }
 
         // Runs after setup. At night, step 1 moves to step 2. By day, step 3 moves to step 4.
