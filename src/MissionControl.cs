@@ -69,7 +69,7 @@ public class MissionControl : MonoBehaviour {
     rewardNum = rewardInfo.transform.GetChild(2).GetComponent<Text>();
     rewardInfo.SetActive(false);
 
-    selectOriPos = transform.localPosition;
+    selectOriPos = selectClient.transform.localPosition;
 
     btnAccept.GetComponentInChildren<Text>().text = TextManager.instance.GetLocalText(160);
     btnReject.GetComponentInChildren<Text>().text = TextManager.instance.GetLocalText(161);
