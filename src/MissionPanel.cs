@@ -77,9 +77,9 @@ public class MissionPanel : MonoBehaviour {
           // amountList keeps the same index as mList, and the reward handlers read it to decide
           // whether a mission is finished.
           amountList.Add(mParam.amount);
-          // Ids below 3001 are item rewards and always shown as complete; the rest are missions
+          // Ids below 3000 are item rewards and always shown as complete; the rest are missions
           // counted down by amount.
-          if (mList[i] < 3001) {
+          if (mList[i] < 3000) {
             // 아이템 획득
             mButtons[i].GetComponentInChildren<Text>().color = rTxtC;
             if (mParam.content == 1) {
@@ -121,8 +121,7 @@ public class MissionPanel : MonoBehaviour {
       isTuto = false;
       TutorialMain.instance.SetMissionGuide2();
     }
-    // This uses 3000 while UpdateMissionList splits at 3001, so id 3000 counts as an item here but
-    // as a mission there.
+    // Ids below 3000 are item rewards, as UpdateMissionList splits them.
     if (mList[0] < 3000 || amountList[0] == 0) {
       MissionManager.instance.RewardMission(mList[0]);
     }
