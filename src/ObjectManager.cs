@@ -49,6 +49,7 @@ public class ObjectManager : MonoBehaviour
         if(target == null)
         {
             GameObject db = Instantiate<GameObject>(damageBlock, transform);
+            db.GetComponent<NumbersRenderer>().SetBlock();
             dBlocks.Add(db);
             target = db;
         }    
