@@ -26,7 +26,7 @@ public class PlayerPanel : MonoBehaviour
     {
         // tmpSize is (1,-1,1), so the add panel is drawn flipped upside down for companion B.
         tmpSize.y *= -1f;
-        equipOrigin = panelBase.transform.position;
+        equipOrigin = panelBase.transform.localPosition;
         InitEquipPanel();
 
         // Child 1 and 2 must carry MovePanel with activePos set; the add panel heights come from
