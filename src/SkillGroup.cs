@@ -66,12 +66,13 @@ public class SkillGroup : MonoBehaviour
     /// </summary>
     public void SetSelectSkill(int num, int type)
     {
-        // Pressing the selected skill again only unhighlights it and clears skillReady, but
-        // selected keeps its value.
+        // Pressing the selected skill again unhighlights it, clears skillReady and clears
+        // selected, so the next press selects it again.
         if (selected == num) // block when def select
         {
             skills[num - 1].GetComponent<SkillSlot>().SetSelect(false);
             click.GetComponent<ClickManager>().skillReady = false;
+            selected = 0;
             return;
         }
 
