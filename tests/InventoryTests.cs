@@ -72,6 +72,18 @@ public class InventoryTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
+    // A leader arriving with no saved equipment (emptied after the lobby saved it): the equipment panel gives each slot
+    // the default of its own kind.
+    [Fact]
+    public void AMemberWithNoSavedEquipmentGetsEachDefaultInItsOwnSlot()
+    {
+        EnterLoby();
+        PlayerPrefsX.SetIntArray("EquipmentID1001", new int[0]);
+        ToZone(801);
+        Play("tap PartyPanel/Leader", "wait 1");
+        Assert.Equal(("iconItem_4001", "iconItem_3701"), (Icon("EquipPanel/Boots"), Icon("EquipPanel/Glove")));
+    }
+
     [Fact]
     public void AnItemTipShowsItsStatsAndItsActionScrapsSellsUsesOrOpensThenTheStoneTakesThePartyHome()
     {

@@ -66,6 +66,17 @@ public class LobyTests : GameTest
         Assert.True(Shown("Crew1002/Leader") && Shown("Crew1003/Member") && !Shown("Crew1001/Leader"));
     }
 
+    // A skill slot locked for one crew (slot 2 opens at level 30) and open for the next one shown can be chosen there.
+    [Fact]
+    public void ASkillSlotLockedForOneCrewCanBeChosenForTheNextWhereItIsOpen()
+    {
+        EnterLoby(("level1002", 30));
+        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/SkillTab", "tap Spec/Close", "wait 1",
+            "tap List/Crew1002/Expand", "wait 2", "tap Spec/SkillTab", "tap Skill/Skill2");
+        Assert.True(Commands.Find("Skill2/Frame").GetComponent<UnityEngine.UI.Image>().enabled);
+        Assert.False(Commands.Find("Skill1/Frame").GetComponent<UnityEngine.UI.Image>().enabled);
+    }
+
     [Fact]
     public void AConfirmBoxAnswersItsAskerNoBuysNothingYesPaysInGoldOrStones()
     {
@@ -185,6 +196,7 @@ public class LobyTests : GameTest
         PlayerPrefsX.SetIntArray("rClients2", new[] { 3002 });
         PlayerPrefsX.SetIntArray("clrMission", new[] { 3001, 3002 });
         EnterLoby(("gold", 100));
+        var home = Commands.Find("Request").transform.localPosition;
         Play("tap Canvas/Mission", "wait 2", "tap Clients/Client1");
         Assert.Equal("Village Chief", TextOf("Request/Name"));
         Assert.Equal("x 3000", TextOf("Reward/Count"));
@@ -197,7 +209,9 @@ public class LobyTests : GameTest
         Play("tap Request/Accept");
         Assert.True(Shown("Request/Running") && Shown("Request/Cancel") && !Shown("Request/Accept"));
         Assert.Contains(3011, MissionManager.instance.curMission);
-        Play("tap Request/Cancel", "tap Clients/Client1");
+        Play("tap Request/Cancel");
+        Assert.Equal(home, Commands.Find("Request").transform.localPosition);   // the client's page goes back below the screen
+        Play("tap Clients/Client1");
         Assert.True(Shown("Request/Accept"));
         Assert.DoesNotContain(3011, MissionManager.instance.curMission);
     }

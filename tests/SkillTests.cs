@@ -431,6 +431,37 @@ public class SkillTests : GameTest
         Assert.Equal(before, crew.Select(c => (c.atkPower, c.atkSpeed)).ToArray());
     }
 
+    // A buff icon (BuffIconAction, called on the leader's first icon in the scene) shows for its time; shown again while it
+    // runs, it shows for the new time from then, counted once.
+    [Fact]
+    public void ABuffIconShowsForItsTimeAndARefreshRestartsIt()
+    {
+        EnterZone(801);
+        var icon = Leader.GetComponent<ActionSkillIcon>().buffImgs[0];
+        var buff = icon.GetComponent<BuffIconAction>();
+        buff.SetIcon(5);
+        Assert.True(icon.enabled);
+        Play("wait 2");
+        buff.SetIcon(5);
+        Play("wait 4.5");
+        Assert.True(icon.enabled);
+        Play("wait 1");
+        Assert.False(icon.enabled);
+    }
+
+    // The skill selection (SkillGroup.SetSelectSkill, which no slot calls: played on the scene's skill group): a second
+    // press on the selected skill deselects it, and the third selects it again.
+    [Fact]
+    public void ASkillDeselectedByASecondPressIsSelectedByTheNext()
+    {
+        EnterZone(801);
+        var group = UnityEngine.Object.FindObjectOfType<SkillGroup>();
+        var click = UnityEngine.Object.FindObjectOfType<ClickManager>();
+        var ready = new List<bool>();
+        for (int i = 0; i < 3; i++) { group.SetSelectSkill(1, 1); ready.Add(click.skillReady); }
+        Assert.Equal(new[] { true, false, true }, ready);
+    }
+
     // Reflect (Bulwark, slot C from level 20, for the party): a monster striking a crew member takes power% of
     // its blow back, for the skill's duration (8 s at skill level 10).
     [Fact]
