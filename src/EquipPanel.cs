@@ -112,10 +112,10 @@ public class EquipPanel : MonoBehaviour
                         thisSlot.InitEquipItem(false, ItemManager.instance.FindDefaultEquip(myParam.costume), 0, 10, 0);
                         break;
                     case 4:
-                        thisSlot.InitEquipItem(false, ItemManager.instance.FindDefaultEquip(ItemParams.ItemType.Boots), 0, 10, 0);
+                        thisSlot.InitEquipItem(false, ItemManager.instance.FindDefaultEquip(ItemParams.ItemType.Glove), 0, 10, 0);
                         break;
                     case 5:
-                        thisSlot.InitEquipItem(false, ItemManager.instance.FindDefaultEquip(ItemParams.ItemType.Glove), 0, 10, 0);
+                        thisSlot.InitEquipItem(false, ItemManager.instance.FindDefaultEquip(ItemParams.ItemType.Boots), 0, 10, 0);
                         break;
                     case 6:
 

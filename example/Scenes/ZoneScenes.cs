@@ -175,9 +175,9 @@ public static class ZoneScenes
         equip.attack = statTexts[0]; equip.atkSpeed = statTexts[1]; equip.defense = statTexts[2]; equip.maxHp = statTexts[3];
         equip.criRate = statTexts[4]; equip.fleeRate = statTexts[5]; equip.sttStr = statTexts[6]; equip.sttAgi = statTexts[7];
         equip.sttCon = statTexts[8]; equip.sttInt = statTexts[9]; equip.sttDex = statTexts[10]; equip.sttLuc = statTexts[11];
-        string[] slotNames = { "Weapon1", "Weapon2", "Head", "Costume", "Boots", "Glove", "Necklace", "Ring" };
+        string[] slotNames = { "Weapon1", "Weapon2", "Head", "Costume", "Glove", "Boots", "Necklace", "Ring" };
         Slot.EquipType[] types = { Slot.EquipType.WeaponFirst, Slot.EquipType.WeaponSecond, Slot.EquipType.Head, Slot.EquipType.Costume,
-            Slot.EquipType.Boots, Slot.EquipType.Glove, Slot.EquipType.Necklace, Slot.EquipType.Ring };
+            Slot.EquipType.Glove, Slot.EquipType.Boots, Slot.EquipType.Necklace, Slot.EquipType.Ring };
         for (int i = 0; i < 8; i++) equip.AllSlot.Add(NewSlot(slotNames[i], et, 100 + (i % 2) * 90, 150 - (i / 2) * 90, types[i]));
         equip.temLock = Img("Lock", et, 190, 150);
 
