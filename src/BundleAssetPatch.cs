@@ -124,6 +124,14 @@ public class BundleAssetPatch : MonoBehaviour
             yield return assetBundleCreateRequest;
 
             AssetBundle asseBundle = assetBundleCreateRequest.assetBundle;
+            // A stored manifest that does not load (corrupt or partly written) is dropped, and the
+            // check starts again as on a first run.
+            if (asseBundle == null)
+            {
+                File.Delete(tempPath);
+                StartCoroutine(LoadAssetManifest(assetBundleName, assetManifestName));
+                yield break;
+            }
 
             AssetBundleRequest asset = asseBundle.LoadAssetAsync<AssetBundleManifest>(assetManifestName);
             yield return asset;
