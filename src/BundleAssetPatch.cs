@@ -217,11 +217,12 @@ public class BundleAssetPatch : MonoBehaviour
                             yield return null;
                         }
 
-                        // A failed download is neither saved nor loaded, and the loop moves on to
-                        // the next entry.
+                        // A failed download is neither saved nor loaded, and the patch stops there,
+                        // before the manifest (last) is saved, so the next run fetches it again.
                         if (uwr.isNetworkError || uwr.isHttpError)
                         {
                             Debug.Log(uwr.error);
+                            yield break;
                         }
                         else
                         {
