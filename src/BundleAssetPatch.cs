@@ -232,9 +232,8 @@ public class BundleAssetPatch : MonoBehaviour
                             // file.
                             SaveBundle(handler.data, tempPath);    //저장
 
-                            // Started without waiting, so the next download begins while this
-                            // bundle loads.
-                            StartCoroutine(LoadObject(tempPath));
+                            // Awaited, so the zones bundle is handed on before the touch is taken.
+                            yield return StartCoroutine(LoadObject(tempPath));
                         }
                     }
                 }
@@ -242,7 +241,7 @@ public class BundleAssetPatch : MonoBehaviour
                 {
                     var tempPath = Path.Combine(filePath, bundleName[i]);           //변경 없는 번들 주소
 
-                    StartCoroutine(LoadObject(tempPath));
+                    yield return StartCoroutine(LoadObject(tempPath));
                 }
 
                 loadingMessage.text = bundleName[i];
@@ -255,7 +254,7 @@ public class BundleAssetPatch : MonoBehaviour
             {
                 var tempPath = Path.Combine(filePath, bundleName[i]);           //변경 없는 번들 주소
 
-                StartCoroutine(LoadObject(tempPath));
+                yield return StartCoroutine(LoadObject(tempPath));
 
                 loadingMessage.text = bundleName[i];
             }
