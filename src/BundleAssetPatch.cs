@@ -281,8 +281,8 @@ public class BundleAssetPatch : MonoBehaviour
     }
 
     /// <summary>
-    /// Overwrites any file at path. A write failure is only logged, and the caller goes on to load
-    /// whatever file is there.
+    /// Overwrites any file at path. A write failure is logged and thrown on, which stops the patch
+    /// before the manifest is saved.
     /// </summary>
     private void SaveBundle(byte[] data, string path)
     {
@@ -301,6 +301,7 @@ public class BundleAssetPatch : MonoBehaviour
         {
             Debug.Log("Failed To Save Data to: " + path.Replace("/", "\\"));
             Debug.Log("Error: " + e.Message);
+            throw;
         }
     }
 
