@@ -75,6 +75,7 @@ public class BundleAssetPatch : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            www.Dispose();
             // On failure the chain stops here, so Init never runs and isReady stays false.
             yield break;
         }
@@ -98,6 +99,7 @@ public class BundleAssetPatch : MonoBehaviour
             }
             // Unload(false) frees the bundle but keeps the manifest object already read from it.
             bundle.Unload(false);
+            www.Dispose();
 
             // The stored manifest is read only after the remote hashes are collected, because the
             // comparison indexes bundleNewHash.
