@@ -79,8 +79,8 @@ public class DataManager : MonoBehaviour {
     /// </summary>
     public void CheckDailyMonLength()
     {
-        // The saved list is rebuilt only when it is empty or shorter than the table's list. It is
-        // never grown to include newly added table monsters.
+        // The saved list is rebuilt only when it is empty or shorter than the table's list, and
+        // then grows to include newly added table monsters.
         if(dailyMonster.Length==0)
         {
             dailyMonster = dMonList.ToArray();
@@ -123,22 +123,22 @@ public class DataManager : MonoBehaviour {
                     tmpList.Add(tmpA[i]);
                 }
             }
-            // The second pass compares signed values. A negative leftover can never match, so a
-            // defeated monster that is no longer in the table is dropped.
-            for (int j = 0; j < tmpList.Count; j++)//없는 녀석들 중에 list.csv에 있는 녀석들
+            // The second pass adds the table's monsters that the saved list does not hold yet, as
+            // available. Saved entries no longer in the table (tmpList) are dropped.
+            for (int j = 0; j < dMonList.Count; j++)//없는 녀석들 중에 list.csv에 있는 녀석들
             {
-                isNew = false;
-                for (int x = 0; x < dMonList.Count; x++)
+                isNew = true;
+                for (int x = 0; x < tmpA.Length; x++)
                 {
-                    if (tmpList[j] == dMonList[x])
+                    if (dMonList[j] == tmpA[x] || dMonList[j] == -tmpA[x])
                     {
-                        isNew = true;
+                        isNew = false;
                         break;
                     }
                 }
                 if(isNew)
                 {
-                    tmpList2.Add(tmpList[j]);
+                    tmpList2.Add(dMonList[j]);
                 }
             }
             newList.AddRange(tmpList2);//있는 녀석들
