@@ -244,9 +244,17 @@ public class MissionManager : MonoBehaviour
             {
                 param.face = (string)temList[i]["face"];
             }
+            else
+            {
+                param.face = string.Empty;
+            }
             if(temList[i]["region"].ToString() != string.Empty)
             {
                 param.region = temList[i]["region"].ToString();
+            }
+            else
+            {
+                param.region = string.Empty;
             }
 
             if(param.client == 0)
@@ -277,13 +285,14 @@ public class MissionManager : MonoBehaviour
                     cparam.mids.Add(param.id);
                     string tx = param.region;
                     string[] ta;
-                    // Region lists zone ids joined by '&'. For example "3&5" gives [3, 5]. Each
-                    // part must parse as an int, or int.Parse throws.
-                    ta = tx.Split('&');
+                    // Region lists zone ids joined by '&'. For example "3&5" gives [3, 5], and a blank
+                    // region none. Each part must parse as an int, or int.Parse throws.
+                    ta = tx.Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries);
                     for(int y=0; y<ta.Length; y++)
                     {
                         cparam.region.Add(int.Parse(ta[y]));
                     }
+                    cparam.face = null;
                     for(int fi = 0; fi<faceSprites.Length; fi++)
                     {
                         if(faceSprites[fi].name == param.face)
