@@ -178,6 +178,29 @@ public class LobyTests : GameTest
     }
 
     [Fact]
+    public void AClientRowWithABlankRegionOrFaceShowsNoneAndNotThePreviousRows()
+    {
+        // The mission table with the village chief's first row without its region, the blacksmith's without its face.
+        string table = System.IO.File.ReadAllText(System.IO.Path.Combine(Host.ResourcesRoot, "tables/mission_table.csv"))
+            .Replace("3001,9610,11001,10,1,300,251,9701,9801,npcCard_0,801", "3001,9610,11001,10,1,300,251,9701,9801,npcCard_0,")
+            .Replace("3011,9613,11004,10,1,300,252,9702,9802,npcCard_1,", "3011,9613,11004,10,1,300,252,9702,9802,,");
+        PlayerPrefs.SetInt("checkDay", Today);
+        PlayerPrefsX.SetIntArray("crews", new[] { 1001, 1002, 1003 });
+        Boot.Setup();
+        Host.RegisterAsset("tables/mission_table", new TextAsset(table));
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Boot.FirstScene);
+        Host.Frame();
+        Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
+        Play("tap Canvas/TouchText", "wait 2", "tap Canvas/Mission", "wait 2", "tap Clients/Client1");
+        Assert.Equal("Village Chief", TextOf("Request/Name"));
+        Assert.Equal("", TextOf("Request/Region"));
+        Assert.Equal("npcCard_0", Commands.Find("Request/Face").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Play("tap Clients/Client2");
+        Assert.Equal("Blacksmith", TextOf("Request/Name"));
+        Assert.Null(Commands.Find("Request/Face").GetComponent<UnityEngine.UI.Image>().sprite);
+    }
+
+    [Fact]
     public void ClientsCanBeAcceptedCancelledAndAFinishedOneClaimedForItsReward()
     {
         // The village chief's two missions were done in a zone: the client waits for the claim.
