@@ -110,15 +110,24 @@ public class ConfigManager : MonoBehaviour
 
     private void Awake()
     {
-        // The first instance wins. Later ones are not assigned, but they are not destroyed either.
+        // The first instance wins. A later one, from the scene loaded again, is destroyed.
         if (instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
     }
 
     private void Start()
     {
+        // A copy destroyed in Awake does not run the start-up again (the saves' wipe, the crews).
+        if (instance != this)
+        {
+            return;
+        }
         Application.targetFrameRate = 30;
         DontDestroyOnLoad(gameObject);        //씬 이동시 지속
         Screen.SetResolution(1280, 720, true);
