@@ -54,12 +54,16 @@ public class DataManager : MonoBehaviour {
     #region Awake and Start
     void Awake()
     {
-        // The object persists across scenes. If a second copy is created, it stays alive but does
-        // not replace instance.
+        // The object persists across scenes. A second copy is destroyed and does not replace
+        // instance.
         DontDestroyOnLoad(gameObject);
         if (instance == null)//최초 실행시 new 생성
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
     }
 	// Use this for initialization
