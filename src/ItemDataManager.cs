@@ -102,12 +102,16 @@ public class ItemDataManager : MonoBehaviour
 
     private void Awake()
     {
-        // The object survives scene loads even if it is not the first instance. Only the first one
-        // becomes instance, so later copies stay alive but are never reached through it.
+        // The object survives scene loads. Only the first one becomes instance; later copies are
+        // destroyed.
         DontDestroyOnLoad(gameObject);
         if (instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
     }
 

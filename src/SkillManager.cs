@@ -45,10 +45,14 @@ public class SkillManager : MonoBehaviour
 
     void Awake()
     {
-        // Only the first instance becomes the singleton. Later copies still survive scene loads.
+        // Only the first instance becomes the singleton. Later copies are destroyed.
         if (instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
         DontDestroyOnLoad(gameObject);
     }

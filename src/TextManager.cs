@@ -35,6 +35,8 @@ public class TextManager : MonoBehaviour {
 
         if (instance == null)
             instance = this;
+        else
+            Destroy(gameObject);
     }
 
     void Start()
