@@ -75,6 +75,7 @@ public class BundleAssetPatch : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            www.Dispose();
             // On failure the chain stops here, so Init never runs and isReady stays false.
             yield break;
         }
@@ -98,6 +99,7 @@ public class BundleAssetPatch : MonoBehaviour
             }
             // Unload(false) frees the bundle but keeps the manifest object already read from it.
             bundle.Unload(false);
+            www.Dispose();
 
             // The stored manifest is read only after the remote hashes are collected, because the
             // comparison indexes bundleNewHash.
@@ -124,6 +126,14 @@ public class BundleAssetPatch : MonoBehaviour
             yield return assetBundleCreateRequest;
 
             AssetBundle asseBundle = assetBundleCreateRequest.assetBundle;
+            // A stored manifest that does not load (corrupt or partly written) is dropped, and the
+            // check starts again as on a first run.
+            if (asseBundle == null)
+            {
+                File.Delete(tempPath);
+                StartCoroutine(LoadAssetManifest(assetBundleName, assetManifestName));
+                yield break;
+            }
 
             AssetBundleRequest asset = asseBundle.LoadAssetAsync<AssetBundleManifest>(assetManifestName);
             yield return asset;
@@ -209,11 +219,12 @@ public class BundleAssetPatch : MonoBehaviour
                             yield return null;
                         }
 
-                        // A failed download is neither saved nor loaded, and the loop moves on to
-                        // the next entry.
+                        // A failed download is neither saved nor loaded, and the patch stops there,
+                        // before the manifest (last) is saved, so the next run fetches it again.
                         if (uwr.isNetworkError || uwr.isHttpError)
                         {
                             Debug.Log(uwr.error);
+                            yield break;
                         }
                         else
                         {
@@ -223,9 +234,8 @@ public class BundleAssetPatch : MonoBehaviour
                             // file.
                             SaveBundle(handler.data, tempPath);    //저장
 
-                            // Started without waiting, so the next download begins while this
-                            // bundle loads.
-                            StartCoroutine(LoadObject(tempPath));
+                            // Awaited, so the zones bundle is handed on before the touch is taken.
+                            yield return StartCoroutine(LoadObject(tempPath));
                         }
                     }
                 }
@@ -233,7 +243,7 @@ public class BundleAssetPatch : MonoBehaviour
                 {
                     var tempPath = Path.Combine(filePath, bundleName[i]);           //변경 없는 번들 주소
 
-                    StartCoroutine(LoadObject(tempPath));
+                    yield return StartCoroutine(LoadObject(tempPath));
                 }
 
                 loadingMessage.text = bundleName[i];
@@ -246,7 +256,7 @@ public class BundleAssetPatch : MonoBehaviour
             {
                 var tempPath = Path.Combine(filePath, bundleName[i]);           //변경 없는 번들 주소
 
-                StartCoroutine(LoadObject(tempPath));
+                yield return StartCoroutine(LoadObject(tempPath));
 
                 loadingMessage.text = bundleName[i];
             }
@@ -273,8 +283,8 @@ public class BundleAssetPatch : MonoBehaviour
     }
 
     /// <summary>
-    /// Overwrites any file at path. A write failure is only logged, and the caller goes on to load
-    /// whatever file is there.
+    /// Overwrites any file at path. A write failure is logged and thrown on, which stops the patch
+    /// before the manifest is saved.
     /// </summary>
     private void SaveBundle(byte[] data, string path)
     {
@@ -293,6 +303,7 @@ public class BundleAssetPatch : MonoBehaviour
         {
             Debug.Log("Failed To Save Data to: " + path.Replace("/", "\\"));
             Debug.Log("Error: " + e.Message);
+            throw;
         }
     }
 
