@@ -123,11 +123,6 @@ public class ConfigManager : MonoBehaviour
 
     private void Start()
     {
-        // A copy destroyed in Awake does not run the start-up again (the saves' wipe, the crews).
-        if (instance != this)
-        {
-            return;
-        }
         Application.targetFrameRate = 30;
         DontDestroyOnLoad(gameObject);        //씬 이동시 지속
         Screen.SetResolution(1280, 720, true);

@@ -159,7 +159,7 @@ namespace UnityEngine
         public static void Frame(float dt = FrameTime)
         {
             Time.Advance(dt);
-            foreach (var mb in Behaviours()) if (!mb.started && Live(mb)) { mb.started = true; Messages.Call(mb, "Start"); }
+            foreach (var mb in Behaviours()) if (!mb.started && Live(mb) && !Doomed(mb)) { mb.started = true; Messages.Call(mb, "Start"); }
             foreach (var mb in Behaviours()) if (Live(mb)) Messages.Call(mb, "FixedUpdate");
             RunCoroutines(Coroutine.Phase.Fixed);
             PhysicsStep?.Invoke();
@@ -178,6 +178,8 @@ namespace UnityEngine
         }
         public static void Wait(float seconds) { for (float t = 0; t < seconds - 1e-4f; t += FrameTime) Frame(); }
 
+        // As in Unity, a behaviour destroyed before its first frame (in Awake, say) never starts.
+        static bool Doomed(MonoBehaviour mb) => destroyQueue.Any(d => d.due <= Time.time && (d.obj == mb || d.obj == mb.gameObject));
         static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.enabledField && mb.gameObject.activeInHierarchy && mb.awoken;
         static List<MonoBehaviour> Behaviours()
         {
