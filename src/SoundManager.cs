@@ -51,10 +51,14 @@ public class SoundManager : MonoBehaviour {
 
     void Awake()
     {
-        // Only the first instance becomes the singleton. Later copies still survive scene loads.
+        // Only the first instance becomes the singleton. Later copies are destroyed.
         if (instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
         DontDestroyOnLoad(gameObject);
         sndEffect = GetComponent<AudioSource>();

@@ -99,6 +99,7 @@ public class StartTests : GameTest
         Host.Wait(1);
         Assert.Single(Object.FindObjectsOfType<ConfigManager>());
         Assert.Single(Object.FindObjectsOfType<DataManager>());
+        Assert.Single(Object.FindObjectsOfType<SoundManager>());
         Assert.False(Logged("login time"));
         Assert.True(WaitUntil(() => TextOf("Canvas/TouchText") == "Touch to Start."));
         Play("tap Canvas/TouchText", "wait 2");
