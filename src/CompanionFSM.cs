@@ -232,7 +232,7 @@ public class CompanionFSM : MonoBehaviour
             nightLight.Play();
         }
         
-        myParams.curHp = myParams.maxHp;
+        myParams.playerCurHp = myParams.curHp = myParams.maxHp;
         UIManager.instance.UpdatePlayerUI(myParams);
         curEnemy = null;
         curEnemyParams = null;

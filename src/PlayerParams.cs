@@ -393,6 +393,9 @@ public class PlayerParams : CharacterParams
                     case 2:	// head
                         stt += headStat;
                         break;
+                    case 3:	// body
+                        stt += bodyStat;
+                        break;
                     case 4:	// hand
                         stt += handStat;
                         break;
@@ -481,8 +484,9 @@ public class PlayerParams : CharacterParams
 		
 
 		// Stored hp is clamped into 25% to 100% of the freshly computed maxHp, so a character
-		// never loads below a quarter of its health.
-		if(playerCurHp < maxHp * 0.25f){
+		// never loads below a quarter of its health; the floor holds only on loading (curHp still
+		// -1), not on a recalculation in battle.
+		if(curHp < 0 && playerCurHp < maxHp * 0.25f){
 			playerCurHp = curHp = (int)(maxHp * 0.25f);
 		}else if(playerCurHp > maxHp){
 			playerCurHp = curHp = maxHp;
@@ -1054,6 +1058,7 @@ public class PlayerParams : CharacterParams
 				newEquipExps.Add(0);
 				newEquipCaps.Add(0);
 				newEquipStats.Add(0);
+				equipStatTypes[i] = 0;
 				// An empty slot clears its share of gear values so stale stats do not linger; slot
 				// 1 is left alone when the second hand is not equippable.
 				switch(i){	// for share
@@ -1062,8 +1067,8 @@ public class PlayerParams : CharacterParams
 						shieldDef = 0;		shieldHp = 0;		shieldDrain = 0;	break;
 				case 2:	headDef = 0;	headStat = 0;	break;
 				case 3:	bodyDef = 0;	bodyHp = 0;	bodyStat = 0;	break;
-				case 4:	handDef = 0;	handStat = 0;	break;
-				case 5:	footDef = 0;	footStat = 0;	break;
+				case 4:	handDef = 0;	handHit = 0;	handStat = 0;	break;
+				case 5:	footDef = 0;	footSpeed = 0;	footStat = 0;	break;
 				case 6:	neckReg = 0;	neckBlood = 0;	neckStat = 0;	break;
 				case 7:	fingerReg = 0;	fingerBlood = 0;	fingerStat = 0;	break;
 				}
