@@ -756,30 +756,31 @@ public class PlayerParams : CharacterParams
 	private void CalEnchantAttack(int atk, MonsterFSM mfsm)
 	{
 		if(UnityEngine.Random.Range(0, 100) < echBuff.rate){
+			float duTime = echBuff.duTime;
 			if(mfsm.monType == MonsterFSM.MonType.Boss){
-				// Against a boss the enchant duration is halved on echBuff itself, so the
-				// reduction persists for later procs.
-				echBuff.duTime *= 0.5f;
+				// Against a boss this proc's duration is halved; echBuff itself keeps its
+				// duration for later procs.
+				duTime *= 0.5f;
 			}
 			// Total enchant damage is split evenly across count ticks.
 			int cAtk = (int)(atk * echBuff.powerRate)/echBuff.count;
 			switch(echBuff.ccType){
 			case 1: // 스턴
-				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
+				mfsm.SetStun(duTime, echBuff.ccType);
 				break;
 			case 2:	// 화염
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
+				mfsm.SetSelfDamage( (duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 3:	// 한빙
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
+				mfsm.SetSelfDamage( (duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 4:	// 기절
-				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
+				mfsm.SetStun(duTime, echBuff.ccType);
+				mfsm.SetSelfDamage( (duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			case 5:	// 마비
-				mfsm.SetStun(echBuff.duTime, echBuff.ccType);
-				mfsm.SetSelfDamage( (echBuff.duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
+				mfsm.SetStun(duTime, echBuff.ccType);
+				mfsm.SetSelfDamage( (duTime/echBuff.count), cAtk, echBuff.count, echBuff.ccType, type);
 				break;
 			}
 		}

@@ -477,6 +477,26 @@ public class SkillTests : GameTest
         Assert.True(one.Holds(tick.Key), tick.Key + " not " + one);
     }
 
+    // Against a boss a proc lasts half as long (SetStun and the ticks get 2 s), but the enchant keeps its 4 s for the
+    // procs after it.
+    [Fact]
+    public void AnEnchantProcOnABossHalvesOnlyItsOwnDuration()
+    {
+        EnterWith(1004, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray());
+        var p = Params("Player");
+        var m = Monsters.First(x => x.index == 13015);
+        WalkTo(m.transform.position, 6);
+        Play("tap SkillGroup/Skill2");
+        Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
+        Held = new[] { m };
+        Track(() =>
+        {
+            if (Leader.GetComponent<PlayerFSM>().curEnemy != m.gameObject) TouchBody(m);
+            return m.curCcState == 3;
+        }, 0, null);
+        Assert.Equal(4f, p.echBuff.duTime);
+    }
+
     // The auto-skill toggle (saved): while the leader plays by itself, each member's first slot casts on its own
     // (SkillGroup, SkillSlot.ActiveAutoSkill, PlayerFSM and CompanionFSM auto skills).
     [Fact]
