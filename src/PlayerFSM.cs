@@ -522,12 +522,8 @@ public class PlayerFSM :MonoBehaviour {
 		if(curEnemy != null && curEnemy == enemy){
 			return;
 		}
-		curEnemyParams = enemy.GetComponent <MonsterParams>();
-		if(!curEnemyParams.isDead){
+		if(!enemy.GetComponent <MonsterParams>().isDead){
 			GameManager.instance.AttackCompanion (enemy);
-		}
-		else{
-			curEnemy = null;
 		}
 	}
 	
@@ -626,15 +622,16 @@ public class PlayerFSM :MonoBehaviour {
 	
 	public void SelectSkillAttack(SkillParams param,int num,GameObject enemy){
 		
-		curEnemyParams = enemy.GetComponent <MonsterParams>();
+		MonsterParams enemyParams = enemy.GetComponent <MonsterParams>();
 		
-		if(!curEnemyParams.isDead){
+		if(!enemyParams.isDead){
 			SkillReady();
 			curTargetPos = enemy.transform.position;
 			// Attack skills (type 1) switch the player's and the crew's target. Other types only
 			// aim the cast.
 			if(param.type == 1){
 				curEnemy = enemy;
+				curEnemyParams = enemyParams;
 				GameManager.instance.AttackCompanion (enemy);
 				GameManager.instance.ChangeCurrentTarget (enemy);
 			}
@@ -891,6 +888,10 @@ public class PlayerFSM :MonoBehaviour {
 				ChangeState(State.Attack, 8);
 			}
 		}
+		else if(!skillReserved){
+			// The reserved skill was dropped (its target lost), so the cast is over.
+			ChangeState(State.Idle, 1);
+		}
 	}
 	
 	/// <summary>
@@ -918,7 +919,9 @@ public class PlayerFSM :MonoBehaviour {
 	/// </summary>
 	void AttackWaitState(){
 		if(curEnemy ==null){
+			skillReserved =false;
 			ChangeState(State.Idle, 1);
+			return;
 		}
 		if(skillReserved){
 			skillReserved =false;
