@@ -220,7 +220,7 @@ public class CompanionFSM : MonoBehaviour
         // and the scale reset because DeadState sank it and shrank the whole object.
         transform.position = GetSubPos();
         
-        transform.GetChild(2).position = Vector3.zero;
+        transform.GetChild(2).localPosition = Vector3.zero;
         transform.localScale = Vector3.one;
         myParams.SetHitFace(false);
         teleportEff.Play();
@@ -660,8 +660,8 @@ public class CompanionFSM : MonoBehaviour
     public void SelectSkillAttack(SkillParams param, int num, GameObject enemy)
     {
         Debug.Log("run skill button");
-        curEnemyParams = enemy.GetComponent<MonsterParams>();
-        if (!curEnemyParams.isDead)
+        MonsterParams enemyParams = enemy.GetComponent<MonsterParams>();
+        if (!enemyParams.isDead)
         {
             SkillReady();
             curTargetPos = enemy.transform.position;
@@ -670,6 +670,7 @@ public class CompanionFSM : MonoBehaviour
             if(param.type == 1)
             {
                 curEnemy = enemy;
+                curEnemyParams = enemyParams;
                 GameManager.instance.AttackCompanion(enemy);
                 GameManager.instance.ChangeCurrentTarget(curEnemy);
             }
@@ -840,6 +841,11 @@ public class CompanionFSM : MonoBehaviour
                 ChangeState(State.Attack, 8);
             }
         }
+        else if (!skillReserved)
+        {
+            // The queued skill was dropped (its target lost), so the cast is over.
+            ChangeState(State.Idle, 1);
+        }
     }
 
     private void AttackState()
@@ -860,7 +866,9 @@ public class CompanionFSM : MonoBehaviour
     {
         if (curEnemy == null)
         {
+            skillReserved = false;
             ChangeState(State.Idle, 1);
+            return;
         }
         // A queued skill is dropped here once its attack has played. The companion then either
         // keeps swinging in range or walks back toward the target.
@@ -904,7 +912,7 @@ public class CompanionFSM : MonoBehaviour
 
     void NoState()
     {
-        // teleportTimer is never reset after use, so later calls expire on the first frame.
+        // teleportTimer counts down from 0.3 s, set again by each SetTeleport.
         teleportTimer -= Time.deltaTime;
         if(teleportTimer < 0)
         {
@@ -922,6 +930,7 @@ public class CompanionFSM : MonoBehaviour
             return;
         }
         curTargetPos = transform.position;
+        teleportTimer = 0.3f;
         ChangeState(State.NoState, 1);
         teleportEff.Play();
         SoundManager.instance.PlayTeleportSound();
