@@ -87,23 +87,23 @@ public class InventoryTests : GameTest
     [Fact]
     public void GearTakenOffInTheFieldTakesItsBonusesAndLeavesAWoundedLeadersHp()
     {
-        // The guardian in plate with a CON roll (19: CON + 3), boots (slot 4: hit +2) and gloves (slot 5: speed +5), no potions.
+        // The guardian in plate with a CON roll (19: CON + 3), gloves (slot 4: hit +5) and boots (slot 5: speed +2), no potions.
         SaveInventory();
         EnterZone(801, ("level1001", 5), ("curExp1001", 1), ("healPortion", 0),
-            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 4001, 3701, 0, 0 }), ("EquipmentExps1001", new int[8]),
+            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 3701, 4001, 0, 0 }), ("EquipmentExps1001", new int[8]),
             ("EquipmentCaps1001", new[] { 10, 10, 0, 10, 10, 10, 0, 0 }), ("EquipmentStats1001", new[] { 0, 0, 0, 19, 0, 0, 0, 0 }));
         var leader = Player.GetComponent<PlayerParams>();
         Play("tap InvenButton", "wait 1", "tap PartyPanel/Leader", "wait 1");
         int con = leader.sttCON;
         float speed = leader.moveSpeed;
-        Assert.Equal(0.004f, B.Get<float>(leader, "itemHit"));
+        Assert.Equal(0.01, B.Get<float>(leader, "itemHit"), 4);
         // Down to 5 HP from a fight, the leader takes off all three.
         leader.playerCurHp = leader.curHp = 5;
         Play("drag EquipPanel/Costume to " + S(0), "drag EquipPanel/Boots to " + S(1), "drag EquipPanel/Glove to " + S(2), "wait 0.5");
         Assert.Equal(new[] { 3401, 4001, 3701 }, Saved("inventorySlots").Take(3));
         Assert.Equal(con - 3, leader.sttCON);
         Assert.Equal(0f, B.Get<float>(leader, "itemHit"));
-        Assert.Equal(speed / 1.05f, leader.moveSpeed, 3);
+        Assert.Equal(speed / 1.02f, leader.moveSpeed, 3);
         Assert.Equal(5, leader.curHp);
     }
 
