@@ -525,6 +525,9 @@ public class PlayerFSM :MonoBehaviour {
 		if(!enemy.GetComponent <MonsterParams>().isDead){
 			GameManager.instance.AttackCompanion (enemy);
 		}
+		else{
+			curEnemy = null;
+		}
 	}
 	
 	public void AutoSkillAttack(SkillParams param,int num){
