@@ -86,8 +86,8 @@ public class BulletIntercept : MonoBehaviour
     }
 
     /// <summary>
-    /// Intercept and the unlisted helpers (PiercingCal, ForwardCal, ChainLightning) are never bound
-    /// here, so for those move types moveAction stays null and RunAction throws when it calls it.
+    /// Each move type binds its helper; the unlisted helpers (PiercingCal, ForwardCal,
+    /// ChainLightning) are bound to none.
     /// </summary>
     void SetMoveType()
     {
@@ -116,6 +116,9 @@ public class BulletIntercept : MonoBehaviour
                 break;
             case MoveType.Lightning:
                 moveAction = SingleLightning;
+                break;
+            case MoveType.Intercept:
+                moveAction = InterceptCal;
                 break;
             
         }

@@ -251,6 +251,24 @@ public class SkillTests : GameTest
         if (count > 0) Assert.True(one.Whole(hits.Sum(h => h.hp)) && hits.Sum(h => h.hp) >= count * one.lo && hits.Sum(h => h.hp) <= count * one.chi);
     }
 
+    // The lance's interceptors of the Intercept kind (its interceptor prefab set so before the zone): each one fired
+    // flies on ahead, then comes free (fire) for the next, with no error.
+    [Fact]
+    public void AnInterceptorOfTheInterceptKindFliesOnAndComesFree()
+    {
+        EnterLoby(Crew(1007, 12, 702).Select(k => (k.Item1, (object)k.Item2))
+            .Append(("crews", new[] { 1007 })).Append(("selectedJob", new[] { 1007 })).Append(("openZone", new[] { 801 })).ToArray());
+        Resources.Load<GameObject>("Effect/actor/SpiritLanceInterceptor").GetComponent<BulletIntercept>().moveType = BulletIntercept.MoveType.Intercept;
+        ToZone(801);
+        Play("touch 24 0 114", "wait 10");
+        var its = UnityEngine.Object.FindObjectsOfType<BulletIntercept>();
+        Pack(true);
+        Play("tap SkillGroup/Skill1");
+        Assert.True(WaitUntil(() => its.Any(b => b.fire), 5));
+        Assert.True(WaitUntil(() => its.All(b => !b.fire), 8));
+        Assert.Empty(Host.Errors);
+    }
+
     // Areas: arrows falling on the target's spot (LocalPoint: power 300 over 3 hits of 5 arrows) and a quake around the
     // caster (detail 4: power 120 over 2 hits); monsters inside the range are hit, one farther off is not.
     [Theory]
