@@ -1195,9 +1195,8 @@ public class BulletAction : MonoBehaviour {
     IEnumerator LightningAttack()
     {
         // hitNum is the number of strikes spaced about 0.3 s apart over loopTimer; with loopTimer
-        // 1.5 that gives 5 strikes every 0.3 s. A loopTimer under 0.3 makes hitNum 0, so attackT
-        // divides by zero and the hitNum == 0 check is passed over after the first decrement.
-        int hitNum = (int)(loopTimer / 0.3f);
+        // 1.5 that gives 5 strikes every 0.3 s. A loopTimer under 0.3 still gives one strike.
+        int hitNum = (int)Mathf.Max(1, loopTimer / 0.3f);
         float attackT = loopTimer / hitNum;
         float aTimer = attackT;
         while (fire)

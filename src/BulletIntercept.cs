@@ -620,9 +620,8 @@ public class BulletIntercept : MonoBehaviour
     IEnumerator LightningAttack()
     {
         // Splits loopTimer into hits about 0.3 s apart, e.g. 1.0 gives 3 hits 0.333 s apart. A
-        // loopTimer under 0.3 gives hitNum 0, an infinite attackT, and hitNum goes negative, so
-        // the loop never reaches zero.
-        int hitNum = (int)(loopTimer / 0.3f);
+        // loopTimer under 0.3 still gives one hit.
+        int hitNum = (int)Mathf.Max(1, loopTimer / 0.3f);
         float attackT = loopTimer / hitNum;
         float aTimer = attackT;
         while (fire)

@@ -317,6 +317,19 @@ public class SkillTests : GameTest
         Assert.All(UnityEngine.Object.FindObjectsOfType<LineRenderer>(), l => Assert.False(l.enabled));
     }
 
+    // The same skill lasting less than its 0.3 s beat (its duration set to 0.2 s): each bolt strikes once and ends.
+    [Fact]
+    public void AChainLightningShorterThanItsBeatStrikesOnceAndEnds()
+    {
+        EnterWith(801, Crew(1003, 12, 303));
+        var ms = Held = Pack(true, 1f, 1.8f);
+        Commands.Find("SkillGroup/Skill1").GetComponent<SkillParams>().duration = 20;
+        Play("tap SkillGroup/Skill1");
+        var hits = Hits(() => NameOver(Leader.transform) == "Chain Lightning", 2.5f, () => StepAway(ms[0]), ms);
+        Assert.All(ms, m => Assert.Single(hits, h => h.m == m));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<LineRenderer>(), l => Assert.False(l.enabled));
+    }
+
     // Around the caster: fire orbiting it strikes the monsters near it (InterceptAround), wolves run at them
     // (SummonFollow), a whirlwind hits those within 3 m (RunNearEffect: 3 hits of 3 actors); each for the skill's
     // duration (minDuration) only.
