@@ -869,10 +869,10 @@ public class SkillControler : MonoBehaviour
 	void CalEnchantSpec()
 	{
 		// dPower is a percentage bonus. For example, 30 gives a power rate of 1.3. This writes to
-		// the caster's own enchant buff, not to the target's.
-		myParams.echBuff.powerRate = 1 + mySParams.dPower * 0.01f;
-		myParams.echBuff.ccType = ccType;
-		myParams.echBuff.count = mySParams.dCount;
-		myParams.echBuff.duTime = mySParams.dDuration * 0.01f;
+		// the target's enchant buff.
+		curTargetParams.echBuff.powerRate = 1 + mySParams.dPower * 0.01f;
+		curTargetParams.echBuff.ccType = ccType;
+		curTargetParams.echBuff.count = mySParams.dCount;
+		curTargetParams.echBuff.duTime = mySParams.dDuration * 0.01f;
 	}
 }

@@ -508,6 +508,22 @@ public class SkillTests : GameTest
         Assert.True(one.Holds(tick.Key), tick.Key + " not " + one);
     }
 
+    // The same enchant cast on a companion (the slot's cast at a chosen ally, as SkillGroup.SelectTarget makes it): the
+    // companion's weapon is enchanted, the caster's is left as it was.
+    [Fact]
+    public void AnEnchantCastOnACompanionEnchantsTheCompanionsWeapon()
+    {
+        EnterWith(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray(), Crew(1005, 12));
+        var p = Params("Player");
+        var c = Params("CompanionA");
+        var own = (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType);
+        Commands.Find("SkillGroup/Skill2").GetComponent<SkillSlot>().ActiveSelectSkill(c.gameObject);
+        Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
+        var e = c.echBuff;
+        Assert.Equal((40, 1.5f, 3, 4f, 3), (e.rate, e.powerRate, e.count, e.duTime, e.ccType));
+        Assert.Equal(own, (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType));
+    }
+
     // The auto-skill toggle (saved): while the leader plays by itself, each member's first slot casts on its own
     // (SkillGroup, SkillSlot.ActiveAutoSkill, PlayerFSM and CompanionFSM auto skills).
     [Fact]
