@@ -171,9 +171,10 @@ public class SkillMonsterA : MonoBehaviour
             }
         }
         //이펙트가 없을 경우엔 계산만 해준다
-        else
+        else if (mySParams.type == 1 || mySParams.typeDetail == 9)
         {
-            // With no effect, damage starts at once with a single actor.
+            // With no effect, an attack (or the special typeDetail 9) starts its damage at once
+            // with a single actor; a buff or heal deals none.
             PlayAttack(1);
         }
     }

@@ -574,11 +574,13 @@ public class SkillTests : GameTest
     // Monsters' skills (SkillMonsterA, skill level 1), whose clock starts at a monster's first blow: a lizardman archer
     // spits at the crew when chasing it from 3 m or more, an imp shaman below half HP heals its kind within 4 m, and a
     // lizard captain rallies its kind within 5 m with Battle Cry (speed), each by the skill's power. The party's average
-    // level 30 puts them at the top of their bands in monster_table.csv: the archer at 15, the shaman at 22.
+    // level 30 puts them at the top of their bands in monster_table.csv: the archer at 15, the shaman at 22. A horned
+    // rabbit's Roar with no effect (its prefab left empty) buffs the rabbit and strikes no one.
     [Theory]
     [InlineData(1005, "mon_lizardmanarcher", "Spit", 901)]
     [InlineData(1006, "mon_impshaman", "Group Heal", 906)]
     [InlineData(1005, "mon_lizardcaptain", "Battle Cry", 908)]
+    [InlineData(801, "mon_hornedrabbit", "Roar", 904)]
     public void AMonsterUsesItsSkillOnTheCrewOrItsKind(int zone, string body, string name, int id)
     {
         EnterWith(zone, Crew(1001, 30).Append(("healPortion", 900)).ToArray());
@@ -586,6 +588,7 @@ public class SkillTests : GameTest
         if (id != 901) WalkTo(GameObject.Find("PackSpawner").transform.position, 8);   // the elite's pack
         Assert.True(WaitUntil(() => Monsters.Any(x => x.name.StartsWith(body)), 10));
         var m = Monsters.First(x => x.name.StartsWith(body));
+        if (id == 904) m.GetComponentInChildren<SkillMonsterA>().GetComponent<SkillParams>().prefab = "";
         if (id != 901) Assert.True(WaitUntil(() => Monsters.Count(x => Dist(x, m) < 8) >= 3, 15));   // its pack
         var kin = Monsters.Where(x => Dist(x, m) < 8).OrderBy(x => Dist(x, m)).Take(3).ToArray();
         Held = kin;
@@ -623,6 +626,8 @@ public class SkillTests : GameTest
             Assert.Equal(4, heals.Count(c => c.who == m));
             Assert.True(heals.Select(c => c.who).Distinct().Count() > 1);
         }
+        else if (id == 904)
+            Assert.True(Logged(", got buff: 1") && Host.Errors.Count == 0, string.Join("\n", Host.Errors));
         else
             for (int i = 0; i < kin.Length; i++) Assert.Equal(speed[i] * 1.1f, kin[i].moveSpeed, 3);   // power 20: half of it on speed
     }
