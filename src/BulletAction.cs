@@ -731,9 +731,9 @@ public class BulletAction : MonoBehaviour {
         float actorDiff = 0;
         if (actorNum != 0)
         {
-            // Sin and Cos take radians, so 180 * actorNum does not mean half a turn. Actor 1
-            // starts 180 radians, about 50 degrees of a full turn, away from actor 0.
-            actorDiff = 180 * actorNum;
+            // Sin and Cos take radians. Each actor starts a share of a full turn (360 / actorCount
+            // degrees) on from the one before, so the actors are evenly spaced around the target.
+            actorDiff = 360f / actorCount * actorNum * Mathf.Deg2Rad;
         }
         // 요격 주기 타이머
         float attackTimer = 0;
@@ -976,9 +976,8 @@ public class BulletAction : MonoBehaviour {
     void PiercingCal()
     {
         Vector3 targetDir = GetStartDir();
-        // targetDir.y is replaced with the bullet's height rather than set to zero, so the
-        // direction only lies flat when the bullet sits at y 0.
-        targetDir.y = transform.position.y;
+        // targetDir.y is set to zero, so the direction lies flat whatever the bullet's height.
+        targetDir.y = 0;
         transform.rotation = Quaternion.LookRotation(targetDir);
 
         // 타겟 지점 선정.
@@ -992,7 +991,7 @@ public class BulletAction : MonoBehaviour {
     void InterceptCal()
     {
         Vector3 targetDir = GetStartDir();
-        targetDir.y = transform.position.y;
+        targetDir.y = 0;
         transform.rotation = Quaternion.LookRotation(targetDir);
 
         // 타겟 지점 선정.

@@ -455,9 +455,8 @@ public class BulletIntercept : MonoBehaviour
     void PiercingCal()
     {
         Vector3 startDir = GetStartDir();
-        // The vertical part is replaced by the bullet's own height instead of zero, so the forward
-        // direction can still tilt up or down.
-        startDir.y = transform.position.y;
+        // The vertical part is set to zero, so the forward direction lies flat.
+        startDir.y = 0;
         transform.rotation = Quaternion.LookRotation(startDir);
         targetPos = transform.position + transform.forward*10f;
         StartCoroutine("PiercingTarget");
@@ -466,7 +465,7 @@ public class BulletIntercept : MonoBehaviour
     void InterceptCal()
     {
         Vector3 startDir = GetStartDir();
-        startDir.y = transform.position.y;
+        startDir.y = 0;
         transform.rotation = Quaternion.LookRotation(startDir);
         targetPos = transform.position + transform.forward * 10f;
         StartCoroutine("InterceptTarget");

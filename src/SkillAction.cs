@@ -179,14 +179,14 @@ public class SkillAction : MonoBehaviour {
   IEnumerator FireRayEffect() {
     int tmpCount;
     // The count is capped by the number of targets, so the loop stops before indexing past the
-    // target list.
+    // target list (and does not run for an empty one).
     if (targets.Count < actorCount)
       tmpCount = targets.Count;
     else
       tmpCount = actorCount;
 
     int actNum = 0;
-    for (int i = 0; i < myActors.Count; i++) {
+    for (int i = 0; i < myActors.Count && tmpCount > 0; i++) {
       myActors[i].transform.position = startPos;
       if (i == 0) {
         myActors[i].GetComponent<BulletAction>().loopTimer = loopTime;

@@ -698,9 +698,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			// StopCoroutine is given a new iterator here, so this running shield still goes on to
-			// the lines below.
-			StopCoroutine(ShieldPlay());
+			yield break;
 		}
 		// Shields are keyed by the caster's type so that BreakShield removes only this caster's
 		// shield. They last one tick interval.
@@ -734,7 +732,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			StopCoroutine(InvinciblePlay());
+			yield break;
 		}
 		// Invincibility is a shield of 999999, removed after one tick interval.
 		curTargetParams.GetShield(myParams.type, 999999);
@@ -767,7 +765,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			StopCoroutine(ReflectPlay());
+			yield break;
 		}
 		curTargetParams.SetReflect(true, myParams.type, mySParams.power);
 		yield return delay;				//---delay - 대미지 숫자 설정////////////
