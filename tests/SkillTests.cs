@@ -575,7 +575,7 @@ public class SkillTests : GameTest
     // spits at the crew when chasing it from 3 m or more, an imp shaman below half HP heals its kind within 4 m, and a
     // lizard captain rallies its kind within 5 m with Battle Cry (speed), each by the skill's power. The party's average
     // level 30 puts them at the top of their bands in monster_table.csv: the archer at 15, the shaman at 22. A horned
-    // rabbit's Roar with no effect (its prefab left empty) buffs the rabbit and strikes no one.
+    // rabbit's Roar with no effect (its prefab left empty) only buffs the rabbit, with no error.
     [Theory]
     [InlineData(1005, "mon_lizardmanarcher", "Spit", 901)]
     [InlineData(1006, "mon_impshaman", "Group Heal", 906)]
