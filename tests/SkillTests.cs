@@ -480,6 +480,22 @@ public class SkillTests : GameTest
         Assert.All(crew, c => Assert.Equal((1f, -1), (c.reflectPower, c.reflectID)));
     }
 
+    // An enchant (Venom Blade, as in the next test) cast on a companion, the slot cast at a chosen ally as
+    // SkillGroup.SelectTarget casts it: the companion's weapon is enchanted, the caster's is left as it was.
+    [Fact]
+    public void AnEnchantCastOnACompanionEnchantsTheCompanionsWeapon()
+    {
+        EnterWith(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray(), Crew(1005, 12));
+        var p = Params("Player");
+        var c = Params("CompanionA");
+        var own = (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType);
+        Commands.Find("SkillGroup/Skill2").GetComponent<SkillSlot>().ActiveSelectSkill(c.gameObject);
+        Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
+        var e = c.echBuff;
+        Assert.Equal((40, 1.5f, 3, 4f, 3), (e.rate, e.powerRate, e.count, e.duTime, e.ccType));
+        Assert.Equal(own, (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType));
+    }
+
     // Enchant (Venom Blade, EnchantBuff, at skill level 10: power 40, dPower 50, dCount 3, dDuration 4 s): for its
     // duration the caster's blows poison at power% odds; the poison ticks dCount times, (blow * (1 + dPower%)) / dCount
     // each, over dDuration.
@@ -506,22 +522,6 @@ public class SkillTests : GameTest
         var tick = ticks.Where(h => h.t > 0.5f && OnBeat(h.t, e.duTime / e.count)).GroupBy(h => h.hp).OrderByDescending(g => g.Count()).First();
         Assert.Equal(e.count, tick.Count());
         Assert.True(one.Holds(tick.Key), tick.Key + " not " + one);
-    }
-
-    // The same enchant cast on a companion (the slot's cast at a chosen ally, as SkillGroup.SelectTarget makes it): the
-    // companion's weapon is enchanted, the caster's is left as it was.
-    [Fact]
-    public void AnEnchantCastOnACompanionEnchantsTheCompanionsWeapon()
-    {
-        EnterWith(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray(), Crew(1005, 12));
-        var p = Params("Player");
-        var c = Params("CompanionA");
-        var own = (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType);
-        Commands.Find("SkillGroup/Skill2").GetComponent<SkillSlot>().ActiveSelectSkill(c.gameObject);
-        Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
-        var e = c.echBuff;
-        Assert.Equal((40, 1.5f, 3, 4f, 3), (e.rate, e.powerRate, e.count, e.duTime, e.ccType));
-        Assert.Equal(own, (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType));
     }
 
     // The auto-skill toggle (saved): while the leader plays by itself, each member's first slot casts on its own
