@@ -86,8 +86,8 @@ public class BulletIntercept : MonoBehaviour
     }
 
     /// <summary>
-    /// Intercept and the unlisted helpers (PiercingCal, ForwardCal, ChainLightning) are never bound
-    /// here, so for those move types moveAction stays null and RunAction throws when it calls it.
+    /// Each move type binds its helper; the unlisted helpers (PiercingCal, ForwardCal,
+    /// ChainLightning) are bound to none.
     /// </summary>
     void SetMoveType()
     {
@@ -116,6 +116,9 @@ public class BulletIntercept : MonoBehaviour
                 break;
             case MoveType.Lightning:
                 moveAction = SingleLightning;
+                break;
+            case MoveType.Intercept:
+                moveAction = InterceptCal;
                 break;
             
         }
@@ -452,9 +455,8 @@ public class BulletIntercept : MonoBehaviour
     void PiercingCal()
     {
         Vector3 startDir = GetStartDir();
-        // The vertical part is replaced by the bullet's own height instead of zero, so the forward
-        // direction can still tilt up or down.
-        startDir.y = transform.position.y;
+        // The vertical part is set to zero, so the forward direction lies flat.
+        startDir.y = 0;
         transform.rotation = Quaternion.LookRotation(startDir);
         targetPos = transform.position + transform.forward*10f;
         StartCoroutine("PiercingTarget");
@@ -463,7 +465,7 @@ public class BulletIntercept : MonoBehaviour
     void InterceptCal()
     {
         Vector3 startDir = GetStartDir();
-        startDir.y = transform.position.y;
+        startDir.y = 0;
         transform.rotation = Quaternion.LookRotation(startDir);
         targetPos = transform.position + transform.forward * 10f;
         StartCoroutine("InterceptTarget");
@@ -617,9 +619,8 @@ public class BulletIntercept : MonoBehaviour
     IEnumerator LightningAttack()
     {
         // Splits loopTimer into hits about 0.3 s apart, e.g. 1.0 gives 3 hits 0.333 s apart. A
-        // loopTimer under 0.3 gives hitNum 0, an infinite attackT, and hitNum goes negative, so
-        // the loop never reaches zero.
-        int hitNum = (int)(loopTimer / 0.3f);
+        // loopTimer under 0.3 still gives one hit.
+        int hitNum = (int)Mathf.Max(1, loopTimer / 0.3f);
         float attackT = loopTimer / hitNum;
         float aTimer = attackT;
         while (fire)

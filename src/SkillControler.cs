@@ -698,9 +698,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			// StopCoroutine is given a new iterator here, so this running shield still goes on to
-			// the lines below.
-			StopCoroutine(ShieldPlay());
+			yield break;
 		}
 		// Shields are keyed by the caster's type so that BreakShield removes only this caster's
 		// shield. They last one tick interval.
@@ -734,7 +732,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			StopCoroutine(InvinciblePlay());
+			yield break;
 		}
 		// Invincibility is a shield of 999999, removed after one tick interval.
 		curTargetParams.GetShield(myParams.type, 999999);
@@ -767,7 +765,7 @@ public class SkillControler : MonoBehaviour
 	{
 		if(curTargetParams.isDead)
 		{
-			StopCoroutine(ReflectPlay());
+			yield break;
 		}
 		curTargetParams.SetReflect(true, myParams.type, mySParams.power);
 		yield return delay;				//---delay - 대미지 숫자 설정////////////
@@ -869,10 +867,10 @@ public class SkillControler : MonoBehaviour
 	void CalEnchantSpec()
 	{
 		// dPower is a percentage bonus. For example, 30 gives a power rate of 1.3. This writes to
-		// the caster's own enchant buff, not to the target's.
-		myParams.echBuff.powerRate = 1 + mySParams.dPower * 0.01f;
-		myParams.echBuff.ccType = ccType;
-		myParams.echBuff.count = mySParams.dCount;
-		myParams.echBuff.duTime = mySParams.dDuration * 0.01f;
+		// the target's enchant buff.
+		curTargetParams.echBuff.powerRate = 1 + mySParams.dPower * 0.01f;
+		curTargetParams.echBuff.ccType = ccType;
+		curTargetParams.echBuff.count = mySParams.dCount;
+		curTargetParams.echBuff.duTime = mySParams.dDuration * 0.01f;
 	}
 }

@@ -251,6 +251,24 @@ public class SkillTests : GameTest
         if (count > 0) Assert.True(one.Whole(hits.Sum(h => h.hp)) && hits.Sum(h => h.hp) >= count * one.lo && hits.Sum(h => h.hp) <= count * one.chi);
     }
 
+    // The lance's interceptors of the Intercept kind (its interceptor prefab set so before the zone): each one fired
+    // flies on ahead, then comes free (fire) for the next, with no error.
+    [Fact]
+    public void AnInterceptorOfTheInterceptKindFliesOnAndComesFree()
+    {
+        EnterLoby(Crew(1007, 12, 702).Select(k => (k.Item1, (object)k.Item2))
+            .Append(("crews", new[] { 1007 })).Append(("selectedJob", new[] { 1007 })).Append(("openZone", new[] { 801 })).ToArray());
+        Resources.Load<GameObject>("Effect/actor/SpiritLanceInterceptor").GetComponent<BulletIntercept>().moveType = BulletIntercept.MoveType.Intercept;
+        ToZone(801);
+        Play("touch 24 0 114", "wait 10");
+        var its = UnityEngine.Object.FindObjectsOfType<BulletIntercept>();
+        Pack(true);
+        Play("tap SkillGroup/Skill1");
+        Assert.True(WaitUntil(() => its.Any(b => b.fire), 5));
+        Assert.True(WaitUntil(() => its.All(b => !b.fire), 8));
+        Assert.Empty(Host.Errors);
+    }
+
     // Areas: arrows falling on the target's spot (LocalPoint: power 300 over 3 hits of 5 arrows) and a quake around the
     // caster (detail 4: power 120 over 2 hits); monsters inside the range are hit, one farther off is not.
     [Theory]
@@ -296,6 +314,19 @@ public class SkillTests : GameTest
             Assert.Equal(5, hits.Count(h => h.m == m));
             Assert.All(hits.Where(h => h.m == m), h => Assert.True(any.Any(f => f.Holds(h.hp)), h.hp + " not " + string.Join(", ", any.Select(f => f.ToString()))));
         }
+        Assert.All(UnityEngine.Object.FindObjectsOfType<LineRenderer>(), l => Assert.False(l.enabled));
+    }
+
+    // The same skill lasting less than its 0.3 s beat (its duration set to 0.2 s): each bolt strikes once and ends.
+    [Fact]
+    public void AChainLightningShorterThanItsBeatStrikesOnceAndEnds()
+    {
+        EnterWith(801, Crew(1003, 12, 303));
+        var ms = Held = Pack(true, 1f, 1.8f);
+        Commands.Find("SkillGroup/Skill1").GetComponent<SkillParams>().duration = 20;
+        Play("tap SkillGroup/Skill1");
+        var hits = Hits(() => NameOver(Leader.transform) == "Chain Lightning", 2.5f, () => StepAway(ms[0]), ms);
+        Assert.All(ms, m => Assert.Single(hits, h => h.m == m));
         Assert.All(UnityEngine.Object.FindObjectsOfType<LineRenderer>(), l => Assert.False(l.enabled));
     }
 
@@ -480,6 +511,22 @@ public class SkillTests : GameTest
         Assert.All(crew, c => Assert.Equal((1f, -1), (c.reflectPower, c.reflectID)));
     }
 
+    // An enchant (Venom Blade, as in the next test) cast on a companion, the slot cast at a chosen ally as
+    // SkillGroup.SelectTarget casts it: the companion's weapon is enchanted, the caster's is left as it was.
+    [Fact]
+    public void AnEnchantCastOnACompanionEnchantsTheCompanionsWeapon()
+    {
+        EnterWith(801, Crew(1007, 12).Append(("skillBLev1007", 10)).ToArray(), Crew(1005, 12));
+        var p = Params("Player");
+        var c = Params("CompanionA");
+        var own = (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType);
+        Commands.Find("SkillGroup/Skill2").GetComponent<SkillSlot>().ActiveSelectSkill(c.gameObject);
+        Assert.True(WaitUntil(() => NameOver(Leader.transform) == "Venom Blade", 5));
+        var e = c.echBuff;
+        Assert.Equal((40, 1.5f, 3, 4f, 3), (e.rate, e.powerRate, e.count, e.duTime, e.ccType));
+        Assert.Equal(own, (p.echBuff.rate, p.echBuff.powerRate, p.echBuff.count, p.echBuff.duTime, p.echBuff.ccType));
+    }
+
     // Enchant (Venom Blade, EnchantBuff, at skill level 10: power 40, dPower 50, dCount 3, dDuration 4 s): for its
     // duration the caster's blows poison at power% odds; the poison ticks dCount times, (blow * (1 + dPower%)) / dCount
     // each, over dDuration.
@@ -578,11 +625,13 @@ public class SkillTests : GameTest
     // Monsters' skills (SkillMonsterA, skill level 1), whose clock starts at a monster's first blow: a lizardman archer
     // spits at the crew when chasing it from 3 m or more, an imp shaman below half HP heals its kind within 4 m, and a
     // lizard captain rallies its kind within 5 m with Battle Cry (speed), each by the skill's power. The party's average
-    // level 30 puts them at the top of their bands in monster_table.csv: the archer at 15, the shaman at 22.
+    // level 30 puts them at the top of their bands in monster_table.csv: the archer at 15, the shaman at 22. A horned
+    // rabbit's Roar with no effect (its prefab left empty) only buffs the rabbit, with no error.
     [Theory]
     [InlineData(1005, "mon_lizardmanarcher", "Spit", 901)]
     [InlineData(1006, "mon_impshaman", "Group Heal", 906)]
     [InlineData(1005, "mon_lizardcaptain", "Battle Cry", 908)]
+    [InlineData(801, "mon_hornedrabbit", "Roar", 904)]
     public void AMonsterUsesItsSkillOnTheCrewOrItsKind(int zone, string body, string name, int id)
     {
         EnterWith(zone, Crew(1001, 30).Append(("healPortion", 900)).ToArray());
@@ -590,6 +639,7 @@ public class SkillTests : GameTest
         if (id != 901) WalkTo(GameObject.Find("PackSpawner").transform.position, 8);   // the elite's pack
         Assert.True(WaitUntil(() => Monsters.Any(x => x.name.StartsWith(body)), 10));
         var m = Monsters.First(x => x.name.StartsWith(body));
+        if (id == 904) m.GetComponentInChildren<SkillMonsterA>().GetComponent<SkillParams>().prefab = "";
         if (id != 901) Assert.True(WaitUntil(() => Monsters.Count(x => Dist(x, m) < 8) >= 3, 15));   // its pack
         var kin = Monsters.Where(x => Dist(x, m) < 8).OrderBy(x => Dist(x, m)).Take(3).ToArray();
         Held = kin;
@@ -627,6 +677,8 @@ public class SkillTests : GameTest
             Assert.Equal(4, heals.Count(c => c.who == m));
             Assert.True(heals.Select(c => c.who).Distinct().Count() > 1);
         }
+        else if (id == 904)
+            Assert.True(Logged(", got buff: 1") && Host.Errors.Count == 0, string.Join("\n", Host.Errors));
         else
             for (int i = 0; i < kin.Length; i++) Assert.Equal(speed[i] * 1.1f, kin[i].moveSpeed, 3);   // power 20: half of it on speed
     }
