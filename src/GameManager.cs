@@ -262,6 +262,7 @@ public class GameManager : MonoBehaviour {
             {
                 if (col.gameObject.GetComponent<MonsterParams>().isDead)
                     continue;
+                chase = false;
                 if (col.gameObject.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Chase ||
                     col.gameObject.GetComponent<MonsterFSM>().currentState == MonsterFSM.State.Attack)
                 {
