@@ -133,7 +133,7 @@ public class MonsterSpec : MonoBehaviour
             myParam.curHp = myParam.maxHp = (int)(myParam.maxHp*hp*0.01f);
         else
             myParam.maxHp = (int)(myParam.maxHp*hp*0.01f);
-        myParam.attackSpeed = myParam.attackSpeed + (int)((100-aSpeed)*0.01f);
+        myParam.attackSpeed = myParam.attackSpeed + (100-aSpeed)*0.01f;
         myParam.moveSpeed = myParam.moveSpeed*mSpeed*0.01f;
         myParam.criticalRate += (int)(myParam.criticalRate*cri*0.01f);
         myParam.fleeRate += (int)(myParam.fleeRate*flee*0.01f);
