@@ -423,8 +423,8 @@ public class MonsterFSM : MonoBehaviour
         myParams.curCcState = ccType;
         SetBodyColor();
 
-        // A dotTime of zero means a single hit of damage that lands now, used for reflected
-        // damage; any other value starts ticking damage.
+        // A dotTime of zero means a single hit of damage that lands now; any other value starts
+        // ticking damage.
         if (dotTime == 0f)
         {
             RunReflectDamage(dam, pType);
@@ -691,7 +691,7 @@ public class MonsterFSM : MonoBehaviour
             if(curPlayerParams.reflectID != -1)
             {
                 int reflectDam = (int)(atkP * curPlayerParams.reflectPower);
-                SetSelfDamage(0f, reflectDam, 1, 0, curPlayerParams.type);
+                RunReflectDamage(reflectDam, curPlayerParams.type);
             }
 
             yield return atkFrequency;
@@ -1503,11 +1503,11 @@ public class MonsterFSM : MonoBehaviour
                 // move
                 if(agrType == 1 && stableDir != Vector3.zero)
                 {
-                    GetPatrolPosition(false);
+                    GetPatrolPosition(true);
                 }
                 else
                 {
-                    GetPatrolPosition(true);
+                    GetPatrolPosition(false);
                 }
 
                 waitPatrol = Random.Range(1f, 7f);
