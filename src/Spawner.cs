@@ -353,7 +353,7 @@ public class Spawner : MonoBehaviour
             // before breaking, so the foreach does not go on after it.
             foreach (int i in reSpawnID)
             {
-                // deadMonsters still goes down even when nothing spawned this tick.
+                // deadMonsters goes down only for a monster that spawned this tick.
                 if (player.GetComponent<PlayerParams>().isDead) // if player is dead, don't spawn
                 {
                     break;
@@ -363,10 +363,9 @@ public class Spawner : MonoBehaviour
                 monsters[i].GetComponent<MonsterFSM>().AddToWorldAgain();
                 monsters[i].SetActive(true); // monster activate
                 reSpawnID.Remove(i); // remove spawnable monster number
+                deadMonsters--;
                 break;
             }
-
-            deadMonsters--;
         }
     }
 
@@ -411,11 +410,10 @@ public class Spawner : MonoBehaviour
                 monsters[i].GetComponent<MonsterFSM>().AddToWorldAgain();
                 monsters[i].SetActive(true); // monster activate
                 reSpawnID.Remove(i); // remove spawnable monster number
+                deadMonsters--;
 
                 break;
             }
-
-            deadMonsters--;
 
             // Once every slot has spawned, TypeCheck stops calling this spawner's named spawn
             // path.
@@ -440,13 +438,13 @@ public class Spawner : MonoBehaviour
             return;
         }
 
-        if (deadMonsters > 0)
+        if (deadMonsters > 0 && linkedID.Count > 0)
         {
             foreach (int i in linkedID)
             {
                 if (player.GetComponent<PlayerParams>().isDead) // if player is dead, don't spawn
                 {
-                    break;
+                    return;
                 }
 
                 // Also kept in target so the servants that follow gather around this leader.
@@ -494,11 +492,11 @@ public class Spawner : MonoBehaviour
 
                 reSpawnID.Remove(i); // remove spawnable monster number
                 linkedServantID.Remove(i);
+                deadMonsters--;
 
                 break;
             }
 
-            deadMonsters--;
             linkedServantNum--;
         }
     }
@@ -553,28 +551,22 @@ public class Spawner : MonoBehaviour
             }
 
             // Casts down from 5 units above the point to find out what the point stands on.
-            if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit)) // find obstacle or wall by raycast
+            if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit) && (hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall") && GameManager.instance.CalPeaceArea(point)) // find obstacle or wall by raycast
             {
-                if ((hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall"))
+                _getTemp = false;
+            }
+
+            else
+            {
+                // Obstacle or wall hits, misses and points in a peace area count as failures;
+                // after 12 of them the last point is returned as it is.
+                if (failNum > 10) // not found
                 {
-                    if (GameManager.instance.CalPeaceArea(point))
-                    {
-                        _getTemp = false;
-                    }
+                    _getTemp = false;
+                    break;
                 }
 
-                else
-                {
-                    // Only obstacle or wall hits count as failures; after 12 of them the last
-                    // point is returned as it is.
-                    if (failNum > 10) // not found
-                    {
-                        _getTemp = false;
-                        break;
-                    }
-
-                    failNum++;
-                }
+                failNum++;
             }
         }
 
@@ -607,28 +599,22 @@ public class Spawner : MonoBehaviour
                 point = point + (point - player.position).normalized * _range;
             }
 
-            if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit)) // find obstacle or wall by raycast
+            if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit) && (hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall") && GameManager.instance.CalPeaceArea(point)) // find obstacle or wall by raycast
             {
-                if ((hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall"))
+                _getTemp = false;
+            }
+
+            else
+            {
+                // After 12 refused tries it falls back to the center itself.
+                if (failNum > 10) // not found
                 {
-                    if (GameManager.instance.CalPeaceArea(point))
-                    {
-                        _getTemp = false;
-                    }
+                    point = center;
+                    _getTemp = false;
+                    break;
                 }
 
-                else
-                {
-                    // After 12 blocked tries it falls back to the center itself.
-                    if (failNum > 10) // not found
-                    {
-                        point = center;
-                        _getTemp = false;
-                        break;
-                    }
-
-                    failNum++;
-                }
+                failNum++;
             }
         }
 
