@@ -30,7 +30,8 @@ public class MonsterAni : MonoBehaviour
 
   public void PlayStopAni(bool _play)
   {
-		// Has no null check, unlike ChangeAni, so it must not run before Start finds an Animator.
+		if (anim == null) return;
+
 		anim.enabled = _play;
   }
 }

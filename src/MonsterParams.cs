@@ -285,6 +285,7 @@ public class MonsterParams : CharacterParams
         {
             curHp = maxHp;
         }
+        hpBar.rectTransform.localScale = new Vector3((float)curHp / (float)maxHp, 1f, 1f);
         Debug.Log("=========="+gameObject.name+", got heal: "+HpRate());
     }
 
