@@ -496,9 +496,9 @@ public class Spawner : MonoBehaviour
 
                 break;
             }
-
-            linkedServantNum--;
         }
+
+        linkedServantNum--;
     }
 
     // decide spawnable position to return vector3 value
