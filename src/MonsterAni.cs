@@ -14,7 +14,7 @@ public class MonsterAni : MonoBehaviour
 
   void Start()
   {
-		// May be null; ChangeAni then does nothing.
+		// May be null; ChangeAni and PlayStopAni then do nothing.
 		anim = GetComponentInChildren<Animator>();
   }
 

@@ -67,14 +67,14 @@ public class Spawner : MonoBehaviour
     float respawnDelayOri;
 
     /// <summary>
-    /// Number of pooled monsters currently inactive; each spawn step lowers it by one and
-    /// RemoveMonster raises it.
+    /// Number of pooled monsters currently inactive; each monster a spawn step brings lowers it by
+    /// one and RemoveMonster raises it.
     /// </summary>
     int deadMonsters; // dead monsters number
 
     /// <summary>
-    /// Servants still to place around the current leader; when it reaches zero the burst ends and
-    /// the normal delay comes back.
+    /// Burst ticks left around the current leader, each placing a servant while one is down; when
+    /// it reaches zero the burst ends and the normal delay comes back.
     /// </summary>
     int linkedServantNum; // required number of respawn servant monsters
 
