@@ -14,7 +14,7 @@ public class MonsterAni : MonoBehaviour
 
   void Start()
   {
-		// May be null; ChangeAni then does nothing.
+		// May be null; ChangeAni and PlayStopAni then do nothing.
 		anim = GetComponentInChildren<Animator>();
   }
 
@@ -30,7 +30,8 @@ public class MonsterAni : MonoBehaviour
 
   public void PlayStopAni(bool _play)
   {
-		// Has no null check, unlike ChangeAni, so it must not run before Start finds an Animator.
+		if (anim == null) return;
+
 		anim.enabled = _play;
   }
 }
