@@ -261,15 +261,22 @@ public class InventoryTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
+    // The guardian's mace saved at the given exp with one point of capacity left and 10 red gems, its tip open in the
+    // crew panel.
+    void OpenTheGuardiansMace(int exp)
+    {
+        SaveInventory();
+        EnterLoby(("redZem", 10),
+            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { exp, 0, 0, 0, 0, 0, 0, 0 }),
+            ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
+        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+    }
+
     [Fact]
     public void EnhanceAddsFourExpAPointOfCapacityAndTheTierRisesAtItsThresholdThenNoCapacityStopsIt()
     {
         // The guardian's mace at 12 exp (tier 2 runs from 4 to 16) with one point of capacity left.
-        SaveInventory();
-        EnterLoby(("redZem", 10),
-            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 12, 0, 0, 0, 0, 0, 0, 0 }),
-            ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
-        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+        OpenTheGuardiansMace(12);
         Assert.Equal(("+2", "Red gems: 2", "Remaining: 1"), (TextOf("Tip/Level"), TextOf("Main/Cost"), TextOf("Main/Remain")));
 
         // Tier 1 x level 2 red gems; 16 exp reaches tier 3, or the lucky roll jumps to the next threshold (40, tier 4).
@@ -289,11 +296,7 @@ public class InventoryTests : GameTest
     public void AnItemSavedPastTheLastThresholdLoadsAtMaxAndTakesNoMoreEnhance()
     {
         // Tier 10 runs from 660 exp; its lucky roll jumps to the next threshold, 880, and that is saved.
-        SaveInventory();
-        EnterLoby(("redZem", 10),
-            ("EquipmentID1001", new[] { 801, 3001, 0, 3401, 0, 0, 0, 0 }), ("EquipmentExps1001", new[] { 880, 0, 0, 0, 0, 0, 0, 0 }),
-            ("EquipmentCaps1001", new[] { 1, 10, 0, 10, 0, 0, 0, 0 }), ("EquipmentStats1001", new int[8]));
-        Play("tap Canvas/Crew", "wait 2", "tap List/Crew1001/Expand", "wait 2", "tap Spec/MainTab", "tap Equip/Weapon1", "wait 1");
+        OpenTheGuardiansMace(880);
         Assert.Equal(("Max", "Max"), (TextOf("Tip/Level"), TextOf("Equip/Weapon1/Level")));
         Play("tap Main/Enhance", "wait 1");
         Assert.Equal((880, 1), (Saved("EquipmentExps1001")[0], Saved("EquipmentCaps1001")[0]));
