@@ -1,4 +1,4 @@
-// Jobs 21 and 22 (issue 9): the inventory with its item tip and equipment panel, and the zone missions, played by typed
+// The inventory with its item tip and equipment panel, and the zone missions, played by typed
 // input in "main" and the lobby as the example builds them; then the rules they rest on (stacks and the full inventory,
 // enhance tiers, a mission's count and its payout) and their refusals.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 5-11 and their error paths, in the lobby as the example builds it, with the rules they rest on (issue 3):
+// The jobs in the lobby and their error paths, as the example builds it, with the rules they rest on:
 // a confirm box answering its asker, the auto-play pass's 12 hours, array defaults.
 using System;
 using System.Linq;

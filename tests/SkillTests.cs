@@ -1,4 +1,4 @@
-// Job 18, the skills (issue 8), in "main" and a zone as the example builds them, reached through the lobby's portal:
+// The skills, in "main" and a zone as the example builds them, reached through the lobby's portal:
 // slots by level, the cast bar, names, cooldowns and refusals, the auto-skill toggle, each kind of skill in the skill
 // table by the game's formulas, companions' skills and monsters' skills.
 using System;

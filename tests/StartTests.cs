@@ -1,4 +1,4 @@
-// Jobs 1-3, 30, 31: patching, the prologue, the language and the saves, from the first scene as the example builds it.
+// Patching, the prologue, the language and the saves, from the first scene as the example builds it.
 using System.IO;
 using UnityEngine;
 using Xunit;
