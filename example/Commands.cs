@@ -13,21 +13,21 @@ public static class Commands
 
     public static string Run(string line)
     {
-        var a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-        if (a.Length == 0 || a[0].StartsWith("#")) return "";
+        var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return "";
         try
         {
-            switch (a[0])
+            switch (words[0])
             {
-                case "tap": return Tap(Find(Rest(a, 1)));
-                case "touch": Touch(new Vector3(F(a[1]), F(a[2]), F(a[3]))); return "";
-                case "touchobj": Touch(Find(Rest(a, 1)).transform.position); return "";
-                case "drag": { var p = Rest(a, 1).Split(" to ", 2); return Drag(Find(p[0].Trim()), Find(p[1].Trim())); }
-                case "swipe": Swipe(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4]))); return "";
-                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); Host.Frame(); return "";
-                case "wait": Host.Wait(F(a[1])); return "";
-                case "show": return Show(a.Length > 1 ? Find(Rest(a, 1)) : null);
-                default: return "unknown command: " + a[0] + "\n";
+                case "tap": return Tap(Find(Rest(words, 1)));
+                case "touch": Touch(new Vector3(F(words[1]), F(words[2]), F(words[3]))); return "";
+                case "touchobj": Touch(Find(Rest(words, 1)).transform.position); return "";
+                case "drag": { var p = Rest(words, 1).Split(" to ", 2); return Drag(Find(p[0].Trim()), Find(p[1].Trim())); }
+                case "swipe": Swipe(new Vector2(F(words[1]), F(words[2])), new Vector2(F(words[3]), F(words[4]))); return "";
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frame(); return "";
+                case "wait": Host.Wait(F(words[1])); return "";
+                case "show": return Show(words.Length > 1 ? Find(Rest(words, 1)) : null);
+                default: return "unknown command: " + words[0] + "\n";
             }
         }
         catch (CommandError e) { return e.Message + "\n"; }
@@ -36,7 +36,7 @@ public static class Commands
 
     class CommandError : Exception { public CommandError(string m) : base(m) { } }
     static float F(string s) => float.Parse(s, Inv);
-    static string Rest(string[] a, int from) => string.Join(" ", a.Skip(from));
+    static string Rest(string[] words, int from) => string.Join(" ", words.Skip(from));
 
     public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
