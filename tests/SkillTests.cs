@@ -261,11 +261,11 @@ public class SkillTests : GameTest
         Resources.Load<GameObject>("Effect/actor/SpiritLanceInterceptor").GetComponent<BulletIntercept>().moveType = BulletIntercept.MoveType.Intercept;
         ToZone(801);
         Play("touch 24 0 114", "wait 10");
-        var its = UnityEngine.Object.FindObjectsOfType<BulletIntercept>();
+        var interceptors = UnityEngine.Object.FindObjectsOfType<BulletIntercept>();
         Pack(true);
         Play("tap SkillGroup/Skill1");
-        Assert.True(WaitUntil(() => its.Any(b => b.fire), 5));
-        Assert.True(WaitUntil(() => its.All(b => !b.fire), 8));
+        Assert.True(WaitUntil(() => interceptors.Any(b => b.fire), 5));
+        Assert.True(WaitUntil(() => interceptors.All(b => !b.fire), 8));
         Assert.Empty(Host.Errors);
     }
 
