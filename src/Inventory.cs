@@ -127,7 +127,7 @@ public class Inventory : MonoBehaviour
             }
             if (thisSlot.ItemReturn().id == item.id)
             {
-                if(thisSlot.ItemMax())
+                if(thisSlot.HasRoom())
                 {
                     if (item.id < 101 || item.id > 4500)
                     {

@@ -85,9 +85,9 @@ public class Slot : MonoBehaviour
         return slot.Peek();
     }
 
-    public bool ItemMax()
+    public bool HasRoom()
     {
-        // True while the stack has room for another item, despite the name; needs a non-empty
+        // True while the stack has room for another item; needs a non-empty
         // stack or Peek throws.
         return ItemReturn().maxCount > itemCount;
     }
