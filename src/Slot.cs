@@ -447,17 +447,17 @@ public class Slot : MonoBehaviour
         var tierLev = 10;
         for (int i = 1; i < 12; i++)
         {
-            var requriedExp = (2 * (Mathf.Pow(i, 3) - i) / 3);
+            var requiredExp = (2 * (Mathf.Pow(i, 3) - i) / 3);
 
             // With exp at or above the i = 11 threshold (880), which a bonus roll at tier 10 reaches,
             // no break happens, so the tier stays at the top (10, "Max") and curExp and nextExp
             // keep their old values.
-            if (requriedExp > exp)
+            if (requiredExp > exp)
             {
                 tierLev = i - 1;
                 var currentExp = (2 * (Mathf.Pow(i-1, 3) - (i-1)) / 3);
                 curExp = exp - (int)currentExp;
-                nextExp = (int)requriedExp - (int)currentExp;
+                nextExp = (int)requiredExp - (int)currentExp;
                 break;
             }
         }
@@ -465,9 +465,9 @@ public class Slot : MonoBehaviour
         if(add)
         {
             // Bonus chance out of 200 is 54 - 4*tier: tier 0 gives 54/200, tier 5 gives 34/200.
-            var unlucky = 50 - (tierLev * 5) + tierLev + 4;
+            var bonusChance = 50 - (tierLev * 5) + tierLev + 4;
             var luckyNum = Random.Range(1, 201);
-            if (unlucky >= luckyNum)
+            if (bonusChance >= luckyNum)
             {
                 // On the bonus roll exp jumps to exactly the next threshold, so the item gains a
                 // tier, and the tier values are recomputed.
@@ -476,13 +476,13 @@ public class Slot : MonoBehaviour
 
                 for (int i = 1; i < 12; i++)
                 {
-                    var requriedExp = (2 * (Mathf.Pow(i, 3) - i) / 3);
-                    if (requriedExp > exp)
+                    var requiredExp = (2 * (Mathf.Pow(i, 3) - i) / 3);
+                    if (requiredExp > exp)
                     {
                         tierLev = i - 1;
                         var currentExp = (2 * (Mathf.Pow(i - 1, 3) - (i - 1)) / 3);
                         curExp = exp - (int)currentExp;
-                        nextExp = (int)requriedExp - (int)currentExp;
+                        nextExp = (int)requiredExp - (int)currentExp;
                         break;
                     }
                 }
