@@ -47,7 +47,7 @@ public class Inventory : MonoBehaviour
             slotCountX = Mathf.Clamp(ItemManager.instance.invenUpgrade, 1, 7) + 1;
         }
         // Fixes the slot count before the notch relayout, so the item capacity stays the same.
-        int emptySlot = slotCountX * slotCountY;
+        int slotCapacity = slotCountX * slotCountY;
 
         //-------notch 이슈당
         if(useType == UseType.Main && UIManager.instance.isNotch)
@@ -55,7 +55,7 @@ public class Inventory : MonoBehaviour
             slotCountY = 4;
             // On notched screens the rows drop to 4 and the columns widen to fit. For example, 3x5
             // = 15 slots gives 15/4+1 = 4 columns, 16 cells, and the loop stops after 15.
-            slotCountX = emptySlot / 4 + 1;
+            slotCountX = slotCapacity / 4 + 1;
         }
 
         // Width counts a gap before every slot plus one trailing gap. For example, 3 slots of 80
@@ -77,7 +77,7 @@ public class Inventory : MonoBehaviour
             {
                 count++;
                 // Stops filling the row once capacity is reached, so the last row may be partial.
-                if (emptySlot < count)
+                if (slotCapacity < count)
                 {
                     break;
                 }
@@ -211,8 +211,8 @@ public class Inventory : MonoBehaviour
         int eqCount = equipSlot.Count;
         for (int i = 0; i < myCount; i++)
         {
-            Vector2 Slot = AllSlot[i].transform.GetChild(0).position;
-            float dis = Vector2.Distance(Slot, Pos);
+            Vector2 slotPos = AllSlot[i].transform.GetChild(0).position;
+            float dis = Vector2.Distance(slotPos, Pos);
             if (dis < min)
             {
                 min = dis;
@@ -221,8 +221,8 @@ public class Inventory : MonoBehaviour
         }
         for (int i = 0; i < eqCount; i++)
         {
-            Vector2 Slot = equipSlot[i].transform.GetChild(0).position;
-            float dis = Vector2.Distance(Slot, Pos);
+            Vector2 slotPos = equipSlot[i].transform.GetChild(0).position;
+            float dis = Vector2.Distance(slotPos, Pos);
             if (dis < min)
             {
                 min = dis;
