@@ -37,11 +37,11 @@ public class TipPanel : MonoBehaviour
     private Vector2 coverBarPos;
     private float coverBarWidth;
 
-    private float aSpeed = 0.5f;
+    private float fadeSpeed = 0.5f;
 
     private bool onlyCheck = true;
 
-    private bool dCrew;
+    private bool toSkillStones;
     public Text level;
     private bool isTuto;
 
@@ -159,16 +159,16 @@ public class TipPanel : MonoBehaviour
             }
             else if (tempId > 4600 && tempId < 4701)
             {
-                // For ids 4601 to 4700 dCrew, set in ApplyTipUI, picks between turning the whole
+                // For ids 4601 to 4700 toSkillStones, set in ApplyTipUI, picks between turning the whole
                 // stack into skill stones one per item and replacing it with the item 100 ids
                 // lower.
-                if(dCrew)
+                if(toSkillStones)
                 {
-                    var cValue = targetSlot.itemCount;
+                    var stoneCount = targetSlot.itemCount;
                     targetSlot.ItemDelete();
                     InitTipPanel();
-                    ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, cValue, 0);
-                    ShowResult((int)ItemManager.ResourceType.SkillStone, cValue, (int)MissionManager.RewardType.Item);
+                    ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, stoneCount, 0);
+                    ShowResult((int)ItemManager.ResourceType.SkillStone, stoneCount, (int)MissionManager.RewardType.Item);
                 }
                 else
                 {
@@ -227,9 +227,9 @@ public class TipPanel : MonoBehaviour
     private void GetGold()
     {
         // Selling pays the item price times the whole stack count.
-        var gValue = targetSlot.ItemReturn().price * targetSlot.itemCount;
-        ItemManager.instance.AddResource(ItemManager.ResourceType.Gold, gValue, 0);
-        ShowResult(1, gValue, (int)MissionManager.RewardType.Gold);
+        var goldAmount = targetSlot.ItemReturn().price * targetSlot.itemCount;
+        ItemManager.instance.AddResource(ItemManager.ResourceType.Gold, goldAmount, 0);
+        ShowResult(1, goldAmount, (int)MissionManager.RewardType.Gold);
     }
 
     private void GetResource()
@@ -237,24 +237,24 @@ public class TipPanel : MonoBehaviour
         // Random 0 to 3: even picks red, odd picks blue, and 2 or 3 raise the amount to ceil(tier
         // * 1.5), e.g. tier 3 gives 5.
         var rand = Random.Range(0, 4);
-        var gValue = targetSlot.ItemReturn().tier;
+        var gemCount = targetSlot.ItemReturn().tier;
         if (rand % 2 == 0)
         {
             if(rand > 0)
             {
-                gValue = Mathf.CeilToInt((gValue) * 1.5f);
+                gemCount = Mathf.CeilToInt((gemCount) * 1.5f);
             }
-            ItemManager.instance.AddResource(ItemManager.ResourceType.RedZem, gValue, 0);
-            ShowResult((int)ItemManager.ResourceType.RedZem, gValue, (int)MissionManager.RewardType.Item);
+            ItemManager.instance.AddResource(ItemManager.ResourceType.RedZem, gemCount, 0);
+            ShowResult((int)ItemManager.ResourceType.RedZem, gemCount, (int)MissionManager.RewardType.Item);
         }
         else
         {
             if (rand > 1)
             {
-                gValue = Mathf.CeilToInt((gValue) * 1.5f);
+                gemCount = Mathf.CeilToInt((gemCount) * 1.5f);
             }
-            ItemManager.instance.AddResource(ItemManager.ResourceType.BlueZem, gValue, 0);
-            ShowResult((int)ItemManager.ResourceType.BlueZem, gValue, (int)MissionManager.RewardType.Item);
+            ItemManager.instance.AddResource(ItemManager.ResourceType.BlueZem, gemCount, 0);
+            ShowResult((int)ItemManager.ResourceType.BlueZem, gemCount, (int)MissionManager.RewardType.Item);
         }
     }
 
@@ -350,23 +350,23 @@ public class TipPanel : MonoBehaviour
 
                 if (id > 4600 && id < 4701)
                 {
-                    dCrew = false;
+                    toSkillStones = false;
                     // Support crew items with fewer than 10 in the stack stay usable only if the
                     // crew whose number is the icon name divided by 10 is already owned.
                     if (targetSlot.itemCount < 10)
                     {
-                        var tempCrews = MissionManager.instance.crews;
-                        var tempCrw = int.Parse(targetSlot.ItemReturn().iconImage.name) / 10;
-                        for (int i = 0; i < tempCrews.Length; i++)
+                        var ownedCrews = MissionManager.instance.crews;
+                        var crewNumber = int.Parse(targetSlot.ItemReturn().iconImage.name) / 10;
+                        for (int i = 0; i < ownedCrews.Length; i++)
                         {
-                            if (tempCrews[i] == tempCrw)
+                            if (ownedCrews[i] == crewNumber)
                             {
-                                dCrew = true;
+                                toSkillStones = true;
                                 break;
                             }
                         }
 
-                        if(!dCrew)
+                        if(!toSkillStones)
                         {
                             isDecompo = false;
                             decompoBtn.color = Color.white;
@@ -450,13 +450,13 @@ public class TipPanel : MonoBehaviour
                 level.text = string.Empty;
             }
 
-            var tempCur = (float)targetSlot.curExp / targetSlot.nextExp;
+            var curProgress = (float)targetSlot.curExp / targetSlot.nextExp;
 
             // After an enhancement the cover bar shows the newly gained part, from the old fill to
             // the new one, and then fades out.
             if (!onlyCheck)
             {
-                var tempPrev = targetSlot.preProgress;
+                var prevProgress = targetSlot.preProgress;
 
                 // curExp of 0 means a new tier was just reached, so the icon pulses and the cover
                 // bar spans the full width.
@@ -469,8 +469,8 @@ public class TipPanel : MonoBehaviour
                 }
                 else
                 {
-                    coverBar.rectTransform.anchoredPosition = coverBarPos + new Vector2(coverBarWidth * tempPrev, 0);
-                    coverBar.transform.localScale = new Vector3(tempCur - tempPrev, 1f, 1f);
+                    coverBar.rectTransform.anchoredPosition = coverBarPos + new Vector2(coverBarWidth * prevProgress, 0);
+                    coverBar.transform.localScale = new Vector3(curProgress - prevProgress, 1f, 1f);
                 }
 
                 coverBar.color = Color.white;
@@ -480,7 +480,7 @@ public class TipPanel : MonoBehaviour
             // Reset so later plain opens do not replay the gain animation.
             onlyCheck = true;
 
-            enchantBar.transform.localScale = new Vector3(tempCur, 1f, 1f);
+            enchantBar.transform.localScale = new Vector3(curProgress, 1f, 1f);
         }
         else
         {
@@ -529,6 +529,6 @@ public class TipPanel : MonoBehaviour
         }
 
         // The cover bar fades at 0.5 alpha per second, so a full bar is gone in about 2 seconds.
-        coverBar.color = coverBar.color - new Color(0, 0, 0, Time.deltaTime * aSpeed);
+        coverBar.color = coverBar.color - new Color(0, 0, 0, Time.deltaTime * fadeSpeed);
     }
 }
