@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class CraftItem : MonoBehaviour
 {
-    int elementVar = 4;
+    int elementCount = 4;
 
     public GameObject craftResult;
     ItemParams craftParam;
@@ -38,7 +38,7 @@ public class CraftItem : MonoBehaviour
     int seedWater = 0;
     int seedLand = 0;
 
-    int findEl;
+    int firstElement;
 
     // 조합 개수
     int maxNum = 100;
@@ -50,7 +50,7 @@ public class CraftItem : MonoBehaviour
 
     void Start()
     {
-        for (int i = 0; i < elementVar; i++)
+        for (int i = 0; i < elementCount; i++)
         {
             elements.Add(i);
         }
@@ -117,12 +117,12 @@ public class CraftItem : MonoBehaviour
         // 20-unit budget, so the first element shuffled tends to get more.
         foreach (int i in elements)
         {
-            Seed tmpS = new Seed();
-            tmpS.seed = RandomSeedValue() * 5;
-            tmpS.value = (int)(tmpS.seed * craftRate);
-            tmpS.element = i + 1;
+            Seed newSeed = new Seed();
+            newSeed.seed = RandomSeedValue() * 5;
+            newSeed.value = (int)(newSeed.seed * craftRate);
+            newSeed.element = i + 1;
 
-            seeds.Add(tmpS);
+            seeds.Add(newSeed);
         }
 
         // After sorting by ascending seed, seeds[3] is the element with the largest cost; it picks
@@ -155,7 +155,7 @@ public class CraftItem : MonoBehaviour
         feeGold = (int)(Mathf.Pow(craftRank, 2) * 1000);
         feeText.text = feeGold.ToString();
 
-        findEl = seeds[3].element;
+        firstElement = seeds[3].element;
 
         mBtnImg.color = Color.red;
     }
@@ -197,7 +197,7 @@ public class CraftItem : MonoBehaviour
         // message.
         int check = ItemManager.instance.CheckCraftResource(valueWind, valueFire, valueWater, valueLand, feeGold);
         if (check == 0)
-            ItemDataManager.instance.LoadCraftSeedFromCSV(findEl, craftRank, emptyPos);
+            ItemDataManager.instance.LoadCraftSeedFromCSV(firstElement, craftRank, emptyPos);
         else
             FailCraftItem(check);
     }
@@ -275,21 +275,21 @@ public class CraftItem : MonoBehaviour
     {
         bool isRun = true;
         // The icon shrinks from 2.5x at 3 units per second and settles at 1.2x after about 0.43 s.
-        float tmpSize = 2.5f;
+        float scale = 2.5f;
 
         while (isRun)
         {
-            if (tmpSize > 1.2f)
+            if (scale > 1.2f)
             {
-                tmpSize -= Time.deltaTime * 3f;
+                scale -= Time.deltaTime * 3f;
             }
             else
             {
-                tmpSize = 1.2f;
+                scale = 1.2f;
                 isRun = false;
             }
 
-            resultImg.transform.localScale = Vector3.one * tmpSize;
+            resultImg.transform.localScale = Vector3.one * scale;
             yield return null;
         }
     }
@@ -301,31 +301,31 @@ public class CraftItem : MonoBehaviour
     /// </summary>
     int RandomSeedValue()
     {
-        int r = maxNum / 5;
+        int remaining = maxNum / 5;
 
         if (seeds.Count == 0)
         {
-            return UnityEngine.Random.Range(1, r - 2);
+            return UnityEngine.Random.Range(1, remaining - 2);
         }
-        else if(seeds.Count < elementVar-1)
+        else if(seeds.Count < elementCount-1)
         {
             for (int i=0;i<seeds.Count;i++)
             {
-                r -= (seeds[i].seed / 5);
+                remaining -= (seeds[i].seed / 5);
             }
 
-            // If earlier draws leave r at 1 or less, Random.Range returns 1, so the final
+            // If earlier draws leave remaining at 1 or less, Random.Range returns 1, so the final
             // remainder can be zero or negative.
-            return UnityEngine.Random.Range(1, r);
+            return UnityEngine.Random.Range(1, remaining);
         }
         else
         {
             for (int i = 0; i < seeds.Count; i++)
             {
-                r -= (seeds[i].seed / 5);
+                remaining -= (seeds[i].seed / 5);
             }
 
-            return r;
+            return remaining;
         }
     }
 }
