@@ -502,8 +502,8 @@ public class ItemManager : MonoBehaviour
         {
             // dropRatio below 1 shrinks the roll, which raises the drop chance: with both
             // multipliers at 0.5 a 10000 roll counts as 2500.
-            int tid = (int)(Random.Range(1, drop) * dropRatio);
-            if (zoneItemRate[i] > tid)
+            int roll = (int)(Random.Range(1, drop) * dropRatio);
+            if (zoneItemRate[i] > roll)
             {
                 // z101-c, z101-cap 아이템 방지용
                 if (mid > 30000 && zoneItems[i].GetComponent<ItemParams>().id > 100)
@@ -520,22 +520,22 @@ public class ItemManager : MonoBehaviour
             }
         }
 
-        float mRatio = 1f;
-        float nRatio = 1f;
+        float boostRatio = 1f;
+        float luckRatio = 1f;
         bool isBetter = false;
         if (rank == 4)
         {
             isBetter = true;
             // Rank 4 and 3 use a tenth and a fifth of the boost and luck effect. Boost 100 at rank
             // 4 gives Lerp t 0.1, a multiplier of 0.925 instead of 0.25.
-            mRatio = Mathf.Lerp(1f, 0.25f, curBoost * 0.01f * 0.1f);
-            nRatio = Mathf.Lerp(1f, 0.20f, curLuc * 0.005f * 0.1f);
+            boostRatio = Mathf.Lerp(1f, 0.25f, curBoost * 0.01f * 0.1f);
+            luckRatio = Mathf.Lerp(1f, 0.20f, curLuc * 0.005f * 0.1f);
         }
         else if (rank == 3)
         {
             isBetter = true;
-            mRatio = Mathf.Lerp(1f, 0.25f, curBoost * 0.01f * 0.2f);
-            nRatio = Mathf.Lerp(1f, 0.20f, curLuc * 0.005f * 0.2f);
+            boostRatio = Mathf.Lerp(1f, 0.25f, curBoost * 0.01f * 0.2f);
+            luckRatio = Mathf.Lerp(1f, 0.20f, curLuc * 0.005f * 0.2f);
         }
 
         for (int i = 0; i < monItems.Count; i++)
@@ -543,17 +543,17 @@ public class ItemManager : MonoBehaviour
             if (monItems[i].GetComponent<ItemParams>().mon != mid)
                 continue;
 
-            int tPos = 1;
+            int roll = 1;
             if (!isBetter)
             {
-                tPos = (int)(Random.Range(1, drop) * dropRatio);
+                roll = (int)(Random.Range(1, drop) * dropRatio);
             }
             else
             {
-                tPos = (int)(Random.Range(1, drop) * nRatio * mRatio);
+                roll = (int)(Random.Range(1, drop) * luckRatio * boostRatio);
             }
 
-            if (monItemRate[i] > tPos && !monItems[i].activeSelf)
+            if (monItemRate[i] > roll && !monItems[i].activeSelf)
             {
                 tItem = monItems[i];
                 tItem.SetActive(true);
@@ -1262,12 +1262,12 @@ public class ItemManager : MonoBehaviour
             {
                 // With maxCraftRank 4 the roll is 0..63: 0..3 gives rank 4, 4..19 gives rank 3,
                 // and the rest fall to a random rank from 1 to 2 (upper bound exclusive).
-                int prepare = Random.Range(0, maxCraftRank * maxCraftRank * 4);
-                if (maxCraftRank > prepare)
+                int roll = Random.Range(0, maxCraftRank * maxCraftRank * 4);
+                if (maxCraftRank > roll)
                 {
                     rank = maxCraftRank;
                 }
-                else if (maxCraftRank > prepare / 5)
+                else if (maxCraftRank > roll / 5)
                 {
                     rank = maxCraftRank - 1;
                 }
