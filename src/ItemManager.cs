@@ -1303,7 +1303,7 @@ public class ItemManager : MonoBehaviour
             return 0;
 
         // Example: topLev 40, sumLev 90 over 3 characters gives (40 + 30) / 200 = 0.35.
-        return (topLev + ((float)sumLev / (float)charNum)) / 200f;
+        return (topLev + ((float)sumLev / charNum)) / 200f;
     }
 
     // 모든 표준장비
