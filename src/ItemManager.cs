@@ -694,7 +694,7 @@ public class ItemManager : MonoBehaviour
             }
             else
             {
-                UIManager.instance.ShowMessage(param.id, 1, 1);
+                UIManager.instance.ShowMessage(param.id, 1, UIManager.MsgType.Item);
             }
         }
         else
