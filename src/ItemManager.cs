@@ -776,8 +776,8 @@ public class ItemManager : MonoBehaviour
                 if (id == inventorySlots[i])
                 {
                     int maxCnt = ItemDataManager.instance.GetItemMaxCount(id);
-                    int sNum = maxCnt - inventoryNums[i];
-                    if (sNum >= num)
+                    int room = maxCnt - inventoryNums[i];
+                    if (room >= num)
                     {
                         return i;
                     }
@@ -791,8 +791,8 @@ public class ItemManager : MonoBehaviour
                 if (id == inventorySlots[i])
                 {
                     int maxCnt = ItemDataManager.instance.GetItemMaxCount(id);
-                    int sNum = maxCnt - inventoryNums[i];
-                    if (sNum >= num)
+                    int room = maxCnt - inventoryNums[i];
+                    if (room >= num)
                     {
                         return i;
                     }
@@ -1140,7 +1140,7 @@ public class ItemManager : MonoBehaviour
     }
 
     // 아이템 획득 기록 갱신
-    void UpdateItemLog(int temid, int num)
+    void UpdateItemLog(int itemId, int num)
     {
         List<int> newItem = new List<int>();
         List<int> newItemCount = new List<int>();
@@ -1148,13 +1148,13 @@ public class ItemManager : MonoBehaviour
         for (int i = 0; i < getItems.Length; i++)
         {
             // Mission checks get the new running total, not just the amount gained.
-            if (temid == getItems[i])
+            if (itemId == getItems[i])
             {
                 isNew = false;
                 newItem.Add(getItems[i]);
                 newItemCount.Add(getItemNums[i] + num);
                 // Mission Check
-                MissionManager.instance.CheckItemMission(temid, getItemNums[i] + num);
+                MissionManager.instance.CheckItemMission(itemId, getItemNums[i] + num);
             }
             else
             {
@@ -1164,10 +1164,10 @@ public class ItemManager : MonoBehaviour
         }
         if (isNew)
         {
-            newItem.Add(temid);
+            newItem.Add(itemId);
             newItemCount.Add(num);
             // Mission Check
-            MissionManager.instance.CheckItemMission(temid, num);
+            MissionManager.instance.CheckItemMission(itemId, num);
         }
         getItems = newItem.ToArray();
         getItemNums = newItemCount.ToArray();
