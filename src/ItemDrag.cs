@@ -46,9 +46,9 @@ public class ItemDrag : MonoBehaviour
         {
             // Equip slots are placed in world space; a depth of 10 units in front of the main
             // camera turns the mouse point into a world point on that plane.
-            Vector3 tmpVec3 = Input.mousePosition;
-            tmpVec3.z = 10f;
-            img.transform.position = Camera.main.ScreenToWorldPoint(tmpVec3);
+            Vector3 mousePoint = Input.mousePosition;
+            mousePoint.z = 10f;
+            img.transform.position = Camera.main.ScreenToWorldPoint(mousePoint);
         }
 
         // The slot is shown as empty while its icon is being carried; Up puts the item icon back.
@@ -75,9 +75,9 @@ public class ItemDrag : MonoBehaviour
         }
         else // equipEnhance
         {
-            Vector3 tmpVec3 = Input.mousePosition;
-            tmpVec3.z = 10f;
-            img.transform.position = Camera.main.ScreenToWorldPoint(tmpVec3);
+            Vector3 mousePoint = Input.mousePosition;
+            mousePoint.z = 10f;
+            img.transform.position = Camera.main.ScreenToWorldPoint(mousePoint);
         }
     }
 
@@ -98,9 +98,9 @@ public class ItemDrag : MonoBehaviour
         }
         else // equipEnhance
         {
-            Vector3 tmpVec3 = Input.mousePosition;
-            tmpVec3.z = 10f;
-            ItemManager.instance.inventory.Swap(slot, Camera.main.ScreenToWorldPoint(tmpVec3));
+            Vector3 mousePoint = Input.mousePosition;
+            mousePoint.z = 10f;
+            ItemManager.instance.inventory.Swap(slot, Camera.main.ScreenToWorldPoint(mousePoint));
         }
     }
 
