@@ -189,10 +189,10 @@ public class ItemParams : MonoBehaviour
 		// example, sType 25 gives statSeed + 1 with label stat3.
 		int itemStat = statSeed + (sType % 10 / 3);
 		// The bonus scales at half the rate of add; for example, add 1.4 gives a factor of 1.2.
-		int intAdd = (int)(itemStat * (1 + (add - 1) * 0.5f));
-		float floatAdd = 1 + (add - 1) * 0.5f;
+		int statBonus = (int)(itemStat * (1 + (add - 1) * 0.5f));
+		float halfAdd = 1 + (add - 1) * 0.5f;
 		// A gentler scale for differ on necklaces and rings; add 1.4 gives 1.08.
-		float otherFloatAdd = 1 + (add - 1) * 0.2f;
+		float fifthAdd = 1 + (add - 1) * 0.2f;
 
 		if (id < 101)
 		{
@@ -215,12 +215,12 @@ public class ItemParams : MonoBehaviour
 					// Melee attack ranges are shown halved; for example, minAttack 100, sType 10
 					// and add 1 shows 55.
 					return spec1 + (int)((minAttack * (1 + sType * 0.01f) * add) / 2) + " ~ " + (int)((maxAttack * (1 + sType * 0.01f) * add) / 2) +
-									"\n" + spec2 + speed + "\n" + spec3 + (int)(differ * floatAdd) + "\n" + specCmt;
+									"\n" + spec2 + speed + "\n" + spec3 + (int)(differ * halfAdd) + "\n" + specCmt;
 				}
 				else
 				{
 					return spec1 + (int)((minAttack * (1 + sType * 0.01f) * add)) + " ~ " + (int)((maxAttack * (1 + sType * 0.01f) * add)) + 
-									"\n" + spec2 + speed + "\n" + spec3 + (int)(differ * floatAdd) + "\n" + specCmt;
+									"\n" + spec2 + speed + "\n" + spec3 + (int)(differ * halfAdd) + "\n" + specCmt;
 				}
 			}
 			else
@@ -263,33 +263,33 @@ public class ItemParams : MonoBehaviour
 					return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addRegen * add) + "\n" + specCmt;
 				case ItemType.Helm:
 					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + statString + intAdd + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + statString + statBonus + "\n" + specCmt;
 				case ItemType.Hat:
 					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + statString + intAdd + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + statString + statBonus + "\n" + specCmt;
 				case ItemType.HeavyArmor:
 					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + intAdd + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + statBonus + "\n" + specCmt;
 				case ItemType.LightArmor:
 					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + intAdd + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + statBonus + "\n" + specCmt;
 				case ItemType.Robe:
 					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + intAdd + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * add) + "\n" + spec3 + statBonus + "\n" + specCmt;
 				case ItemType.Glove:
 					// Gloves and boots scale their second value by the halved factor, not the full
 					// add.
-					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * floatAdd) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * floatAdd) + "\n" + statString + intAdd + "\n" + specCmt;
+					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * halfAdd) + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * halfAdd) + "\n" + statString + statBonus + "\n" + specCmt;
 				case ItemType.Boots:
-					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * floatAdd) + "\n" + specCmt;
-					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * floatAdd) + "\n" + statString + intAdd + "\n" + specCmt;
+					if (statType == 0) return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * halfAdd) + "\n" + specCmt;
+					else return spec1 + (int)(defense * add) + "\n" + spec2 + (int)(addHp * halfAdd) + "\n" + statString + statBonus + "\n" + specCmt;
 				case ItemType.Necklace:
-					if (differ > 0) return spec1 + (int)(differ * otherFloatAdd) + "\n" + statString + intAdd + "\n" + specCmt;
-					else return spec1 + (int)(addRegen * add) + "\n" + statString + intAdd + "\n" + specCmt;
+					if (differ > 0) return spec1 + (int)(differ * fifthAdd) + "\n" + statString + statBonus + "\n" + specCmt;
+					else return spec1 + (int)(addRegen * add) + "\n" + statString + statBonus + "\n" + specCmt;
 				case ItemType.Ring:
-					if (differ > 0) return spec1 + (int)(differ * otherFloatAdd) + "\n" + statString + intAdd + "\n" + specCmt;
-					else return spec1 + (int)(addRegen * add) + "\n" + statString + intAdd + "\n" + specCmt;
+					if (differ > 0) return spec1 + (int)(differ * fifthAdd) + "\n" + statString + statBonus + "\n" + specCmt;
+					else return spec1 + (int)(addRegen * add) + "\n" + statString + statBonus + "\n" + specCmt;
 				default:
 					return specCmt;
 			}
