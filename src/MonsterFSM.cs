@@ -146,7 +146,7 @@ public class MonsterFSM : MonoBehaviour
         bodyRender.color = originColor;
 
         // initial state
-        ChangeState(State.Idle, 2);
+        ChangeState(State.Idle, MonsterAni.MOVE);
         waitPatrol = Random.Range(2f, 5f);
         GetPlayersPosition();
 
@@ -312,7 +312,7 @@ public class MonsterFSM : MonoBehaviour
             // 0.1 seconds, e.g. with indurePoint 50 about half of all hits stagger them.
             if (Random.Range(0, 100) > indurePoint)
             {
-                ChangeState(State.Hit, 6);
+                ChangeState(State.Hit, MonsterAni.HIT);
                 hitTimer = 0.1f;     // hit state time duration
             }
 
@@ -359,7 +359,7 @@ public class MonsterFSM : MonoBehaviour
 
             if (isAvoid)
             {
-                ChangeState(State.Avoid, 2);
+                ChangeState(State.Avoid, MonsterAni.MOVE);
                 return;
             }
         }
@@ -383,7 +383,7 @@ public class MonsterFSM : MonoBehaviour
             {
                 // A miss only wakes idle or patrolling monsters, so an attack or chase in progress
                 // is not reset.
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
         }
         else
@@ -395,12 +395,12 @@ public class MonsterFSM : MonoBehaviour
                 {
                     if (currentState != State.Chase)
                     {
-                        ChangeState(State.Chase, 2);
+                        ChangeState(State.Chase, MonsterAni.MOVE);
                     }
                 }
                 else
                 {
-                    ChangeState(State.Hit, 6);
+                    ChangeState(State.Hit, MonsterAni.HIT);
                     hitTimer = 0.1f;     // hit state time duration
                 }
 
@@ -501,7 +501,7 @@ public class MonsterFSM : MonoBehaviour
             moveSpeed = mSpeedOri;
         }
 
-        ChangeState(State.Stun, 1);
+        ChangeState(State.Stun, MonsterAni.IDLE);
         // Only type 1 shows the stun particles; types 4 and 5 freeze the animation instead.
         // StunState restarts movement once stunDuration runs out.
         switch(ccType)
@@ -741,7 +741,7 @@ public class MonsterFSM : MonoBehaviour
 
         // Dead state lets DeadState sink the corpse before the death effect and the return to the
         // pool.
-        ChangeState(State.Dead, 4);
+        ChangeState(State.Dead, MonsterAni.DEAD);
     }
 
     // return to pool
@@ -750,7 +750,7 @@ public class MonsterFSM : MonoBehaviour
         yield return deadDelay;
         // Resets to Idle before going back to the pool so a respawned monster does not keep the
         // Dead or NoState state.
-        ChangeState(State.Idle, 1);
+        ChangeState(State.Idle, MonsterAni.IDLE);
         myRespawnObj.GetComponent<Spawner>().RemoveMonster(spawnID);
     }
 
@@ -936,7 +936,7 @@ public class MonsterFSM : MonoBehaviour
             else
             {
                 actionIcon.GetComponent<ActionIcon>().ShowActionIcon();
-                ChangeState(State.Patrol, 2);
+                ChangeState(State.Patrol, MonsterAni.MOVE);
             }
         }
     }
@@ -966,7 +966,7 @@ public class MonsterFSM : MonoBehaviour
         {
             if(curPlayerParams.isDead)
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
 
             // first default attack check
@@ -986,19 +986,19 @@ public class MonsterFSM : MonoBehaviour
                 // the monster actually attacks.
                 chaseDistance = chaseDistOrigin;
                 reChaseDistance = chaseDistOrigin + 2f;
-                ChangeState(State.Attack, 3);
+                ChangeState(State.Attack, MonsterAni.ATTACK);
                 GetComponentInChildren<AniEventControl>().sumM = 0;     // for default animation counting initial
                 attackTimer = 0f;
             }
             else
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
         }
         else if (dist < reChaseDistance)
         {
             MoveToDestination();
-            ChangeState(State.Chase, 2);
+            ChangeState(State.Chase, MonsterAni.MOVE);
         }
         else if (dist > reChaseDistance)
         {
@@ -1016,7 +1016,7 @@ public class MonsterFSM : MonoBehaviour
                 chaseDistance = chaseDistOrigin;
             }
 
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, MonsterAni.IDLE);
         }
     }
 
@@ -1136,7 +1136,7 @@ public class MonsterFSM : MonoBehaviour
                 allSkill[2].SkillPlay(_target);
                 break;
         }
-        ChangeState(State.Attack, 7);
+        ChangeState(State.Attack, MonsterAni.SKILLA);
     }
 
     // attack
@@ -1144,12 +1144,12 @@ public class MonsterFSM : MonoBehaviour
     {
         if(curPlayerParams.isDead)
         {
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, MonsterAni.IDLE);
             return;
         }
 
         ReferTarget();
-        ChangeState(State.Chase, 2);
+        ChangeState(State.Chase, MonsterAni.MOVE);
     }
 
     // hit motion
@@ -1161,11 +1161,11 @@ public class MonsterFSM : MonoBehaviour
             // default is chase
             if (monType != MonType.Gimic)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1190,7 +1190,7 @@ public class MonsterFSM : MonoBehaviour
 
             StartCoroutine("RemoveMeFromWorld");
             // NoState stops DeadState from running again and starting RemoveMeFromWorld twice.
-            ChangeState(State.NoState, 1);
+            ChangeState(State.NoState, MonsterAni.IDLE);
         }
     }
 
@@ -1206,11 +1206,11 @@ public class MonsterFSM : MonoBehaviour
             ShowStunEff(false);
             if (monType != MonType.Gimic)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1247,11 +1247,11 @@ public class MonsterFSM : MonoBehaviour
             moveSpeed = mSpeedOri;
             if (!curPlayerParams.isDead)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1315,7 +1315,7 @@ public class MonsterFSM : MonoBehaviour
     // stop current action
     public void StopAction()
     {
-        ChangeState(State.NoState, 1);
+        ChangeState(State.NoState, MonsterAni.IDLE);
         chaseDistance = 0f;
     }
 
@@ -1513,7 +1513,7 @@ public class MonsterFSM : MonoBehaviour
                 waitPatrol = Random.Range(1f, 7f);
                 actionIcon.GetComponent<ActionIcon>().ShowActionIcon();
                 // 목적지 도착 후 wait time
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
         else
@@ -1614,7 +1614,7 @@ public class MonsterFSM : MonoBehaviour
                 }
 
                 // change state
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
                 return true;
             }
         }
