@@ -74,7 +74,7 @@ public class MonsterFSM : MonoBehaviour
     GameObject effContainer;
     List<SkillMonsterA> allSkill = new List<SkillMonsterA>();
     int skillNum;
-    WaitForSeconds sDelay = new WaitForSeconds(0.5f);       // default delay
+    WaitForSeconds skillDelay = new WaitForSeconds(0.5f);       // default delay
     bool skillWait;
     bool firstTouch = true;
 
@@ -283,11 +283,11 @@ public class MonsterFSM : MonoBehaviour
     }
 
     // smart monster triggern
-    void CalSmart(float chp)
+    void CalSmart(float hpRate)
     {
         // Triggers one jump once HP falls below the given fraction; jumpPhase moves the threshold
         // to the next step so each threshold fires only once.
-        if ((float)myParams.curHp / (float)myParams.maxHp < chp)
+        if ((float)myParams.curHp / (float)myParams.maxHp < hpRate)
         {
             jumpPhase++;
             actionIcon.GetComponent<ActionIcon>().ShowActionIcon(ActionIcon.ActionList.Avoid, true);
@@ -630,12 +630,12 @@ public class MonsterFSM : MonoBehaviour
         }
 
         // attack value
-        int tempValue = myParams.AttackValue(curPlayerParams.defense, curPlayerParams.element, curPlayerParams.elementLev
+        int totalDamage = myParams.AttackValue(curPlayerParams.defense, curPlayerParams.element, curPlayerParams.elementLev
             , curPlayerParams.atkType, curPlayerParams.armorReduce);
         myParams.pHitState = 0;             // 0 : normal, 1: critical hit (same as hit value), 2: cc attack
         // Total damage is split evenly over the hits of one attack, with each hit at least 1; 7
         // damage over 3 hits gives 2 per hit, so the remainder is dropped.
-        int hitValue = tempValue / atkCount;
+        int hitValue = totalDamage / atkCount;
         if (hitValue < 1) hitValue = 1;
 
         // default attack exist
@@ -776,7 +776,7 @@ public class MonsterFSM : MonoBehaviour
     // set body color
     void SetBodyColor()
     {
-        ParticleSystem.MainModule hitColor = ccHitEffect.main;
+        ParticleSystem.MainModule ccHitMain = ccHitEffect.main;
 
         switch (myParams.curCcState)
         {
@@ -785,7 +785,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetColor("_Color", Color.white);
                 originColor = startOriginColor;
                 bodyRender.color = startOriginColor;
-                hitColor.startColor = Color.white;
+                ccHitMain.startColor = Color.white;
 
                 moveSpeed = mSpeedOri;
                 iceEffect.Stop();
@@ -795,7 +795,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetColor("_Color", Color.white);
                 originColor = startOriginColor;
                 bodyRender.color = startOriginColor;
-                hitColor.startColor = Color.white;
+                ccHitMain.startColor = Color.white;
 
                 moveSpeed = mSpeedOri;
                 break;
@@ -804,7 +804,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = poisonColor;
+                ccHitMain.startColor = poisonColor;
 
                 // Poison halves the current speed rather than the base speed, so calling this
                 // again with poison still active halves it again.
@@ -815,7 +815,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = burnColor;
+                ccHitMain.startColor = burnColor;
                 
                 moveSpeed = mSpeedOri;
                 break;
@@ -824,7 +824,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = coldColor;
+                ccHitMain.startColor = coldColor;
                 
                 moveSpeed = mSpeedOri;
 
@@ -835,7 +835,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = stoneColor;
+                ccHitMain.startColor = stoneColor;
                 
                 moveSpeed = mSpeedOri;
                 break;
@@ -1028,7 +1028,7 @@ public class MonsterFSM : MonoBehaviour
             return false;
         }
 
-        // Only one skill can start per half second; WaitSkill clears the flag after sDelay.
+        // Only one skill can start per half second; WaitSkill clears the flag after skillDelay.
         if(skillWait)
         {
             return false;
@@ -1107,7 +1107,7 @@ public class MonsterFSM : MonoBehaviour
     // wait to use skill
     IEnumerator WaitSkill()
     {
-        yield return sDelay;
+        yield return skillDelay;
         skillWait = false;
     }
 
@@ -1632,14 +1632,14 @@ public class MonsterFSM : MonoBehaviour
         GameObject curPlayer = null;
         // Start value 10 caps the search range and is also the result when no living target is
         // closer, so chase and aggression checks fail at that distance.
-        float temp = 10;
+        float nearestDist = 10;
         float dist;
         for (int i = 0; i < players.Count; i++)
         {
             dist = (Vector3.Distance(transform.position, players[i].transform.position));
-            if (temp > dist && !players[i].GetComponent<PlayerParams>().isDead)
+            if (nearestDist > dist && !players[i].GetComponent<PlayerParams>().isDead)
             {
-                temp = dist;
+                nearestDist = dist;
                 curPlayer = players[i].gameObject;
             }
         }
@@ -1647,7 +1647,7 @@ public class MonsterFSM : MonoBehaviour
         {
             curPlayerParams = curPlayer.GetComponent<PlayerParams>();
         }
-        return temp;
+        return nearestDist;
     }
 
     // flip sprite as state
@@ -1659,21 +1659,21 @@ public class MonsterFSM : MonoBehaviour
             return;
         }
 
-        Vector3 tempPos;
+        Vector3 facePoint;
         if (newState == State.Patrol)
         {
-            tempPos = rndPatrolPoint;
+            facePoint = rndPatrolPoint;
         }
         else if(newState == State.Avoid)
         {
-            tempPos = avoidPos;
+            facePoint = avoidPos;
         }
         else
         {
-            tempPos = curPlayerParams.transform.position;
+            facePoint = curPlayerParams.transform.position;
         }
-        aniDirX = tempPos.x - transform.position.x;
-        aniDirY = tempPos.z - transform.position.z;
+        aniDirX = facePoint.x - transform.position.x;
+        aniDirY = facePoint.z - transform.position.z;
 
         // Faces the sprite toward the movement or target point; the x distance and the z distance
         // are also handed to the animator as the direction.
