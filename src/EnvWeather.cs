@@ -132,7 +132,6 @@ public class EnvWeather : MonoBehaviour
             if (scrBoard != null)
             {
                 scrBoard.transform.position = playerBoard.transform.position;
-                Quaternion cameraQ = Camera.main.transform.localRotation;
                 scrBoard.transform.rotation = Camera.main.transform.localRotation;
                 // Copies the camera's local rotation, then tilts the effect 30 degrees.
                 scrBoard.transform.Rotate(-30f, 0f, 0f);

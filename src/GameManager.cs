@@ -398,7 +398,6 @@ public class GameManager : MonoBehaviour {
     public List<GameObject> SelectChainTarget(GameObject _target, float _dist)
     {
         List<GameObject> chainTargets = new List<GameObject>();
-        float minDist = _dist;
         Vector3 chkPos = _target.transform.position;
         colliders = Physics.OverlapSphere(chkPos, _dist);
         chainTargets.Add(_target);
@@ -417,7 +416,6 @@ public class GameManager : MonoBehaviour {
     public List<GameObject> SelectInterceptTargets(GameObject _target, float _dist)
     {
         List<GameObject> interceptTargets = new List<GameObject>();
-        float minDist = _dist;
         Vector3 chkPos = _target.transform.position;
         colliders = Physics.OverlapSphere(chkPos, _dist);
         foreach (Collider col in colliders)
@@ -439,7 +437,6 @@ public class GameManager : MonoBehaviour {
     public GameObject SelectInterceptTarget(GameObject _target, float _dist)
     {
         GameObject interceptTarget = null;
-        float minDist = _dist;
         Vector3 chkPos = _target.transform.position;
         colliders = Physics.OverlapSphere(chkPos, _dist);
         foreach (Collider col in colliders)
@@ -465,7 +462,6 @@ public class GameManager : MonoBehaviour {
     public GameObject SelectSummonTarget(GameObject _target, float _dist)
     {
         List<GameObject> summonTargets = new List<GameObject>();
-        float minDist = _dist;
         Vector3 chkPos = _target.transform.position;
         colliders = Physics.OverlapSphere(chkPos, _dist);
         foreach (Collider col in colliders)

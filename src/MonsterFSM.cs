@@ -1599,8 +1599,7 @@ public class MonsterFSM : MonoBehaviour
             // can't chase
             if (GetDistanceFromPlayer() < stableDist)
             {
-                Vector3 direction = transform.position - curPlayerParams.transform.position;
-                stableDir = direction;
+                stableDir = transform.position - curPlayerParams.transform.position;
             }
         }
         else if (agrType == 2)

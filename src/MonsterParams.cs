@@ -271,8 +271,7 @@ public class MonsterParams : CharacterParams
 
     public int HealValue()
     {
-        int heal = (int)(GetRandomAttack()*2.57f);
-        return heal;
+        return (int)(GetRandomAttack()*2.57f);
     }
     
     /// <summary>

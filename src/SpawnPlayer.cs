@@ -265,8 +265,6 @@ public class SpawnPlayer : MonoBehaviour
 
     float GetDistance(Vector3 target, Vector3 origin)
     {
-        float distance = (target - origin).magnitude;
-
-        return distance;
+        return (target - origin).magnitude;
     }
 }

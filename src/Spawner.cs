@@ -760,9 +760,7 @@ public class Spawner : MonoBehaviour
 
     float GetDistance(Vector3 target, Vector3 origin)
     {
-        float distance = (target - origin).magnitude;
-
-        return distance;
+        return (target - origin).magnitude;
     }
 
     void TypeCheck()
