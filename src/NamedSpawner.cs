@@ -28,8 +28,8 @@ public class NamedSpawner : Spawner {
         base.InitSpawner();
         InitServant();
 
-        misNamed = missionNamed;
-        connectSpn.AddRange(connectSpawners);
+        isMissionNamed = missionNamed;
+        connectedSpawners.AddRange(connectSpawners);
         MakeNamedMonsters(SpawnType.Named, spawnRadius, spawnRadius);
         GameManager.instance.targetNamed.Add(this);
 

@@ -11,7 +11,7 @@ public class RandomSetter : MonoBehaviour {
 
     void Awake()
     {
-        GetComponent<Spawner>().rSetter = this;
+        GetComponent<Spawner>().randomSetter = this;
     }
 
     void Start()

@@ -44,7 +44,7 @@ public class Spawner : MonoBehaviour
     public int bossNum; // named monster index
 
     [System.NonSerialized]
-    public bool misNamed; // true when the monster is mission named
+    public bool isMissionNamed; // true when the monster is mission named
 
     [System.NonSerialized]
     public bool isDefense;
@@ -89,19 +89,19 @@ public class Spawner : MonoBehaviour
     /// <summary>
     /// Position of the last spawned leader; its servants are placed around this point.
     /// </summary>
-    Vector3 target;
+    Vector3 leaderPos;
 
     [System.NonSerialized]
-    public List<GameObject> connectSpn = new List<GameObject>(); // connected named monster spawner
+    public List<GameObject> connectedSpawners = new List<GameObject>(); // connected named monster spawner
 
     bool isTuto;
 
     [System.NonSerialized]
-    public RandomSetter rSetter; // randomSetter of group monster spawner
+    public RandomSetter randomSetter; // randomSetter of group monster spawner
 
     bool servantReady; // created named spawner only can
 
-    bool spawnNamed; // setActive named spawner true has no repawn of butterfly
+    bool namedAllSpawned; // setActive named spawner true has no repawn of butterfly
 
     bool runSpawnLinked; // run linked respawn (leader -> sevant)
 
@@ -256,7 +256,7 @@ public class Spawner : MonoBehaviour
 
         idNamed = monsterIndexs[0];
 
-        if(misNamed)
+        if(isMissionNamed)
         {
             MissionManager.instance.SetCurZoneNamed(idNamed);
         }
@@ -402,9 +402,9 @@ public class Spawner : MonoBehaviour
 
                 // Moves the connected spawners to where the named monster appears, so their groups
                 // come in around it.
-                for(int j=0;j<connectSpn.Count;j++)
+                for(int j=0;j<connectedSpawners.Count;j++)
                 {
-                    connectSpn[j].transform.localPosition = monsters[i].transform.position;
+                    connectedSpawners[j].transform.localPosition = monsters[i].transform.position;
                 }
 
                 monsters[i].GetComponent<MonsterFSM>().AddToWorldAgain();
@@ -419,7 +419,7 @@ public class Spawner : MonoBehaviour
             // path.
             if(deadMonsters == 0)
             {
-                spawnNamed = true;
+                namedAllSpawned = true;
             }
         }
     }
@@ -447,8 +447,8 @@ public class Spawner : MonoBehaviour
                     return;
                 }
 
-                // Also kept in target so the servants that follow gather around this leader.
-                monsters[i].transform.position = target = GetSpawnPosition(player.position, 6.0f); // decide random spawnable position
+                // Also kept in leaderPos so the servants that follow gather around this leader.
+                monsters[i].transform.position = leaderPos = GetSpawnPosition(player.position, 6.0f); // decide random spawnable position
                 monsters[i].GetComponent<MonsterFSM>().AddToWorldAgain();
                 monsters[i].SetActive(true); // monster activate
 
@@ -486,7 +486,7 @@ public class Spawner : MonoBehaviour
                     break;
                 }
 
-                monsters[i].transform.position = GetDistancedSpawnPosition(target, spawnRadius);
+                monsters[i].transform.position = GetDistancedSpawnPosition(leaderPos, spawnRadius);
                 monsters[i].GetComponent<MonsterFSM>().AddToWorldAgain();
                 monsters[i].SetActive(true); // monster activate
 
@@ -508,7 +508,7 @@ public class Spawner : MonoBehaviour
 
         RaycastHit hit;
 
-        bool _getTemp = true;
+        bool searching = true;
 
         int failNum = 0;
 
@@ -521,7 +521,7 @@ public class Spawner : MonoBehaviour
             front = true;
         }
 
-        while (_getTemp)
+        while (searching)
         {
             float x = 0, z = 0;
 
@@ -553,7 +553,7 @@ public class Spawner : MonoBehaviour
             // Casts down from 5 units above the point to find out what the point stands on.
             if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit) && (hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall") && GameManager.instance.CalPeaceArea(point)) // find obstacle or wall by raycast
             {
-                _getTemp = false;
+                searching = false;
             }
 
             else
@@ -562,7 +562,7 @@ public class Spawner : MonoBehaviour
                 // after 12 of them the last point is returned as it is.
                 if (failNum > 10) // not found
                 {
-                    _getTemp = false;
+                    searching = false;
                     break;
                 }
 
@@ -580,11 +580,11 @@ public class Spawner : MonoBehaviour
 
         RaycastHit hit;
 
-        bool _getTemp = true;
+        bool searching = true;
 
         int failNum = 0;
 
-        while (_getTemp)
+        while (searching)
         {
             float x = Random.Range(center.x - _range, center.x + _range);
             float z = Random.Range(center.z - _range, center.z + _range);
@@ -601,7 +601,7 @@ public class Spawner : MonoBehaviour
 
             if (Physics.Raycast(point + (Vector3.up * 5), -transform.up, out hit) && (hit.collider.gameObject.tag != "Obstacle") && (hit.collider.gameObject.tag != "Wall") && GameManager.instance.CalPeaceArea(point)) // find obstacle or wall by raycast
             {
-                _getTemp = false;
+                searching = false;
             }
 
             else
@@ -610,7 +610,7 @@ public class Spawner : MonoBehaviour
                 if (failNum > 10) // not found
                 {
                     point = center;
-                    _getTemp = false;
+                    searching = false;
                     break;
                 }
 
@@ -657,10 +657,10 @@ public class Spawner : MonoBehaviour
 
                 //move connected named
 
-                for(int i=0;i<connectSpn.Count;i++)
+                for(int i=0;i<connectedSpawners.Count;i++)
                 {
                     // Sends connected spawners back to the origin once the named monster is dead.
-                    connectSpn[i].transform.position = Vector3.zero;
+                    connectedSpawners[i].transform.position = Vector3.zero;
                 }
             }
         }
@@ -674,9 +674,9 @@ public class Spawner : MonoBehaviour
             waitTimer = respawnDelay;
         }
 
-        if (rSetter != null)
+        if (randomSetter != null)
         {
-            rSetter.RandomSelect();
+            randomSetter.RandomSelect();
         } // random group spawner can
     }
 
@@ -686,16 +686,16 @@ public class Spawner : MonoBehaviour
     /// </summary>
     public void LinkReaction(LinkAction action, GameObject actor)
     {
-        float react = 0.0f;
+        float reactRange = 0.0f;
 
         switch(action)
         {
             case LinkAction.GroupAttack:
-                react = 4.5f;
+                reactRange = 4.5f;
                 break;
 
             case LinkAction.NamedGuard:
-                react = 10.0f;
+                reactRange = 10.0f;
                 break;
 
             case LinkAction.Avoid:
@@ -725,7 +725,7 @@ public class Spawner : MonoBehaviour
 
             float distance = GetDistance(monsters[i].transform.position, actor.transform.position);
 
-            if(distance > react)
+            if(distance > reactRange)
             {
                 continue;
             }
@@ -780,7 +780,7 @@ public class Spawner : MonoBehaviour
                 break;
 
             case SpawnType.Named:
-                if(spawnNamed)
+                if(namedAllSpawned)
                 {
                     return;
                 }
