@@ -111,33 +111,33 @@ public class SpawnPlayer : MonoBehaviour
         companions = new GameObject[spawnNumber];
 
         // Companions wait 10 units under the player until they are placed.
-        Vector3 InitPos = playerPos - Vector3.up * 10;
+        Vector3 waitPos = playerPos - Vector3.up * 10;
 
         // create companion objects from prefabs beginning
         for (int i = 0; i < spawnNumber; i++)
         {
             // Companions are objects already in the scene, not clones, so slot i is always
             // companionPlayers[i].
-            GameObject Mob = companionPlayers[i]; //돌아가면서 번호에 맞는 플레이어 생성시키낟.
+            GameObject companion = companionPlayers[i]; //돌아가면서 번호에 맞는 플레이어 생성시키낟.
 
-            Mob.GetComponent<PlayerParams>().LoadParams();
+            companion.GetComponent<PlayerParams>().LoadParams();
 
             // spawn select job player in map current transform.
-            Mob.transform.position = InitPos;
+            companion.transform.position = waitPos;
 
-            GameObject bodyObj = Instantiate(Resources.Load(Mob.GetComponent<PlayerParams>().body) as GameObject, Mob.transform.Find("pos").position, Mob.transform.rotation, Mob.transform);
+            GameObject bodyObj = Instantiate(Resources.Load(companion.GetComponent<PlayerParams>().body) as GameObject, companion.transform.Find("pos").position, companion.transform.rotation, companion.transform);
             bodyObj.GetComponent<SpriteRenderer>().color = ZoneManager.instance.nextZoneColor;
-            Mob.GetComponent<PlayerAni>().InitAnimator();
-            Mob.transform.GetComponent<PlayerParams>().bulletYOffset = bodyObj.GetComponent<AniEventControl>().yOffset;
+            companion.GetComponent<PlayerAni>().InitAnimator();
+            companion.transform.GetComponent<PlayerParams>().bulletYOffset = bodyObj.GetComponent<AniEventControl>().yOffset;
 
-            Mob.GetComponent<CompanionFSM>().Init();
+            companion.GetComponent<CompanionFSM>().Init();
 
-            Mob.GetComponent<CompanionFSM>().SetRespawnObj(gameObject, i); // monster's index and spawner object
+            companion.GetComponent<CompanionFSM>().SetRespawnObj(gameObject, i); // monster's index and spawner object
 
-            Mob.SetActive(false); // all companions exist in spawner object, but deactivated
+            companion.SetActive(false); // all companions exist in spawner object, but deactivated
 
-            companions[i] = Mob; // store arrray fix companions
-            GameManager.instance.AddNewCompanions(Mob);
+            companions[i] = companion; // store arrray fix companions
+            GameManager.instance.AddNewCompanions(companion);
         }
     }
 
@@ -168,13 +168,13 @@ public class SpawnPlayer : MonoBehaviour
     }
 
     // decide spawnable position to return vector3 value
-    Vector3 GetSpawnPosition(Vector3 center, int loc)
+    Vector3 GetSpawnPosition(Vector3 center, int slot)
     {
         // Offsets are 0.7 on x and z, so companions stand about 1 unit diagonally behind the
         // player.
         Vector3 point = center + new Vector3(0.7f, 0, -0.7f);
 
-        if(loc == 1)
+        if(slot == 1)
         {
             point = center + new Vector3(-0.7f, 0, -0.7f);
         }
