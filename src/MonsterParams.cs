@@ -76,10 +76,10 @@ public class MonsterParams : CharacterParams
 
         // A tens digit other than 1 or 2 picks 1 or 2 at random, since the int Range excludes its
         // max.
-        int k = (charPoint/10)%10;
-        if(k==1)
+        int atkTypeDigit = (charPoint/10)%10;
+        if(atkTypeDigit==1)
             atkType = 1;    // sharpType
-        else if(k==2)
+        else if(atkTypeDigit==2)
             atkType = 2;    // blunType
         else 
             atkType = Random.Range(1,3);
@@ -229,13 +229,13 @@ public class MonsterParams : CharacterParams
         return false;
     }
 
-    public int AttackValue(int playerDef, int playerEl, int playerElLev, int playerDT, float amReduce)
+    public int AttackValue(int playerDef, int playerEl, int playerElLev, int playerAtkType, float playerArmorReduce)
     {
         float reduce = 0;
         int atk = GetRandomAttack();
 
-        // amReduce is a fraction taken off before crits and defense.
-        atk = (int)(atk*(1-amReduce));
+        // playerArmorReduce is a fraction taken off before crits and defense.
+        atk = (int)(atk*(1-playerArmorReduce));
 
         // Range gives 1 to 99, so criticalRate 10 crits on rolls 1 to 9.
         int cri = Random.Range(1,100);
@@ -248,14 +248,14 @@ public class MonsterParams : CharacterParams
             atk = Mathf.CeilToInt(atk*1.5f);
             pHitState = 2;
             
-            if(atkType != playerDT)
+            if(atkType != playerAtkType)
                 reduce = playerDef*0.0025f;
             else     
                 reduce = playerDef*0.005f; 
         }
         else
         {
-            if(atkType != playerDT)
+            if(atkType != playerAtkType)
                 reduce = playerDef*0.005f; 
             else     
                 reduce = playerDef*0.01f;
