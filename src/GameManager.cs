@@ -90,9 +90,9 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    public void AddNoSpawnArea(NoSpawn _param)
+    public void AddNoSpawnArea(NoSpawn area)
     {
-        peaceAreas.Add(_param);
+        peaceAreas.Add(area);
     }
 
     /// <summary>
@@ -529,20 +529,20 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public GameObject SelectLowHp()
     {
-        float hpRat;
-        float temp;
+        float lowHpRate;
+        float hpRate;
         GameObject lowHp = mainPlayer;
 
-        hpRat = mainPlayer.GetComponent<PlayerParams>().GetHpRate();
+        lowHpRate = mainPlayer.GetComponent<PlayerParams>().GetHpRate();
 
         for (int i = 0; i < companions.Count; i++)
         {
             if(!companions[i].GetComponent<PlayerParams>().isDead)
             {
-                temp = companions[i].GetComponent<PlayerParams>().GetHpRate();
-                if(hpRat > temp)
+                hpRate = companions[i].GetComponent<PlayerParams>().GetHpRate();
+                if(lowHpRate > hpRate)
                 {
-                    hpRat = temp;
+                    lowHpRate = hpRate;
                     lowHp = companions[i];
                 }
             }
