@@ -73,11 +73,11 @@ public class DpsCalculator : MonoBehaviour {
 
     void CalPlayerDps()
     {
-        float temp = 0;
+        float sum = 0;
 
         for (int i = 0; i < pDams.Count; i++)
         {
-            temp += pDams[i];
+            sum += pDams[i];
         }
 
         // The raw list is cleared so each window counts damage only once.
@@ -87,27 +87,27 @@ public class DpsCalculator : MonoBehaviour {
         if (playerDPSs.Count >= 10)
             playerDPSs.RemoveAt(0);
 
-        playerDPSs.Add(temp);
+        playerDPSs.Add(sum);
 
-        temp = 0;
+        sum = 0;
         for (int i = 0; i < playerDPSs.Count; i++)
         {
-            temp += playerDPSs[i];
+            sum += playerDPSs[i];
         }
 
         // Never divides by zero, because a window was just added above.
-        playerDPS = temp / playerDPSs.Count;
+        playerDPS = sum / playerDPSs.Count;
 
         pDps.text = ((int)playerDPS).ToString();
     }
 
     void CalCompADps()
     {
-        float temp = 0;
+        float sum = 0;
 
         for (int i = 0; i < cADams.Count; i++)
         {
-            temp += cADams[i];
+            sum += cADams[i];
         }
 
         cADams.RemoveRange(0, cADams.Count);
@@ -115,26 +115,26 @@ public class DpsCalculator : MonoBehaviour {
         if (compADPSs.Count >= 10)
             compADPSs.RemoveAt(0);
 
-        compADPSs.Add(temp);
+        compADPSs.Add(sum);
 
-        temp = 0;
+        sum = 0;
         for (int i = 0; i < compADPSs.Count; i++)
         {
-            temp += compADPSs[i];
+            sum += compADPSs[i];
         }
 
-        compADPS = temp / compADPSs.Count;
+        compADPS = sum / compADPSs.Count;
 
         cADps.text = ((int)compADPS).ToString();
     }
 
     void CalCompBDps()
     {
-        float temp = 0;
+        float sum = 0;
 
         for (int i = 0; i < cBDams.Count; i++)
         {
-            temp += cBDams[i];
+            sum += cBDams[i];
         }
 
         cBDams.RemoveRange(0, cBDams.Count);
@@ -142,15 +142,15 @@ public class DpsCalculator : MonoBehaviour {
         if (compBDPSs.Count >= 10)
             compBDPSs.RemoveAt(0);
 
-        compBDPSs.Add(temp);
-        temp = 0;
+        compBDPSs.Add(sum);
+        sum = 0;
 
         for (int i = 0; i < compBDPSs.Count; i++)
         {
-            temp += compBDPSs[i];
+            sum += compBDPSs[i];
         }
 
-        compBDPS = temp / compBDPSs.Count;
+        compBDPS = sum / compBDPSs.Count;
 
         cBDps.text = ((int)compBDPS).ToString();
     }
