@@ -25,9 +25,9 @@ public class BillboardStart : MonoBehaviour {
 
         // This is the camera's looking direction with no follow lag; with height 6 and dist 6 it
         // is (0, -6, 6), tilted down by 45 degrees.
-        Vector3 vec = Vector3.zero - new Vector3(0f, Camera.main.GetComponent<CameraControl>().height, Camera.main.GetComponent<CameraControl>().dist * -1);
+        Vector3 viewDir = Vector3.zero - new Vector3(0f, Camera.main.GetComponent<CameraControl>().height, Camera.main.GetComponent<CameraControl>().dist * -1);
 
-        Quaternion q = Quaternion.LookRotation(vec);
+        Quaternion q = Quaternion.LookRotation(viewDir);
 
         // Other billboards copy this rotation in their Start, so it must be set before they spawn.
         GameManager.instance.billboardRot = q;

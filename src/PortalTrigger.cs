@@ -134,7 +134,7 @@ public class PortalTrigger : MonoBehaviour {
     void MoveSave()
     {
         int curID = ZoneManager.instance.curZoneID;
-        int enEa = ZoneManager.instance.curEntrance;
+        int curEntrance = ZoneManager.instance.curEntrance;
 
         if (nightPortal == NightPortal.NightPortal)
         {
@@ -145,6 +145,6 @@ public class PortalTrigger : MonoBehaviour {
             ZoneManager.instance.LoadPortalParamsFromCSV(curID, zParam, true);
         }
 
-        ZoneManager.instance.MoveScene(mainScene, zParam.nextScene, enEa, curID);
+        ZoneManager.instance.MoveScene(mainScene, zParam.nextScene, curEntrance, curID);
     }
 }

@@ -4,14 +4,14 @@ public class VisiblePointer : MonoBehaviour {
 
     public enum ShapeModel { Sphere, Cube };
     public ShapeModel sModel;
-    Color tColor = new Color(0, 0, 1, 0.5f);
+    Color markerColor = new Color(0, 0, 1, 0.5f);
     /// <summary>
     /// Draws a half-transparent blue marker in the Scene view only; the cube follows the object's
     /// full transform, the sphere only its position.
     /// </summary>
     void OnDrawGizmos()
     {
-        Gizmos.color = tColor;
+        Gizmos.color = markerColor;
 
         if (sModel == ShapeModel.Sphere)
         {
