@@ -74,7 +74,7 @@ public class MonsterFSM : MonoBehaviour
     GameObject effContainer;
     List<SkillMonsterA> allSkill = new List<SkillMonsterA>();
     int skillNum;
-    WaitForSeconds sDelay = new WaitForSeconds(0.5f);       // default delay
+    WaitForSeconds skillDelay = new WaitForSeconds(0.5f);       // default delay
     bool skillWait;
     bool firstTouch = true;
 
@@ -146,7 +146,7 @@ public class MonsterFSM : MonoBehaviour
         bodyRender.color = originColor;
 
         // initial state
-        ChangeState(State.Idle, 2);
+        ChangeState(State.Idle, MonsterAni.MOVE);
         waitPatrol = Random.Range(2f, 5f);
         GetPlayersPosition();
 
@@ -283,11 +283,11 @@ public class MonsterFSM : MonoBehaviour
     }
 
     // smart monster triggern
-    void CalSmart(float chp)
+    void CalSmart(float hpRate)
     {
         // Triggers one jump once HP falls below the given fraction; jumpPhase moves the threshold
         // to the next step so each threshold fires only once.
-        if ((float)myParams.curHp / (float)myParams.maxHp < chp)
+        if ((float)myParams.curHp / (float)myParams.maxHp < hpRate)
         {
             jumpPhase++;
             actionIcon.GetComponent<ActionIcon>().ShowActionIcon(ActionIcon.ActionList.Avoid, true);
@@ -312,7 +312,7 @@ public class MonsterFSM : MonoBehaviour
             // 0.1 seconds, e.g. with indurePoint 50 about half of all hits stagger them.
             if (Random.Range(0, 100) > indurePoint)
             {
-                ChangeState(State.Hit, 6);
+                ChangeState(State.Hit, MonsterAni.HIT);
                 hitTimer = 0.1f;     // hit state time duration
             }
 
@@ -359,7 +359,7 @@ public class MonsterFSM : MonoBehaviour
 
             if (isAvoid)
             {
-                ChangeState(State.Avoid, 2);
+                ChangeState(State.Avoid, MonsterAni.MOVE);
                 return;
             }
         }
@@ -383,7 +383,7 @@ public class MonsterFSM : MonoBehaviour
             {
                 // A miss only wakes idle or patrolling monsters, so an attack or chase in progress
                 // is not reset.
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
         }
         else
@@ -395,12 +395,12 @@ public class MonsterFSM : MonoBehaviour
                 {
                     if (currentState != State.Chase)
                     {
-                        ChangeState(State.Chase, 2);
+                        ChangeState(State.Chase, MonsterAni.MOVE);
                     }
                 }
                 else
                 {
-                    ChangeState(State.Hit, 6);
+                    ChangeState(State.Hit, MonsterAni.HIT);
                     hitTimer = 0.1f;     // hit state time duration
                 }
 
@@ -501,7 +501,7 @@ public class MonsterFSM : MonoBehaviour
             moveSpeed = mSpeedOri;
         }
 
-        ChangeState(State.Stun, 1);
+        ChangeState(State.Stun, MonsterAni.IDLE);
         // Only type 1 shows the stun particles; types 4 and 5 freeze the animation instead.
         // StunState restarts movement once stunDuration runs out.
         switch(ccType)
@@ -630,12 +630,12 @@ public class MonsterFSM : MonoBehaviour
         }
 
         // attack value
-        int tempValue = myParams.AttackValue(curPlayerParams.defense, curPlayerParams.element, curPlayerParams.elementLev
+        int totalDamage = myParams.AttackValue(curPlayerParams.defense, curPlayerParams.element, curPlayerParams.elementLev
             , curPlayerParams.atkType, curPlayerParams.armorReduce);
         myParams.pHitState = 0;             // 0 : normal, 1: critical hit (same as hit value), 2: cc attack
         // Total damage is split evenly over the hits of one attack, with each hit at least 1; 7
         // damage over 3 hits gives 2 per hit, so the remainder is dropped.
-        int hitValue = tempValue / atkCount;
+        int hitValue = totalDamage / atkCount;
         if (hitValue < 1) hitValue = 1;
 
         // default attack exist
@@ -741,7 +741,7 @@ public class MonsterFSM : MonoBehaviour
 
         // Dead state lets DeadState sink the corpse before the death effect and the return to the
         // pool.
-        ChangeState(State.Dead, 4);
+        ChangeState(State.Dead, MonsterAni.DEAD);
     }
 
     // return to pool
@@ -750,7 +750,7 @@ public class MonsterFSM : MonoBehaviour
         yield return deadDelay;
         // Resets to Idle before going back to the pool so a respawned monster does not keep the
         // Dead or NoState state.
-        ChangeState(State.Idle, 1);
+        ChangeState(State.Idle, MonsterAni.IDLE);
         myRespawnObj.GetComponent<Spawner>().RemoveMonster(spawnID);
     }
 
@@ -776,7 +776,7 @@ public class MonsterFSM : MonoBehaviour
     // set body color
     void SetBodyColor()
     {
-        ParticleSystem.MainModule hitColor = ccHitEffect.main;
+        ParticleSystem.MainModule ccHitMain = ccHitEffect.main;
 
         switch (myParams.curCcState)
         {
@@ -785,7 +785,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetColor("_Color", Color.white);
                 originColor = startOriginColor;
                 bodyRender.color = startOriginColor;
-                hitColor.startColor = Color.white;
+                ccHitMain.startColor = Color.white;
 
                 moveSpeed = mSpeedOri;
                 iceEffect.Stop();
@@ -795,7 +795,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetColor("_Color", Color.white);
                 originColor = startOriginColor;
                 bodyRender.color = startOriginColor;
-                hitColor.startColor = Color.white;
+                ccHitMain.startColor = Color.white;
 
                 moveSpeed = mSpeedOri;
                 break;
@@ -804,7 +804,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = poisonColor;
+                ccHitMain.startColor = poisonColor;
 
                 // Poison halves the current speed rather than the base speed, so calling this
                 // again with poison still active halves it again.
@@ -815,7 +815,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = burnColor;
+                ccHitMain.startColor = burnColor;
                 
                 moveSpeed = mSpeedOri;
                 break;
@@ -824,7 +824,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = coldColor;
+                ccHitMain.startColor = coldColor;
                 
                 moveSpeed = mSpeedOri;
 
@@ -835,7 +835,7 @@ public class MonsterFSM : MonoBehaviour
                 bodyRender.material.SetFloat("_EffectAmount", 0.9f);
                 originColor = Color.white;
                 bodyRender.color = Color.white;
-                hitColor.startColor = stoneColor;
+                ccHitMain.startColor = stoneColor;
                 
                 moveSpeed = mSpeedOri;
                 break;
@@ -936,7 +936,7 @@ public class MonsterFSM : MonoBehaviour
             else
             {
                 actionIcon.GetComponent<ActionIcon>().ShowActionIcon();
-                ChangeState(State.Patrol, 2);
+                ChangeState(State.Patrol, MonsterAni.MOVE);
             }
         }
     }
@@ -966,7 +966,7 @@ public class MonsterFSM : MonoBehaviour
         {
             if(curPlayerParams.isDead)
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
 
             // first default attack check
@@ -986,19 +986,19 @@ public class MonsterFSM : MonoBehaviour
                 // the monster actually attacks.
                 chaseDistance = chaseDistOrigin;
                 reChaseDistance = chaseDistOrigin + 2f;
-                ChangeState(State.Attack, 3);
+                ChangeState(State.Attack, MonsterAni.ATTACK);
                 GetComponentInChildren<AniEventControl>().sumM = 0;     // for default animation counting initial
                 attackTimer = 0f;
             }
             else
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
         }
         else if (dist < reChaseDistance)
         {
             MoveToDestination();
-            ChangeState(State.Chase, 2);
+            ChangeState(State.Chase, MonsterAni.MOVE);
         }
         else if (dist > reChaseDistance)
         {
@@ -1016,7 +1016,7 @@ public class MonsterFSM : MonoBehaviour
                 chaseDistance = chaseDistOrigin;
             }
 
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, MonsterAni.IDLE);
         }
     }
 
@@ -1028,7 +1028,7 @@ public class MonsterFSM : MonoBehaviour
             return false;
         }
 
-        // Only one skill can start per half second; WaitSkill clears the flag after sDelay.
+        // Only one skill can start per half second; WaitSkill clears the flag after skillDelay.
         if(skillWait)
         {
             return false;
@@ -1107,7 +1107,7 @@ public class MonsterFSM : MonoBehaviour
     // wait to use skill
     IEnumerator WaitSkill()
     {
-        yield return sDelay;
+        yield return skillDelay;
         skillWait = false;
     }
 
@@ -1136,7 +1136,7 @@ public class MonsterFSM : MonoBehaviour
                 allSkill[2].SkillPlay(_target);
                 break;
         }
-        ChangeState(State.Attack, 7);
+        ChangeState(State.Attack, MonsterAni.SKILLA);
     }
 
     // attack
@@ -1144,12 +1144,12 @@ public class MonsterFSM : MonoBehaviour
     {
         if(curPlayerParams.isDead)
         {
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, MonsterAni.IDLE);
             return;
         }
 
         ReferTarget();
-        ChangeState(State.Chase, 2);
+        ChangeState(State.Chase, MonsterAni.MOVE);
     }
 
     // hit motion
@@ -1161,11 +1161,11 @@ public class MonsterFSM : MonoBehaviour
             // default is chase
             if (monType != MonType.Gimic)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1190,7 +1190,7 @@ public class MonsterFSM : MonoBehaviour
 
             StartCoroutine("RemoveMeFromWorld");
             // NoState stops DeadState from running again and starting RemoveMeFromWorld twice.
-            ChangeState(State.NoState, 1);
+            ChangeState(State.NoState, MonsterAni.IDLE);
         }
     }
 
@@ -1206,11 +1206,11 @@ public class MonsterFSM : MonoBehaviour
             ShowStunEff(false);
             if (monType != MonType.Gimic)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1247,11 +1247,11 @@ public class MonsterFSM : MonoBehaviour
             moveSpeed = mSpeedOri;
             if (!curPlayerParams.isDead)
             {
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
             }
             else
             {
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
     }
@@ -1315,7 +1315,7 @@ public class MonsterFSM : MonoBehaviour
     // stop current action
     public void StopAction()
     {
-        ChangeState(State.NoState, 1);
+        ChangeState(State.NoState, MonsterAni.IDLE);
         chaseDistance = 0f;
     }
 
@@ -1513,7 +1513,7 @@ public class MonsterFSM : MonoBehaviour
                 waitPatrol = Random.Range(1f, 7f);
                 actionIcon.GetComponent<ActionIcon>().ShowActionIcon();
                 // 목적지 도착 후 wait time
-                ChangeState(State.Idle, 1);
+                ChangeState(State.Idle, MonsterAni.IDLE);
             }
         }
         else
@@ -1599,8 +1599,7 @@ public class MonsterFSM : MonoBehaviour
             // can't chase
             if (GetDistanceFromPlayer() < stableDist)
             {
-                Vector3 direction = transform.position - curPlayerParams.transform.position;
-                stableDir = direction;
+                stableDir = transform.position - curPlayerParams.transform.position;
             }
         }
         else if (agrType == 2)
@@ -1614,7 +1613,7 @@ public class MonsterFSM : MonoBehaviour
                 }
 
                 // change state
-                ChangeState(State.Chase, 2);
+                ChangeState(State.Chase, MonsterAni.MOVE);
                 return true;
             }
         }
@@ -1632,14 +1631,14 @@ public class MonsterFSM : MonoBehaviour
         GameObject curPlayer = null;
         // Start value 10 caps the search range and is also the result when no living target is
         // closer, so chase and aggression checks fail at that distance.
-        float temp = 10;
+        float nearestDist = 10;
         float dist;
         for (int i = 0; i < players.Count; i++)
         {
             dist = (Vector3.Distance(transform.position, players[i].transform.position));
-            if (temp > dist && !players[i].GetComponent<PlayerParams>().isDead)
+            if (nearestDist > dist && !players[i].GetComponent<PlayerParams>().isDead)
             {
-                temp = dist;
+                nearestDist = dist;
                 curPlayer = players[i].gameObject;
             }
         }
@@ -1647,7 +1646,7 @@ public class MonsterFSM : MonoBehaviour
         {
             curPlayerParams = curPlayer.GetComponent<PlayerParams>();
         }
-        return temp;
+        return nearestDist;
     }
 
     // flip sprite as state
@@ -1659,21 +1658,21 @@ public class MonsterFSM : MonoBehaviour
             return;
         }
 
-        Vector3 tempPos;
+        Vector3 facePoint;
         if (newState == State.Patrol)
         {
-            tempPos = rndPatrolPoint;
+            facePoint = rndPatrolPoint;
         }
         else if(newState == State.Avoid)
         {
-            tempPos = avoidPos;
+            facePoint = avoidPos;
         }
         else
         {
-            tempPos = curPlayerParams.transform.position;
+            facePoint = curPlayerParams.transform.position;
         }
-        aniDirX = tempPos.x - transform.position.x;
-        aniDirY = tempPos.z - transform.position.z;
+        aniDirX = facePoint.x - transform.position.x;
+        aniDirY = facePoint.z - transform.position.z;
 
         // Faces the sprite toward the movement or target point; the x distance and the z distance
         // are also handed to the animator as the direction.
