@@ -44,10 +44,10 @@ public class ClickLobyManager : MonoBehaviour
 
     void Awake()
     {
-        Vector2 displayRatio = new Vector2(Screen.width, Screen.height);
+        Vector2 screenSize = new Vector2(Screen.width, Screen.height);
         // A drag must cover more than one fourteenth of the longer screen side before it counts as
         // a swipe. On a 1920x1080 screen that is about 137 pixels.
-        minSwipeDist = Mathf.Max(displayRatio.x, displayRatio.y) / 14;
+        minSwipeDist = Mathf.Max(screenSize.x, screenSize.y) / 14;
 
         float crewHeight = crewSwipe.gameObject.GetComponent<BoxCollider>().size.y;
         // The crew list may scroll from heightBottomCrew, which is never assigned and so stays 0,
@@ -165,8 +165,8 @@ public class ClickLobyManager : MonoBehaviour
     /// </summary>
     bool CheckSwipe(Vector3 downPos, Vector3 curPos)
     {
-        var calc = ((Vector2)(curPos - downPos)).magnitude;
-        if (calc > minSwipeDist)
+        var swipeDist = ((Vector2)(curPos - downPos)).magnitude;
+        if (swipeDist > minSwipeDist)
         {            
             swipeBtnGuard = true;
             return true;
@@ -179,9 +179,9 @@ public class ClickLobyManager : MonoBehaviour
         //무전이 스와이프 중이면 이동 값 조정
         if(isCrewSwipe)
         {
-            var soldCrew = crewSwipe.parent.GetComponent<CrewControl>();
+            var crewControl = crewSwipe.parent.GetComponent<CrewControl>();
             // Scrolling is blocked while a crew spec is shown.
-            if (soldCrew.isSpec)
+            if (crewControl.isSpec)
                 return;
 
             Vector3 tempPos = crewSwipe.localPosition;
@@ -211,8 +211,8 @@ public class ClickLobyManager : MonoBehaviour
             // cleared.
             if (!selectMoveEnd)
             {
-                var parent = crewSwipe.parent.GetComponent<CrewControl>();
-                parent.ShowSpec(true);
+                var crewControl = crewSwipe.parent.GetComponent<CrewControl>();
+                crewControl.ShowSpec(true);
                 selectMoveEnd = true;
             }
                 
@@ -243,12 +243,12 @@ public class ClickLobyManager : MonoBehaviour
     void RunClick()
     {
         //체크하려는 좌표
-        Ray pos = Camera.main.ScreenPointToRay(Input.mousePosition);
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
         RaycastHit hit;
         // The return value is not checked. When nothing is hit, hit.collider stays null and the
         // tap does nothing.
-        Physics.Raycast(pos, out hit);
+        Physics.Raycast(ray, out hit);
 
         if (hit.collider != null)
         {
