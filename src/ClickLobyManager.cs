@@ -252,8 +252,6 @@ public class ClickLobyManager : MonoBehaviour
 
         if (hit.collider != null)
         {
-            Vector3 collPos = hit.point;
-
             //터치한게 UI 라면
             if (hit.collider.gameObject.tag == "UI")
             {
