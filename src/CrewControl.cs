@@ -381,15 +381,15 @@ public class CrewControl : MonoBehaviour {
 			requireRes.text = string.Empty;
 		}
 		else{
-			bool temB = SelectEnhanceZem(curEquipSlot.equipType);
-			int temTier = curEquipSlot.ItemReturn().tier;
+			bool isRedZem = SelectEnhanceZem(curEquipSlot.equipType);
+			int tier = curEquipSlot.ItemReturn().tier;
 			enhanceTxt.text = TextManager.instance.GetLocalText(126);
 			remainTxt.text = TextManager.instance.GetLocalText(171) + ": " + curEquipSlot.equipCap;
-			if(temB){
-				requireRes.text = requireRedS +": " + (curEquipSlot.itemLev * temTier).ToString();
+			if(isRedZem){
+				requireRes.text = requireRedS +": " + (curEquipSlot.itemLev * tier).ToString();
 			}
 			else{
-				requireRes.text = requireBlueS +": " + (curEquipSlot.itemLev * temTier).ToString();
+				requireRes.text = requireBlueS +": " + (curEquipSlot.itemLev * tier).ToString();
 			}
 
 		}
@@ -474,11 +474,11 @@ public class CrewControl : MonoBehaviour {
 	//--------------------------------------------------------------------------------------
 
 	public void SetEquipment(PlayerParams param){
-		int[] temID = param.EquipmentID;
-		int[] temExps = param.EquipmentExps;
-		int[] temCaps = param.EquipmentCaps;
-		int[] temStat = param.EquipmentStats;
-		if(temID.Length == 0){
+		int[] equipIds = param.EquipmentID;
+		int[] equipExps = param.EquipmentExps;
+		int[] equipCaps = param.EquipmentCaps;
+		int[] equipStats = param.EquipmentStats;
+		if(equipIds.Length == 0){
 			for(int i=0;i<AllSlot.Count;i++){
 				Slot cSlot = AllSlot[i].GetComponent<Slot>();
 				switch(i){
@@ -514,7 +514,7 @@ public class CrewControl : MonoBehaviour {
 			}
 		}
 		else{
-			for(int i=0;i<temID.Length;i++){
+			for(int i=0;i<equipIds.Length;i++){
 				if(i==1){
 					if(param.weaponSecond == ItemParams.ItemType.NotEquip){
 						AllSlot[1].SetActive(false);
@@ -529,10 +529,10 @@ public class CrewControl : MonoBehaviour {
 				Slot cSlot = AllSlot[i].GetComponent<Slot>();
 
 				if(i==7){
-					cSlot.InitEquipItem(true, temID[i], temExps[i], temCaps[i], temStat[i]);
+					cSlot.InitEquipItem(true, equipIds[i], equipExps[i], equipCaps[i], equipStats[i]);
 				}
 				else{
-					cSlot.InitEquipItem(false, temID[i], temExps[i], temCaps[i], temStat[i]);
+					cSlot.InitEquipItem(false, equipIds[i], equipExps[i], equipCaps[i], equipStats[i]);
 				}
 			}
 		}
@@ -594,8 +594,8 @@ public class CrewControl : MonoBehaviour {
 
 		int tier = curEquipSlot.ItemReturn().tier;
 		bool zemType = SelectEnhanceZem(curEquipSlot.equipType);
-		int check = ItemManager.instance.CheckEnhanceResource(zemType, tier * curEquipSlot.itemLev);
-		if(check == 1){
+		int lack = ItemManager.instance.CheckEnhanceResource(zemType, tier * curEquipSlot.itemLev);
+		if(lack == 1){
 			LobyPanel.instance.msgBox.GetComponent<MessageTool>().SetMessageBox(-3,0,0);
 			return;
 		}
