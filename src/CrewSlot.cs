@@ -23,7 +23,7 @@ public class CrewSlot : MonoBehaviour {
 	private bool isCrew = false;
 	private bool readyCrew = false;
 	private bool isLeader = false;
-	private bool firstRock = false;
+	private bool firstLock = false;
 
 	public Text crewName;
 	public Text jobName;
@@ -194,9 +194,9 @@ public class CrewSlot : MonoBehaviour {
 	}
 
 	public void SetEquipLoby(){
-		PlayerParams tem = gameObject.GetComponent<PlayerParams>();
-		ItemManager.instance.curEquipParam = tem;
-		crewControl.SetEquipment(tem);
+		PlayerParams crewParam = gameObject.GetComponent<PlayerParams>();
+		ItemManager.instance.curEquipParam = crewParam;
+		crewControl.SetEquipment(crewParam);
 	}
 	//-------------------------Utility-------------------------------------
 	public PlayerParams GetCurParam(){
@@ -231,7 +231,7 @@ public class CrewSlot : MonoBehaviour {
 		if(cLobyManager.CheckIsSwipe()){
 			return;
 		}
-		if(firstRock){
+		if(firstLock){
 			return;
 		}
 		if(!TutorialLoby.instance.CheckTutorial()){
@@ -239,7 +239,7 @@ public class CrewSlot : MonoBehaviour {
 				return;
 			}
 			else{
-				firstRock = true;
+				firstLock = true;
 			}
 		}
 
