@@ -77,17 +77,17 @@ public class HelpManager : MonoBehaviour {
 			// the new trailing levels appended, so earlier progress is not reset.
 			if(curHelp.Length < curHelpLev.Length){ 	//following additional ver. update
 
-				int[] temp = new int[curHelpLev.Length];
+				int[] grown = new int[curHelpLev.Length];
 
 				for(int i=0; i<curHelpLev.Length; i++){
 					if(i < curHelp.Length){
-						temp[i] = curHelp[i];
+						grown[i] = curHelp[i];
 					} else {
-						temp[i] = curHelpLev[i];
+						grown[i] = curHelpLev[i];
 					}
 				}
 
-				curHelp = temp;
+				curHelp = grown;
 
 			}
 
@@ -246,11 +246,11 @@ public class HelpManager : MonoBehaviour {
 			break;
 		}
 	                                                                                                     	
-		int[] temp = curHelp;
+		int[] helps = curHelp;
 		// A milestone is marked done by negating its level in the saved array, so CheckHelpArray
 		// skips it (negative) yet the original level stays recoverable; e.g. 9 becomes -9.
-		temp[waitStep] = curHelp[waitStep]*-1;
-		curHelp = temp;
+		helps[waitStep] = curHelp[waitStep]*-1;
+		curHelp = helps;
 
 		waitHelp = 0;
 		waitStep = 0;
