@@ -61,9 +61,9 @@ public class LobyPanel : MonoBehaviour {
   }
 
   void Start() {
-    float screenR = Screen.width / (float)Screen.height;
+    float screenRatio = Screen.width / (float)Screen.height;
     // A width-to-height ratio above 2:1 is treated as a notched screen.
-    if(screenR > 2f) {
+    if(screenRatio > 2f) {
       isNotch = true;
     }
 
@@ -261,10 +261,10 @@ public class LobyPanel : MonoBehaviour {
 
   public Transform GetSavePosition() {
     // Finds the map pointer whose portal belongs to the current zone.
-    int saveZ = ZoneManager.instance.curZoneID;
+    int curZone = ZoneManager.instance.curZoneID;
 
     for (int i = 0; i < mapPointers.Count; i++) {
-      if (saveZ == mapPointers[i].GetChild(0).GetComponent<PortalButton>().addZoneID) {
+      if (curZone == mapPointers[i].GetChild(0).GetComponent<PortalButton>().addZoneID) {
         return mapPointers[i].transform;
       }
     }
