@@ -109,13 +109,13 @@ public class MissionControl : MonoBehaviour {
 
         // Only the first mission of the client decides whether it is running; current missions
         // below 3000 are skipped.
-        int tempMid = cp.mids[0];
+        int firstMid = cp.mids[0];
 
         for (int c = 0; c < cMids.Length; c++) {
           if (cMids[c] < 3000) {
             continue;
           }
-          if (tempMid == cMids[c]) {
+          if (firstMid == cMids[c]) {
             SetTag(clients[i], 1);
             runClients.Add(1);
             isDisable = true;
@@ -146,14 +146,14 @@ public class MissionControl : MonoBehaviour {
   /// Tag num enables child num-1 of the first three children; num 0 hides all of them.
   /// </summary>
   void SetTag(GameObject target, int num) {
-    bool ischk = false;
+    bool isShown = false;
     for (int i = 0; i < 3; i++) {
       if (i == (num - 1)) {
-        ischk = true;
+        isShown = true;
       } else {
-        ischk = false;
+        isShown = false;
       }
-      target.transform.GetChild(i).GetComponent<Image>().enabled = ischk;
+      target.transform.GetChild(i).GetComponent<Image>().enabled = isShown;
 
     }
   }
