@@ -97,9 +97,9 @@ public class MissionPanel : MonoBehaviour {
             } else {
               // amount is what remains, so progress is max minus remaining, e.g. max 10 and amount
               // 3 shows "7/10".
-              int curV = mParam.maxAmount - mParam.amount;
+              int doneAmount = mParam.maxAmount - mParam.amount;
               mButtons[i].GetComponentInChildren<Text>().color = Color.white;
-              mButtons[i].GetComponentInChildren<Text>().text = mParam.mName + " (" + curV + "/" + mParam.maxAmount + ")";
+              mButtons[i].GetComponentInChildren<Text>().text = mParam.mName + " (" + doneAmount + "/" + mParam.maxAmount + ")";
             }
           }
         } else {
