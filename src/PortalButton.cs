@@ -178,10 +178,10 @@ public class PortalButton : MonoBehaviour {
     void MoveSave()
     {
         int curID = ZoneManager.instance.curZoneID;
-        int enEa = ZoneManager.instance.curEntrance;
+        int curEntrance = ZoneManager.instance.curEntrance;
 
         ZoneManager.instance.LoadPortalParamsFromCSV(curID, zParam, true);
-        ZoneManager.instance.MoveScene(mainScene, zParam.nextScene, enEa, curID);
+        ZoneManager.instance.MoveScene(mainScene, zParam.nextScene, curEntrance, curID);
     }
 
     private void OnMouseUp()
