@@ -15,7 +15,7 @@ public class PlayerPanel : MonoBehaviour
     Vector3 addCompanionAPos;
     Vector3 addCompanionBPos;
 
-    Vector3 tmpSize = Vector3.one;
+    Vector3 flipScale = Vector3.one;
 
     PlayerTab.PlayerType curType;
 
@@ -24,19 +24,19 @@ public class PlayerPanel : MonoBehaviour
 
     private void Awake()
     {
-        // tmpSize is (1,-1,1), so the add panel is drawn flipped upside down for companion B.
-        tmpSize.y *= -1f;
+        // flipScale is (1,-1,1), so the add panel is drawn flipped upside down for companion B.
+        flipScale.y *= -1f;
         equipOrigin = panelBase.transform.localPosition;
         InitEquipPanel();
 
         // Child 1 and 2 must carry MovePanel with activePos set; the add panel heights come from
         // their y values.
-        Vector3 sA = transform.GetChild(1).GetComponent<MovePanel>().activePos;
-        Vector3 sB = transform.GetChild(2).GetComponent<MovePanel>().activePos;
+        Vector3 activeA = transform.GetChild(1).GetComponent<MovePanel>().activePos;
+        Vector3 activeB = transform.GetChild(2).GetComponent<MovePanel>().activePos;
 
         addLeaderPos = new Vector3(panelAdd.transform.localPosition.x, posLeader.y + 40f, 0f);
-        addCompanionAPos = new Vector3(panelAdd.transform.localPosition.x, sA.y - 20f, 0f);
-        addCompanionBPos = new Vector3(panelAdd.transform.localPosition.x, sB.y + 60f, 0f);
+        addCompanionAPos = new Vector3(panelAdd.transform.localPosition.x, activeA.y - 20f, 0f);
+        addCompanionBPos = new Vector3(panelAdd.transform.localPosition.x, activeB.y + 60f, 0f);
     }
 
     // Start is called before the first frame update
@@ -87,7 +87,7 @@ public class PlayerPanel : MonoBehaviour
                 break;
             case PlayerTab.PlayerType.CompanionB:
                 panelAdd.localPosition = addCompanionBPos;
-                panelAdd.localScale = tmpSize;
+                panelAdd.localScale = flipScale;
                 break;
         }
 
