@@ -203,28 +203,28 @@ public class SkillSlot : MonoBehaviour
         {
             // Attack skills prefer the focused enemy and only then search for a target with 4f
             // passed to SelectSkillTarget; with no target a message is shown and nothing is cast.
-            var tempTarget = GameManager.instance.focusEnemy;
+            var target = GameManager.instance.focusEnemy;
 
-            if (tempTarget == null)
+            if (target == null)
             {
-                tempTarget = GameManager.instance.SelectSkillTarget(4f);
+                target = GameManager.instance.SelectSkillTarget(4f);
             }
 
             if (playerType == PlayerType.MainPlayer)
             {
-                if (tempTarget == null)
+                if (target == null)
                     UIManager.instance.ShowMessage(1);
                 else
-                    player.GetComponent<PlayerFSM>().SelectSkillAttack(myparam, num, tempTarget);
+                    player.GetComponent<PlayerFSM>().SelectSkillAttack(myparam, num, target);
             }
             else
             {
-                if (tempTarget == null)
+                if (target == null)
                 {
                     UIManager.instance.ShowMessage(1);
                 }
                 else
-                    player.GetComponent<CompanionFSM>().SelectSkillAttack(myparam, num, tempTarget);
+                    player.GetComponent<CompanionFSM>().SelectSkillAttack(myparam, num, target);
             }
         }
     }
@@ -400,14 +400,14 @@ public class SkillSlot : MonoBehaviour
         }
         else
         {
-            var temp = autoTimer * 2f;
-            if(temp > 1f)
+            var alpha = autoTimer * 2f;
+            if(alpha > 1f)
             {
-                autoFrame.a = temp - 1f;
+                autoFrame.a = alpha - 1f;
             }
             else
             {
-                autoFrame.a = 1f - temp;
+                autoFrame.a = 1f - alpha;
             }
             selectImg.color = autoFrame;
             autoTimer -= Time.deltaTime;
