@@ -151,15 +151,15 @@ public class SkillGroup : MonoBehaviour
             return;
         }
 
-        PlayerFSM _FSM = player.GetComponent<PlayerFSM>();
+        PlayerFSM playerFsm = player.GetComponent<PlayerFSM>();
         // The action button always fires auto skills, whether the toggle is on or not, before the
         // state check below.
         ActionAuto();
 
         // No new attack while an attack wait or cast is running, though the skills above have
         // already fired.
-        if (_FSM.currentState == PlayerFSM.State.AttackWait ||
-            _FSM.currentState == PlayerFSM.State.Casting)
+        if (playerFsm.currentState == PlayerFSM.State.AttackWait ||
+            playerFsm.currentState == PlayerFSM.State.Casting)
         {
             return;
         }
