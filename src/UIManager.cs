@@ -95,16 +95,16 @@ public class UIManager : MonoBehaviour
         txtNoPortion = TextManager.instance.GetLocalText(102);
         txtNoAuto = TextManager.instance.GetLocalText(180);
     }
-    public void ShowMessage(int nid, int amout, int tType)
+    public void ShowMessage(int nid, int amount, int tType)
     {
         if (nid == 0)
             txtMessage.text = TextManager.instance.GetLocalText(158);//값이 없으면 출력 텍스트
         else
-            txtMessage.text = TextManager.instance.GetItemMessage(nid, amout, tType);
+            txtMessage.text = TextManager.instance.GetItemMessage(nid, amount, tType);
 
         txtMessage.GetComponent<NoticeControl>().RunMessageText(false);
     }
-    public void ShowMessage(int nid, int amout, MsgType mType) { ShowMessage(nid, amout, (int)mType); }
+    public void ShowMessage(int nid, int amount, MsgType mType) { ShowMessage(nid, amount, (int)mType); }
     public void ShowMessage(ItemParams param)//아이템정보 전송
     {
         txtMessage.text = TextManager.instance.GetItemMessage(param);
