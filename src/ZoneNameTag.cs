@@ -14,9 +14,9 @@ public class ZoneNameTag : MonoBehaviour
     {
         nameZone = GetComponent<Text>();
         //최초에는 존재하지 않게한다.
-        Color cor = nameZone.color;
-        cor.a = 0;
-        nameZone.color = cor;
+        Color color = nameZone.color;
+        color.a = 0;
+        nameZone.color = color;
     }
     public void InitNameTag(string _name)
     {
