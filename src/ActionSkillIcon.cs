@@ -51,29 +51,29 @@ public class ActionSkillIcon : MonoBehaviour
         }
     }
 
-    public void InitSkillActionIcon(int num, int id, int _name)
+    public void InitSkillActionIcon(int num, int id, int nameIndex)
     {
         switch (num)
         {
             case 1:
                 ids[0] = id;
-                skillA = TextManager.instance.GetLocalText(_name);
+                skillA = TextManager.instance.GetLocalText(nameIndex);
                 break;
             case 2:
                 ids[1] = id;
-                skillB = TextManager.instance.GetLocalText(_name);
+                skillB = TextManager.instance.GetLocalText(nameIndex);
                 break;
             case 3:
                 ids[2] = id;
-                skillC = TextManager.instance.GetLocalText(_name);
+                skillC = TextManager.instance.GetLocalText(nameIndex);
                 break;
             case 4:
                 ids[3] = id;
-                skillD = TextManager.instance.GetLocalText(_name);
+                skillD = TextManager.instance.GetLocalText(nameIndex);
                 break;
             case 5:
                 ids[4] = id;
-                skillE = TextManager.instance.GetLocalText(_name);
+                skillE = TextManager.instance.GetLocalText(nameIndex);
                 break;
         }
     }
