@@ -346,8 +346,7 @@ public class SkillSlot : MonoBehaviour
         skillTimer -= Time.deltaTime;
         // Fill is the remaining fraction, e.g. 1.5s left of a 6s cooldown gives 0.25; coolTime of
         // 0 would divide by zero here.
-        var view = skillTimer / coolTime;
-        coolImage.fillAmount = view;
+        coolImage.fillAmount = skillTimer / coolTime;
 
         // The cooldown ends only once the timer goes below zero, and autoLock is cleared again so
         // auto-cast can resume.
