@@ -554,13 +554,13 @@ public class CrewControl : MonoBehaviour {
 
 	//----------------------------------------------------------------------------------------
 	private bool SelectEnhanceZem(Slot.EquipType type){	//true = RedZem, false = BlueZem
-		bool zemType = false;
+		bool isRedZem = false;
 		switch(type){
 		case Slot.EquipType.WeaponFirst:
-			zemType = true;
+			isRedZem = true;
 			break;
 		case Slot.EquipType.WeaponSecond:
-			zemType = true;
+			isRedZem = true;
 			break;
 		case Slot.EquipType.Head:
 			break;
@@ -571,13 +571,13 @@ public class CrewControl : MonoBehaviour {
 		case Slot.EquipType.Boots:
 			break;
 		case Slot.EquipType.Necklace:
-			zemType = true;
+			isRedZem = true;
 			break;
 		case Slot.EquipType.Ring:
-			zemType = true;
+			isRedZem = true;
 			break;
 		}
-		return zemType;
+		return isRedZem;
 	}
 
 	public void EnhanceItem(){
@@ -593,8 +593,8 @@ public class CrewControl : MonoBehaviour {
 		StartCoroutine("WaitRelax");
 
 		int tier = curEquipSlot.ItemReturn().tier;
-		bool zemType = SelectEnhanceZem(curEquipSlot.equipType);
-		int lack = ItemManager.instance.CheckEnhanceResource(zemType, tier * curEquipSlot.itemLev);
+		bool isRedZem = SelectEnhanceZem(curEquipSlot.equipType);
+		int lack = ItemManager.instance.CheckEnhanceResource(isRedZem, tier * curEquipSlot.itemLev);
 		if(lack == 1){
 			LobyPanel.instance.msgBox.GetComponent<MessageTool>().SetMessageBox(-3,0,0);
 			return;
