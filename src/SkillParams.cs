@@ -10,7 +10,7 @@ public class SkillParams : MonoBehaviour
     public int nameIndex;         //스킬명 인덱스(로컬라이저용)
     public int cmtIndex;          //스킬설명 인덱스(로컬라이저용)
     public int type;              //스킬 타입 1 전투형 , 2 버프형
-    public static class SkillType { public const int Skill = 2; }  //type 비교용: 버프형(2)
+    public static class SkillType { public const int Buff = 2; }  //type 비교용: 버프형(2)
     public int typePart;          //버프 파트 1 회복 , 2 손상
     public int typeDetail;        //버프 속성(스펙 참조)
     public int castTime;          //스킬 캐스팅 시간(0.01초)

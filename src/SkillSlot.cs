@@ -195,7 +195,7 @@ public class SkillSlot : MonoBehaviour
             return;
         }
 
-        if (myparam.type == SkillParams.SkillType.Skill)
+        if (myparam.type == SkillParams.SkillType.Buff)
         {
             ActiveSelectSkill(player);
         }
@@ -235,7 +235,7 @@ public class SkillSlot : MonoBehaviour
     /// </summary>
     public void ActiveSelectSkill(GameObject target)
     {
-        if (myparam.type == SkillParams.SkillType.Skill)
+        if (myparam.type == SkillParams.SkillType.Buff)
         {
             if (playerType == PlayerType.MainPlayer)
                 player.GetComponent<PlayerFSM>().SelectSkillBuff(myparam, num, target);
@@ -285,7 +285,7 @@ public class SkillSlot : MonoBehaviour
         // autoLock is raised before dispatch so repeated calls cannot queue the same skill twice;
         // SetCoolTime and the end of the cooldown clear it.
         myparam.autoLock = true;
-        if (myparam.type == SkillParams.SkillType.Skill)
+        if (myparam.type == SkillParams.SkillType.Buff)
         {
             if (playerType == PlayerType.MainPlayer)
                 player.GetComponent<PlayerFSM>().AutoSkillBuff(myparam, num);
