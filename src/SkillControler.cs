@@ -109,7 +109,7 @@ public class SkillControler : MonoBehaviour
 				SkillAdd = AddCCState;
 			}
 		}
-		else if(mySParams.type == 2)		////--------------- active buff skill init
+		else if(mySParams.type == SkillParams.SkillType.Buff)		////--------------- active buff skill init
 		{
 			if(mySParams.typePart == 1)						//-----heal
 			{
@@ -151,7 +151,7 @@ public class SkillControler : MonoBehaviour
 		// effect is expected to call PlayAttack or PlayLocalAttack back.
 		if(mySParams.prefab != string.Empty)
 		{
-			if(mySParams.type == 2)						//-----skill for player
+			if(mySParams.type == SkillParams.SkillType.Buff)						//-----skill for player
 			{
 				if(mySParams.typePart == 1)				//-----buff skill for all player
 				{
@@ -222,7 +222,7 @@ public class SkillControler : MonoBehaviour
 		}
 		else											//-----no effect skill
 		{
-			if(mySParams.type == 2)						//-----skill for player
+			if(mySParams.type == SkillParams.SkillType.Buff)						//-----skill for player
 			{
 				
 			}
@@ -279,7 +279,7 @@ public class SkillControler : MonoBehaviour
 			curMonParam = target.GetComponent<MonsterParams>();
 			AttackCalculrate();
 			break;
-		case 2:		//-----buff
+		case SkillParams.SkillType.Buff:		//-----buff
 			curTarget = target;
 			curTargetParams = target.GetComponent<PlayerParams>();
 			BuffCalculrate();

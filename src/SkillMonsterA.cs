@@ -121,7 +121,7 @@ public class SkillMonsterA : MonoBehaviour
                 enemyParam = target.GetComponent<PlayerParams>();
                 AttackCalculrate();
                 break;
-            case 2:         //버프형 스킬 발동
+            case SkillParams.SkillType.Buff:         //버프형 스킬 발동
                 curTarget = target;
                 targetParam = target.GetComponent<MonsterParams>();
                 BuffCalculrate();
@@ -148,7 +148,7 @@ public class SkillMonsterA : MonoBehaviour
         if (mySParams.prefab != string.Empty)       //이펙트가 있는 경우 이펙트 출현
         {
             //전용 이펙트(버프)
-            if (mySParams.type == 2)
+            if (mySParams.type == SkillParams.SkillType.Buff)
             {
                 myEffect.GetComponent<SkillAction>().RunBuffEffect(targets);
             }
@@ -432,7 +432,7 @@ public class SkillMonsterA : MonoBehaviour
         {
             StartCoroutine("WaitCoolTime");
         }
-        else if (mySParams.type == 2)
+        else if (mySParams.type == SkillParams.SkillType.Buff)
         {
             if (mySParams.typePart == 3)
             {
