@@ -76,7 +76,7 @@ public class CastController : MonoBehaviour
         else if (num == -3)
             sType = 8;
         else
-            sType = (int)(num % 3);
+            sType = num % 3;
 
         // timer counts down from castTime; the bar scale is the elapsed fraction, so a zero time
         // fires on the next frame.
