@@ -395,7 +395,7 @@ public class BulletAction : MonoBehaviour {
         // Each summon gets its own speed, 0.7 to 1.5 times moveSpeed, so several summons chasing
         // the same enemy spread apart.
         float tmpMoveS = Random.Range(moveSpeed * 0.7f, moveSpeed * 1.5f);
-        float surchTimer = 0f;
+        float searchTimer = 0f;
         float rotAdditive = 1f;
         float rotTimer = 0f;
 
@@ -404,13 +404,13 @@ public class BulletAction : MonoBehaviour {
             // The summon looks for a new enemy around its owner every 0.5 s rather than every
             // step. While none is found it eases toward summonPos and faces the direction the
             // owner faces.
-            if(surchTimer <= 0f)
+            if(searchTimer <= 0f)
             {
                 sTarget = GameManager.instance.SelectSummonTarget(target, 4f);
-                surchTimer = 0.5f;
+                searchTimer = 0.5f;
             } else
             {
-                surchTimer -= Time.deltaTime;
+                searchTimer -= Time.deltaTime;
             }
 
             if(sTarget == null)
@@ -463,7 +463,7 @@ public class BulletAction : MonoBehaviour {
                         // once.
                         yield return delaySAttack;
 
-                        surchTimer = 0f;
+                        searchTimer = 0f;
                         continue;
                     }
                     multyHitEff[0].transform.position = transform.position;
@@ -1036,18 +1036,18 @@ public class BulletAction : MonoBehaviour {
         {
             // With no target, the bullet flies 3 units in its randomised direction, then looks for
             // the nearest enemy within 3 units.
-            StartCoroutine(SurchTarget(3f));
+            StartCoroutine(SearchTarget(3f));
         }
     }
 
-    private IEnumerator SurchTarget(float dist)
+    private IEnumerator SearchTarget(float dist)
     {
-        Vector3 tmpPass = transform.position + transform.forward * dist;
+        Vector3 passPoint = transform.position + transform.forward * dist;
 
         while (fire)
         {
             // 이동처리
-            float fDistance = Vector3.Distance(transform.position, tmpPass);
+            float fDistance = Vector3.Distance(transform.position, passPoint);
 
             if (fDistance > actionRange)
             {

@@ -488,15 +488,15 @@ public class BulletIntercept : MonoBehaviour
             StartCoroutine("FollowTarget");
         }
         else
-            StartCoroutine(SurchTarget(distance));
+            StartCoroutine(SearchTarget(distance));
     }
 
-    IEnumerator SurchTarget(float dist)
+    IEnumerator SearchTarget(float dist)
     {
-        Vector3 tmpPass = transform.position + transform.forward * dist;
+        Vector3 passPoint = transform.position + transform.forward * dist;
         while (fire)
         {
-            float fDistance = Vector3.Distance(transform.position, tmpPass);
+            float fDistance = Vector3.Distance(transform.position, passPoint);
             if (fDistance > actionRange)
             {
                 transform.Translate(Vector3.forward * moveSpeed * Time.deltaTime);
