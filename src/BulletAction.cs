@@ -151,9 +151,9 @@ public class BulletAction : MonoBehaviour {
                 // is still set is passed over when a target is assigned.
                 for (int i = 0; i < 6; i++)
                 {
-                    GameObject tmp = Instantiate(interceptor, effContainer);
-                    tmp.GetComponent<BulletIntercept>().InitActor(order);
-                    interceptors.Add(tmp);
+                    GameObject clone = Instantiate(interceptor, effContainer);
+                    clone.GetComponent<BulletIntercept>().InitActor(order);
+                    interceptors.Add(clone);
                 }
                 break;
 
@@ -161,9 +161,9 @@ public class BulletAction : MonoBehaviour {
                 moveAction = InterceptAroundCal;
                 for (int i = 0; i < 6; i++)
                 {
-                    GameObject tmp = Instantiate(interceptor, effContainer);
-                    tmp.GetComponent<BulletIntercept>().InitActor(order);
-                    interceptors.Add(tmp);
+                    GameObject clone = Instantiate(interceptor, effContainer);
+                    clone.GetComponent<BulletIntercept>().InitActor(order);
+                    interceptors.Add(clone);
                 }
                 break;
 
@@ -394,7 +394,7 @@ public class BulletAction : MonoBehaviour {
     {
         // Each summon gets its own speed, 0.7 to 1.5 times moveSpeed, so several summons chasing
         // the same enemy spread apart.
-        float tmpMoveS = Random.Range(moveSpeed * 0.7f, moveSpeed * 1.5f);
+        float summonSpeed = Random.Range(moveSpeed * 0.7f, moveSpeed * 1.5f);
         float searchTimer = 0f;
         float rotAdditive = 1f;
         float rotTimer = 0f;
@@ -453,7 +453,7 @@ public class BulletAction : MonoBehaviour {
 
                 if (fDistance > actionRange)
                 {
-                    transform.Translate(Vector3.forward * tmpMoveS * Time.deltaTime);
+                    transform.Translate(Vector3.forward * summonSpeed * Time.deltaTime);
                 }
                 else
                 {
@@ -577,7 +577,7 @@ public class BulletAction : MonoBehaviour {
     IEnumerator InterceptTarget()
     {
         // 요격 주기 타이머
-        float piercingTimer = 0;
+        float interceptTimer = 0;
         List<GameObject> iTargets = new List<GameObject>();
 
         while (fire)
@@ -589,9 +589,9 @@ public class BulletAction : MonoBehaviour {
                 break;
             }
 
-            if (piercingTimer > 0.5f)
+            if (interceptTimer > 0.5f)
             {
-                piercingTimer = 0;
+                interceptTimer = 0;
                 int iNum = 0;
                 iTargets = GameManager.instance.SelectInterceptTargets(gameObject, 4f);
                 if (iTargets.Count != 0)
@@ -627,7 +627,7 @@ public class BulletAction : MonoBehaviour {
             }
             else
             {
-                piercingTimer += Time.deltaTime;
+                interceptTimer += Time.deltaTime;
             }
 
             // 이동처리
@@ -739,7 +739,7 @@ public class BulletAction : MonoBehaviour {
         float attackTimer = 0;
         List<GameObject> iTargets = new List<GameObject>();
 
-        float tmpLoop = loopTimer;
+        float timeLeft = loopTimer;
 
         while (fire)
         {
@@ -794,16 +794,16 @@ public class BulletAction : MonoBehaviour {
             }
 
             // 움직임 계산
-            tmpLoop -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if(tmpLoop > 0)
+            if(timeLeft > 0)
             {
                 Vector3 pos = transform.position;
                 // The bullet circles the target's position with radius 0.75 at 3 radians per
                 // second, about one turn every 2.1 s, until loopTimer runs out. Its y is left
                 // unchanged.
-                pos.x = 0.75f * Mathf.Sin(tmpLoop * 3f + actorDiff) + target.transform.position.x;
-                pos.z = 0.75f * Mathf.Cos(tmpLoop * 3f + actorDiff) + target.transform.position.z;
+                pos.x = 0.75f * Mathf.Sin(timeLeft * 3f + actorDiff) + target.transform.position.x;
+                pos.z = 0.75f * Mathf.Cos(timeLeft * 3f + actorDiff) + target.transform.position.z;
 
                 // 위치에 위치를 새로운 포지션으로 update
                 transform.position = pos;
@@ -824,13 +824,13 @@ public class BulletAction : MonoBehaviour {
     // << 소환 >>
     private IEnumerator SummonFollowTarget()
     {
-        float tmpLoop = loopTimer;
+        float timeLeft = loopTimer;
 
         while (summon)
         {
-            tmpLoop -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if (tmpLoop > 0)
+            if (timeLeft > 0)
             {
                 // summonPos only follows the owner while there is no enemy, so the summon keeps
                 // its slot while idle.
