@@ -343,7 +343,7 @@ public class BulletIntercept : MonoBehaviour
 
     IEnumerator InterceptTarget()
     {
-        float piercingTimer = 0f;
+        float interceptTimer = 0f;
         List<GameObject> iTargets = new List<GameObject>();
 
         while (fire)
@@ -355,33 +355,33 @@ public class BulletIntercept : MonoBehaviour
                 break;
             }
 
-            if (piercingTimer > 0.5f)
+            if (interceptTimer > 0.5f)
             {
-                piercingTimer = 0f;
-                int t = 0;
-                // At most 3 targets are used. t counts down, so targets are given from the last
-                // chosen one backward; if the list is empty, t becomes -1 and iTargets[-1] throws.
+                interceptTimer = 0f;
+                int remaining = 0;
+                // At most 3 targets are used. remaining counts down, so targets are given from the last
+                // chosen one backward; if the list is empty, it becomes -1 and iTargets[-1] throws.
                 iTargets = GameManager.instance.SelectChainTarget(gameObject, 3f);
                 if (iTargets.Count > 3)
-                    t = 3;
+                    remaining = 3;
                 else
-                    t = iTargets.Count;
+                    remaining = iTargets.Count;
 
-                // Interceptors that are still firing are skipped, so fewer than t shots may launch
+                // Interceptors that are still firing are skipped, so fewer shots than that may launch
                 // when the pool is busy.
                 for(int i = 0; i < interceptors.Count; i++)
                 {
                     if (interceptors[i].GetComponent<BulletAction>().fire)
                         continue;
 
-                    t -= 1;
+                    remaining -= 1;
                     interceptors[i].transform.position = transform.position;
-                    interceptors[i].GetComponent<BulletAction>().RunAction(iTargets[t], 0, false);
-                    if (t == 0)
+                    interceptors[i].GetComponent<BulletAction>().RunAction(iTargets[remaining], 0, false);
+                    if (remaining == 0)
                         break;
                 }
             }
-            else piercingTimer += Time.deltaTime;
+            else interceptTimer += Time.deltaTime;
 
             float fDistance = Vector3.Distance(transform.position, targetPos);
             if (fDistance > actionRange)
