@@ -299,8 +299,7 @@ public class BulletAction : MonoBehaviour {
                 Quaternion newRot = Quaternion.LookRotation(dir);
                 // The steering updates about every 0.1 s, and each update adds rotWeight to
                 // rotAdditive, so the turn rate grows the longer the bullet has been chasing.
-                Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = rot;
+                transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -431,8 +430,7 @@ public class BulletAction : MonoBehaviour {
                         dir = target.GetComponent<CompanionFSM>().GetPlayerDir();
                     }
                     Quaternion newRot = Quaternion.LookRotation(dir);
-                    Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                    transform.rotation = rot;
+                    transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 }
             } else
             {
@@ -442,8 +440,7 @@ public class BulletAction : MonoBehaviour {
                     rotTimer = 0f;
                     Vector3 dir = sTarget.transform.GetChild(1).position - transform.GetChild(0).position;
                     Quaternion newRot = Quaternion.LookRotation(dir);
-                    Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                    transform.rotation = rot;
+                    transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                     rotAdditive += rotWeight;
                 }
                 rotTimer += Time.deltaTime;
@@ -499,8 +496,7 @@ public class BulletAction : MonoBehaviour {
                 rotTimer = 0f;
                 Vector3 dir = GetStartDirPos();
                 Quaternion newRot = Quaternion.LookRotation(dir);
-                Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = rot;
+                transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -955,8 +951,7 @@ public class BulletAction : MonoBehaviour {
         }
         // The bullet first points away from the target (targetDir * -1) and is then fanned
         // sideways. FollowTarget then steers it back, so it flies out in a curve before homing in.
-        Quaternion rot = Quaternion.LookRotation(targetDir * -1f) * Quaternion.Euler(0, difAngles[actorNum], 0);
-        transform.rotation = rot;        
+        transform.rotation = Quaternion.LookRotation(targetDir * -1f) * Quaternion.Euler(0, difAngles[actorNum], 0);
 
         // pos에서 타겟 좌표로 이동하기
         StartCoroutine("FollowTarget");

@@ -177,8 +177,7 @@ public class BulletIntercept : MonoBehaviour
                 rotTimer = 0f;
                 Vector3 targetDir = GetStartDir();
                 Quaternion lookRotation = Quaternion.LookRotation(targetDir);
-                Quaternion smothTurn = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = smothTurn;
+                transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -274,8 +273,7 @@ public class BulletIntercept : MonoBehaviour
                 rotTimer = 0f;
                 Vector3 targetDir = GetStartDirPos();
                 Quaternion lookRotation = Quaternion.LookRotation(targetDir);
-                Quaternion smothTurn = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive* Time.deltaTime);
-                transform.rotation = smothTurn;
+                transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive* Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -438,9 +436,7 @@ public class BulletIntercept : MonoBehaviour
 
         // The base heading faces away from the target, then the fan angle is added, so bullets
         // leave backward and spread out before homing in.
-        Quaternion lookRotat = Quaternion.LookRotation(lookDir * -1) * Quaternion.Euler(0, difAngles[actorNum], 0);
-
-        transform.rotation = lookRotat;
+        transform.rotation = Quaternion.LookRotation(lookDir * -1) * Quaternion.Euler(0, difAngles[actorNum], 0);
 
         StartCoroutine("FollowTarget");
     }
