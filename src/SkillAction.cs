@@ -96,14 +96,14 @@ public class SkillAction : MonoBehaviour {
     // The pool size is actorCount times a factor: 2 for Default, 3 for buff-attach actors (which
     // takes precedence), otherwise 1. For example, actorCount 4 with a buff-attach type gives 12
     // pooled actors.
-    int calActor = 1; // 총기 일경우 본체 + 이펙트 값 적용
+    int poolFactor = 1; // 총기 일경우 본체 + 이펙트 값 적용
     if (slotType == SlotType.Default) {
-      calActor = 2;
+      poolFactor = 2;
     }
     if (actorType == ActorType.TargetBuffAttatch) {
-      calActor = 3;
+      poolFactor = 3;
     }
-    for (int i = 0; i < actorCount * calActor; i++) {
+    for (int i = 0; i < actorCount * poolFactor; i++) {
       // 파라미터 만큼 액터 생성
       GameObject myActor = Instantiate(actorObj, effContainer.transform);
       if (slotType == SlotType.MonsterDefault) {
@@ -158,17 +158,17 @@ public class SkillAction : MonoBehaviour {
   /// between shots, and fewer fire if the pool is busy.
   /// </summary>
   IEnumerator FireEffect() {
-    int tmpCount = actorCount;
+    int toFire = actorCount;
     int actNum = 0;
     for (int i = 0; i < myActors.Count; i++) {
       if (myActors[i].GetComponent<BulletAction>().fire == false) {
         myActors[i].transform.position = startPos;
         myActors[i].GetComponent<BulletAction>().RunAction(target, actNum, isMiss);
         actNum++;
-        tmpCount--;
+        toFire--;
         yield return delayRun;
       }
-      if (tmpCount <= 0)
+      if (toFire <= 0)
         break;
     }
   }
@@ -177,16 +177,16 @@ public class SkillAction : MonoBehaviour {
   /// the previous target to the next one.
   /// </summary>
   IEnumerator FireRayEffect() {
-    int tmpCount;
+    int toFire;
     // The count is capped by the number of targets, so the loop stops before indexing past the
     // target list (and does not run for an empty one).
     if (targets.Count < actorCount)
-      tmpCount = targets.Count;
+      toFire = targets.Count;
     else
-      tmpCount = actorCount;
+      toFire = actorCount;
 
     int actNum = 0;
-    for (int i = 0; i < myActors.Count && tmpCount > 0; i++) {
+    for (int i = 0; i < myActors.Count && toFire > 0; i++) {
       myActors[i].transform.position = startPos;
       if (i == 0) {
         myActors[i].GetComponent<BulletAction>().loopTimer = loopTime;
@@ -196,14 +196,14 @@ public class SkillAction : MonoBehaviour {
         myActors[i].GetComponent<BulletAction>().RunRayAction(targets[i], targets[i-1], actNum);
       }
       actNum++;
-      tmpCount--;
+      toFire--;
       yield return delayRun;
-      if (tmpCount <= 0)
+      if (toFire <= 0)
         break;
     }
   }
   IEnumerator FireAroundEffect() {
-    int tmpCount = actorCount;
+    int toFire = actorCount;
     int actNum = 0;
     for (int i = 0; i < myActors.Count; i++) {
       if (myActors[i].GetComponent<BulletAction>().fire == false) {
@@ -211,33 +211,33 @@ public class SkillAction : MonoBehaviour {
         myActors[i].GetComponent<BulletAction>().loopTimer = loopTime;
         myActors[i].GetComponent<BulletAction>().RunAction(target, actNum, false);
         actNum++;
-        tmpCount--;
+        toFire--;
         yield return delayRun;
       }
-      if (tmpCount <= 0)
+      if (toFire <= 0)
         break;
     }
   }
   IEnumerator FireNearEffect() {
-    int tmpCount = actorCount;
+    int toFire = actorCount;
     int actNum = 0;
     for (int i = 0; i < myActors.Count; i++) {
       if (myActors[i].GetComponent<BulletAction>().fire == false) {
         myActors[i].transform.position = startPos;
         // Targets are assigned round-robin by pool index, e.g. with 3 targets the actors at
         // indices 0, 1, 2 and 3 hit targets 0, 1, 2 and 0.
-        int tNum = i % targets.Count;
-        myActors[i].GetComponent<BulletAction>().RunNearAction(targets[tNum], actNum);
+        int targetIndex = i % targets.Count;
+        myActors[i].GetComponent<BulletAction>().RunNearAction(targets[targetIndex], actNum);
         actNum++;
-        tmpCount--;
+        toFire--;
         yield return delayRun;
       }
-      if (tmpCount <= 0)
+      if (toFire <= 0)
         break;
     }
   }
   IEnumerator FireSummonEffect() {
-    int tmpCount = actorCount;
+    int toFire = actorCount;
     int actNum = 0;
     for (int i = 0; i < myActors.Count; i++) {
       if (myActors[i].GetComponent<BulletAction>().fire == false) {
@@ -245,10 +245,10 @@ public class SkillAction : MonoBehaviour {
         myActors[i].GetComponent<BulletAction>().loopTimer = loopTime;
         myActors[i].GetComponent<BulletAction>().RunSummonAction(target, actNum);
         actNum++;
-        tmpCount--;
+        toFire--;
         yield return delayRun;
       }
-      if (tmpCount <= 0)
+      if (toFire <= 0)
         break;
     }
   }
@@ -264,12 +264,12 @@ public class SkillAction : MonoBehaviour {
     StartCoroutine("FireBuffEffect");
   }
   IEnumerator FireBuffEffect() {
-    int tmpNum = actorCount;
+    int roundsLeft = actorCount;
     int actNum = 0;
     // Inside one outer pass, idle actors are handed out across every target, and i is advanced
     // manually between targets; an outer pass ends after actorCount rounds.
     for (int i = 0; i < myActors.Count * targets.Count; i++) {
-      tmpNum--;
+      roundsLeft--;
       for (int a = 0; a < targets.Count; a++) {
         if (myActors[i].GetComponent<BulletAction>().fire == false) {
           myActors[i].transform.position = targets[a].transform.position;
@@ -286,7 +286,7 @@ public class SkillAction : MonoBehaviour {
           i++;
         }
       }
-      if (tmpNum == 0)
+      if (roundsLeft == 0)
         break;
       yield return delayRun;
     }
