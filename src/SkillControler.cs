@@ -183,11 +183,11 @@ public class SkillControler : MonoBehaviour
 				{
 					if(mySParams.typeDetail == 1)
 					{
-						List<GameObject> tmp = GameManager.instance.SelectNearGroup(this.gameObject, mySParams.distance * 0.1f);
+						List<GameObject> nearGroup = GameManager.instance.SelectNearGroup(this.gameObject, mySParams.distance * 0.1f);
 						// No allies are in range, so nothing is played.
-						if(tmp.Count == 0) return;
+						if(nearGroup.Count == 0) return;
 						
-						myEffect.GetComponent<SkillAction>().RunNearEffect(tmp, transform.position, mySParams.duration * 0.01f);
+						myEffect.GetComponent<SkillAction>().RunNearEffect(nearGroup, transform.position, mySParams.duration * 0.01f);
 					}
 				}
 				else									//----- other buff
