@@ -45,7 +45,7 @@ public class SkillMonsterA : MonoBehaviour
     //딜레이
     private WaitForSeconds delay;
     private WaitForSeconds coolDelay;
-    private WaitForSeconds rDelay = new WaitForSeconds(1);
+    private WaitForSeconds retakeDelay = new WaitForSeconds(1);
 
     //전투계산용 임시 변수
     int atkPower;
@@ -455,7 +455,7 @@ public class SkillMonsterA : MonoBehaviour
     IEnumerator WaitRetakeTime()
     {
         //델리는 1초로 정해놓음
-        yield return rDelay;
+        yield return retakeDelay;
         RunSkill();
     }
 
