@@ -151,9 +151,9 @@ public class BulletAction : MonoBehaviour {
                 // is still set is passed over when a target is assigned.
                 for (int i = 0; i < 6; i++)
                 {
-                    GameObject tmp = Instantiate(interceptor, effContainer);
-                    tmp.GetComponent<BulletIntercept>().InitActor(order);
-                    interceptors.Add(tmp);
+                    GameObject clone = Instantiate(interceptor, effContainer);
+                    clone.GetComponent<BulletIntercept>().InitActor(order);
+                    interceptors.Add(clone);
                 }
                 break;
 
@@ -161,9 +161,9 @@ public class BulletAction : MonoBehaviour {
                 moveAction = InterceptAroundCal;
                 for (int i = 0; i < 6; i++)
                 {
-                    GameObject tmp = Instantiate(interceptor, effContainer);
-                    tmp.GetComponent<BulletIntercept>().InitActor(order);
-                    interceptors.Add(tmp);
+                    GameObject clone = Instantiate(interceptor, effContainer);
+                    clone.GetComponent<BulletIntercept>().InitActor(order);
+                    interceptors.Add(clone);
                 }
                 break;
 
@@ -299,8 +299,7 @@ public class BulletAction : MonoBehaviour {
                 Quaternion newRot = Quaternion.LookRotation(dir);
                 // The steering updates about every 0.1 s, and each update adds rotWeight to
                 // rotAdditive, so the turn rate grows the longer the bullet has been chasing.
-                Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = rot;
+                transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -394,8 +393,8 @@ public class BulletAction : MonoBehaviour {
     {
         // Each summon gets its own speed, 0.7 to 1.5 times moveSpeed, so several summons chasing
         // the same enemy spread apart.
-        float tmpMoveS = Random.Range(moveSpeed * 0.7f, moveSpeed * 1.5f);
-        float surchTimer = 0f;
+        float summonSpeed = Random.Range(moveSpeed * 0.7f, moveSpeed * 1.5f);
+        float searchTimer = 0f;
         float rotAdditive = 1f;
         float rotTimer = 0f;
 
@@ -404,13 +403,13 @@ public class BulletAction : MonoBehaviour {
             // The summon looks for a new enemy around its owner every 0.5 s rather than every
             // step. While none is found it eases toward summonPos and faces the direction the
             // owner faces.
-            if(surchTimer <= 0f)
+            if(searchTimer <= 0f)
             {
                 sTarget = GameManager.instance.SelectSummonTarget(target, 4f);
-                surchTimer = 0.5f;
+                searchTimer = 0.5f;
             } else
             {
-                surchTimer -= Time.deltaTime;
+                searchTimer -= Time.deltaTime;
             }
 
             if(sTarget == null)
@@ -431,8 +430,7 @@ public class BulletAction : MonoBehaviour {
                         dir = target.GetComponent<CompanionFSM>().GetPlayerDir();
                     }
                     Quaternion newRot = Quaternion.LookRotation(dir);
-                    Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                    transform.rotation = rot;
+                    transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 }
             } else
             {
@@ -442,8 +440,7 @@ public class BulletAction : MonoBehaviour {
                     rotTimer = 0f;
                     Vector3 dir = sTarget.transform.GetChild(1).position - transform.GetChild(0).position;
                     Quaternion newRot = Quaternion.LookRotation(dir);
-                    Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                    transform.rotation = rot;
+                    transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                     rotAdditive += rotWeight;
                 }
                 rotTimer += Time.deltaTime;
@@ -453,7 +450,7 @@ public class BulletAction : MonoBehaviour {
 
                 if (fDistance > actionRange)
                 {
-                    transform.Translate(Vector3.forward * tmpMoveS * Time.deltaTime);
+                    transform.Translate(Vector3.forward * summonSpeed * Time.deltaTime);
                 }
                 else
                 {
@@ -463,7 +460,7 @@ public class BulletAction : MonoBehaviour {
                         // once.
                         yield return delaySAttack;
 
-                        surchTimer = 0f;
+                        searchTimer = 0f;
                         continue;
                     }
                     multyHitEff[0].transform.position = transform.position;
@@ -499,8 +496,7 @@ public class BulletAction : MonoBehaviour {
                 rotTimer = 0f;
                 Vector3 dir = GetStartDirPos();
                 Quaternion newRot = Quaternion.LookRotation(dir);
-                Quaternion rot = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = rot;
+                transform.rotation = Quaternion.Slerp(transform.rotation, newRot, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -577,7 +573,7 @@ public class BulletAction : MonoBehaviour {
     IEnumerator InterceptTarget()
     {
         // 요격 주기 타이머
-        float piercingTimer = 0;
+        float interceptTimer = 0;
         List<GameObject> iTargets = new List<GameObject>();
 
         while (fire)
@@ -589,9 +585,9 @@ public class BulletAction : MonoBehaviour {
                 break;
             }
 
-            if (piercingTimer > 0.5f)
+            if (interceptTimer > 0.5f)
             {
-                piercingTimer = 0;
+                interceptTimer = 0;
                 int iNum = 0;
                 iTargets = GameManager.instance.SelectInterceptTargets(gameObject, 4f);
                 if (iTargets.Count != 0)
@@ -627,7 +623,7 @@ public class BulletAction : MonoBehaviour {
             }
             else
             {
-                piercingTimer += Time.deltaTime;
+                interceptTimer += Time.deltaTime;
             }
 
             // 이동처리
@@ -739,7 +735,7 @@ public class BulletAction : MonoBehaviour {
         float attackTimer = 0;
         List<GameObject> iTargets = new List<GameObject>();
 
-        float tmpLoop = loopTimer;
+        float timeLeft = loopTimer;
 
         while (fire)
         {
@@ -794,16 +790,16 @@ public class BulletAction : MonoBehaviour {
             }
 
             // 움직임 계산
-            tmpLoop -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if(tmpLoop > 0)
+            if(timeLeft > 0)
             {
                 Vector3 pos = transform.position;
                 // The bullet circles the target's position with radius 0.75 at 3 radians per
                 // second, about one turn every 2.1 s, until loopTimer runs out. Its y is left
                 // unchanged.
-                pos.x = 0.75f * Mathf.Sin(tmpLoop * 3f + actorDiff) + target.transform.position.x;
-                pos.z = 0.75f * Mathf.Cos(tmpLoop * 3f + actorDiff) + target.transform.position.z;
+                pos.x = 0.75f * Mathf.Sin(timeLeft * 3f + actorDiff) + target.transform.position.x;
+                pos.z = 0.75f * Mathf.Cos(timeLeft * 3f + actorDiff) + target.transform.position.z;
 
                 // 위치에 위치를 새로운 포지션으로 update
                 transform.position = pos;
@@ -824,13 +820,13 @@ public class BulletAction : MonoBehaviour {
     // << 소환 >>
     private IEnumerator SummonFollowTarget()
     {
-        float tmpLoop = loopTimer;
+        float timeLeft = loopTimer;
 
         while (summon)
         {
-            tmpLoop -= Time.deltaTime;
+            timeLeft -= Time.deltaTime;
 
-            if (tmpLoop > 0)
+            if (timeLeft > 0)
             {
                 // summonPos only follows the owner while there is no enemy, so the summon keeps
                 // its slot while idle.
@@ -955,8 +951,7 @@ public class BulletAction : MonoBehaviour {
         }
         // The bullet first points away from the target (targetDir * -1) and is then fanned
         // sideways. FollowTarget then steers it back, so it flies out in a curve before homing in.
-        Quaternion rot = Quaternion.LookRotation(targetDir * -1f) * Quaternion.Euler(0, difAngles[actorNum], 0);
-        transform.rotation = rot;        
+        transform.rotation = Quaternion.LookRotation(targetDir * -1f) * Quaternion.Euler(0, difAngles[actorNum], 0);
 
         // pos에서 타겟 좌표로 이동하기
         StartCoroutine("FollowTarget");
@@ -1036,18 +1031,18 @@ public class BulletAction : MonoBehaviour {
         {
             // With no target, the bullet flies 3 units in its randomised direction, then looks for
             // the nearest enemy within 3 units.
-            StartCoroutine(SurchTarget(3f));
+            StartCoroutine(SearchTarget(3f));
         }
     }
 
-    private IEnumerator SurchTarget(float dist)
+    private IEnumerator SearchTarget(float dist)
     {
-        Vector3 tmpPass = transform.position + transform.forward * dist;
+        Vector3 passPoint = transform.position + transform.forward * dist;
 
         while (fire)
         {
             // 이동처리
-            float fDistance = Vector3.Distance(transform.position, tmpPass);
+            float fDistance = Vector3.Distance(transform.position, passPoint);
 
             if (fDistance > actionRange)
             {

@@ -177,8 +177,7 @@ public class BulletIntercept : MonoBehaviour
                 rotTimer = 0f;
                 Vector3 targetDir = GetStartDir();
                 Quaternion lookRotation = Quaternion.LookRotation(targetDir);
-                Quaternion smothTurn = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive * Time.deltaTime);
-                transform.rotation = smothTurn;
+                transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive * Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -274,8 +273,7 @@ public class BulletIntercept : MonoBehaviour
                 rotTimer = 0f;
                 Vector3 targetDir = GetStartDirPos();
                 Quaternion lookRotation = Quaternion.LookRotation(targetDir);
-                Quaternion smothTurn = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive* Time.deltaTime);
-                transform.rotation = smothTurn;
+                transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, rotSpeed * rotAdditive* Time.deltaTime);
                 rotAdditive += rotWeight;
             }
             rotTimer += Time.deltaTime;
@@ -343,7 +341,7 @@ public class BulletIntercept : MonoBehaviour
 
     IEnumerator InterceptTarget()
     {
-        float piercingTimer = 0f;
+        float interceptTimer = 0f;
         List<GameObject> iTargets = new List<GameObject>();
 
         while (fire)
@@ -355,33 +353,33 @@ public class BulletIntercept : MonoBehaviour
                 break;
             }
 
-            if (piercingTimer > 0.5f)
+            if (interceptTimer > 0.5f)
             {
-                piercingTimer = 0f;
-                int t = 0;
-                // At most 3 targets are used. t counts down, so targets are given from the last
-                // chosen one backward; if the list is empty, t becomes -1 and iTargets[-1] throws.
+                interceptTimer = 0f;
+                int remaining = 0;
+                // At most 3 targets are used. remaining counts down, so targets are given from the last
+                // chosen one backward; if the list is empty, it becomes -1 and iTargets[-1] throws.
                 iTargets = GameManager.instance.SelectChainTarget(gameObject, 3f);
                 if (iTargets.Count > 3)
-                    t = 3;
+                    remaining = 3;
                 else
-                    t = iTargets.Count;
+                    remaining = iTargets.Count;
 
-                // Interceptors that are still firing are skipped, so fewer than t shots may launch
+                // Interceptors that are still firing are skipped, so fewer shots than that may launch
                 // when the pool is busy.
                 for(int i = 0; i < interceptors.Count; i++)
                 {
                     if (interceptors[i].GetComponent<BulletAction>().fire)
                         continue;
 
-                    t -= 1;
+                    remaining -= 1;
                     interceptors[i].transform.position = transform.position;
-                    interceptors[i].GetComponent<BulletAction>().RunAction(iTargets[t], 0, false);
-                    if (t == 0)
+                    interceptors[i].GetComponent<BulletAction>().RunAction(iTargets[remaining], 0, false);
+                    if (remaining == 0)
                         break;
                 }
             }
-            else piercingTimer += Time.deltaTime;
+            else interceptTimer += Time.deltaTime;
 
             float fDistance = Vector3.Distance(transform.position, targetPos);
             if (fDistance > actionRange)
@@ -438,9 +436,7 @@ public class BulletIntercept : MonoBehaviour
 
         // The base heading faces away from the target, then the fan angle is added, so bullets
         // leave backward and spread out before homing in.
-        Quaternion lookRotat = Quaternion.LookRotation(lookDir * -1) * Quaternion.Euler(0, difAngles[actorNum], 0);
-
-        transform.rotation = lookRotat;
+        transform.rotation = Quaternion.LookRotation(lookDir * -1) * Quaternion.Euler(0, difAngles[actorNum], 0);
 
         StartCoroutine("FollowTarget");
     }
@@ -488,15 +484,15 @@ public class BulletIntercept : MonoBehaviour
             StartCoroutine("FollowTarget");
         }
         else
-            StartCoroutine(SurchTarget(distance));
+            StartCoroutine(SearchTarget(distance));
     }
 
-    IEnumerator SurchTarget(float dist)
+    IEnumerator SearchTarget(float dist)
     {
-        Vector3 tmpPass = transform.position + transform.forward * dist;
+        Vector3 passPoint = transform.position + transform.forward * dist;
         while (fire)
         {
-            float fDistance = Vector3.Distance(transform.position, tmpPass);
+            float fDistance = Vector3.Distance(transform.position, passPoint);
             if (fDistance > actionRange)
             {
                 transform.Translate(Vector3.forward * moveSpeed * Time.deltaTime);

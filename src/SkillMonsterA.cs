@@ -45,7 +45,7 @@ public class SkillMonsterA : MonoBehaviour
     //딜레이
     private WaitForSeconds delay;
     private WaitForSeconds coolDelay;
-    private WaitForSeconds rDelay = new WaitForSeconds(1);
+    private WaitForSeconds retakeDelay = new WaitForSeconds(1);
 
     //전투계산용 임시 변수
     int atkPower;
@@ -121,7 +121,7 @@ public class SkillMonsterA : MonoBehaviour
                 enemyParam = target.GetComponent<PlayerParams>();
                 AttackCalculrate();
                 break;
-            case 2:         //버프형 스킬 발동
+            case SkillParams.SkillType.Buff:         //버프형 스킬 발동
                 curTarget = target;
                 targetParam = target.GetComponent<MonsterParams>();
                 BuffCalculrate();
@@ -148,7 +148,7 @@ public class SkillMonsterA : MonoBehaviour
         if (mySParams.prefab != string.Empty)       //이펙트가 있는 경우 이펙트 출현
         {
             //전용 이펙트(버프)
-            if (mySParams.type == 2)
+            if (mySParams.type == SkillParams.SkillType.Buff)
             {
                 myEffect.GetComponent<SkillAction>().RunBuffEffect(targets);
             }
@@ -432,7 +432,7 @@ public class SkillMonsterA : MonoBehaviour
         {
             StartCoroutine("WaitCoolTime");
         }
-        else if (mySParams.type == 2)
+        else if (mySParams.type == SkillParams.SkillType.Buff)
         {
             if (mySParams.typePart == 3)
             {
@@ -455,7 +455,7 @@ public class SkillMonsterA : MonoBehaviour
     IEnumerator WaitRetakeTime()
     {
         //델리는 1초로 정해놓음
-        yield return rDelay;
+        yield return retakeDelay;
         RunSkill();
     }
 
