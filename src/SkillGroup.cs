@@ -85,7 +85,7 @@ public class SkillGroup : MonoBehaviour
         selected = num;
         click.GetComponent<ClickManager>().skillReady = true;
         // Type 2 marks a self-cast skill; isSelf is never cleared here.
-        if (type == SkillParams.SkillType.Skill)
+        if (type == SkillParams.SkillType.Buff)
             click.GetComponent<ClickManager>().isSelf = true;
     }
 
