@@ -197,12 +197,12 @@ public class MissionManager : MonoBehaviour
         CParam cparam;
         cparam = new CParam();
 
-        List<int> temml = new List<int>();
-        List<int> temml2 = new List<int>();
-        List<int> temml3 = new List<int>();
-        temml.AddRange(curMission);
-        temml2.AddRange(mAmount);
-        temml3.AddRange(mContent);
+        List<int> missionIds = new List<int>();
+        List<int> amounts = new List<int>();
+        List<int> contents = new List<int>();
+        missionIds.AddRange(curMission);
+        amounts.AddRange(mAmount);
+        contents.AddRange(mContent);
         if(rClients.Length > 0)
         {
             for(int j = 0; j < rClients.Length; j++)
@@ -265,9 +265,9 @@ public class MissionManager : MonoBehaviour
             {
                 if(CheckNewMission(param.id))
                 {
-                    temml.Add(param.id);
-                    temml2.Add(param.amount);
-                    temml3.Add(param.content);
+                    missionIds.Add(param.id);
+                    amounts.Add(param.amount);
+                    contents.Add(param.content);
                 }
             }
             else
@@ -288,13 +288,13 @@ public class MissionManager : MonoBehaviour
                     cparam.mids = new List<int>();
                     cparam.mids.Add(param.id);
                     string tx = param.region;
-                    string[] ta;
+                    string[] regionIds;
                     // Region lists zone ids joined by '&'. For example "3&5" gives [3, 5], and a blank
                     // region none. Each part must parse as an int, or int.Parse throws.
-                    ta = tx.Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries);
-                    for(int y=0; y<ta.Length; y++)
+                    regionIds = tx.Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries);
+                    for(int y=0; y<regionIds.Length; y++)
                     {
-                        cparam.region.Add(int.Parse(ta[y]));
+                        cparam.region.Add(int.Parse(regionIds[y]));
                     }
                     cparam.face = null;
                     for(int fi = 0; fi<faceSprites.Length; fi++)
@@ -310,9 +310,9 @@ public class MissionManager : MonoBehaviour
             dicMissions[param.id] = param;
         }
 
-        curMission = temml.ToArray();
-        mAmount = temml2.ToArray();
-        mContent = temml3.ToArray();
+        curMission = missionIds.ToArray();
+        mAmount = amounts.ToArray();
+        mContent = contents.ToArray();
 
         // Clients whose missions are all done are rebuilt from the mission that finished them.
         // Those entries have null mids and works.
@@ -330,10 +330,10 @@ public class MissionManager : MonoBehaviour
         cparam.cmt = dicMissions[mid].rCmt;
         cparam.mids = null;
         cparam.works = null;
-        string fa = dicMissions[mid].face;
+        string faceName = dicMissions[mid].face;
         for(int fi = 0; fi<faceSprites.Length; fi++)
         {
-            if(faceSprites[fi].name == fa)
+            if(faceSprites[fi].name == faceName)
             {
                 cparam.face = faceSprites[fi];
             }
@@ -355,28 +355,28 @@ public class MissionManager : MonoBehaviour
         if(dicClients[cid].mids.Count == 0)
         {
             dicClients.Remove(cid);
-            bool bl = true;
+            bool isNewClient = true;
             for(int i = 0; i < rClients.Length; i++)
             {
                 if(rClients[i] == cid)
                 {
-                    bl = false;
+                    isNewClient = false;
                     break;
                 }
             }
-            if(bl)
+            if(isNewClient)
             {
-                int[] temList = new int[rClients.Length + 1];
-                int[] temList2 = new int[rClients.Length + 1];
+                int[] clientIds = new int[rClients.Length + 1];
+                int[] missionIds = new int[rClients.Length + 1];
                 for(int i = 0; i < rClients.Length; i++)
                 {
-                    temList[i] = rClients[i];
-                    temList2[i] = rClients2[i];
+                    clientIds[i] = rClients[i];
+                    missionIds[i] = rClients2[i];
                 }
-                temList[rClients.Length] = cid;
-                temList2[rClients.Length] = mid;
-                rClients = temList;
-                rClients2 = temList2;
+                clientIds[rClients.Length] = cid;
+                missionIds[rClients.Length] = mid;
+                rClients = clientIds;
+                rClients2 = missionIds;
                 UpdateDicClient(mid);
             }
         }
@@ -388,19 +388,19 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void ClearClient(int cid)
     {
-        List<int> temml = new List<int>();
-        List<int> temml2 = new List<int>();
+        List<int> clientIds = new List<int>();
+        List<int> missionIds = new List<int>();
         for(int i = 0; i < rClients.Length; i++)
         {
             if(rClients[i] == cid)
             {
                 continue;
             }
-            temml.Add(rClients[i]);
-            temml2.Add(rClients2[i]);
+            clientIds.Add(rClients[i]);
+            missionIds.Add(rClients2[i]);
         }
-        rClients = temml.ToArray();
-        rClients2 = temml2.ToArray();
+        rClients = clientIds.ToArray();
+        rClients2 = missionIds.ToArray();
         actClients.Remove(cid);
         dicClients.Remove(cid);
     }
@@ -409,18 +409,18 @@ public class MissionManager : MonoBehaviour
     /// True only when the id is neither cleared nor already active. This keeps a restart from
     /// adding a mission twice.
     /// </summary>
-    bool CheckNewMission(int cid)
+    bool CheckNewMission(int mid)
     {
         for(int i = 0; i < clrMission.Length; i++)
         {
-            if(clrMission[i] == cid)
+            if(clrMission[i] == mid)
             {
                 return false;
             }
         }
         for(int i = 0; i < curMission.Length; i++)
         {
-            if(curMission[i] == cid)
+            if(curMission[i] == mid)
             {
                 return false;
             }
@@ -562,11 +562,11 @@ public class MissionManager : MonoBehaviour
         }
     }
 
-    public void CheckItemMission(int tem, int num)
+    public void CheckItemMission(int itemId, int num)
     {
         for(int i = 0; i < mContent.Length; i++)
         {
-            if(mContent[i] == tem)
+            if(mContent[i] == itemId)
             {
                 // Only missions with ids from 2000 to 2999 complete on item count. num is the
                 // amount held and mAmount[i] is the amount required, so holding 5 against a need
@@ -782,12 +782,12 @@ public class MissionManager : MonoBehaviour
                 ShowResult(param.rType, param.rAmount, 1);
                 return true;
             }
-            int temp = ItemManager.instance.CheckItemPosition(param.rType, param.rAmount);
+            int slotPos = ItemManager.instance.CheckItemPosition(param.rType, param.rAmount);
             // -1 means no slot can take the item. The mission stays active so it can be claimed
             // later.
-            if(temp != -1)
+            if(slotPos != -1)
             {
-                ItemManager.instance.AddBuyItem(temp, param.rType, param.rAmount);
+                ItemManager.instance.AddBuyItem(slotPos, param.rType, param.rAmount);
                 CloseMission(param.id);
                 ShowResult(param.rType, param.rAmount, 1);
                 return true;
@@ -831,21 +831,21 @@ public class MissionManager : MonoBehaviour
         MParam param;
         param = new MParam();
         param = dicMissions[mid];
-        List<int> mlist = new List<int>();
-        List<int> mlist2 = new List<int>();
-        List<int> mlist3 = new List<int>();
+        List<int> missionIds = new List<int>();
+        List<int> amounts = new List<int>();
+        List<int> contents = new List<int>();
         for(int i = 0; i < curMission.Length; i++)
         {
-            mlist.Add(curMission[i]);
-            mlist2.Add(mAmount[i]);
-            mlist3.Add(mContent[i]);
+            missionIds.Add(curMission[i]);
+            amounts.Add(mAmount[i]);
+            contents.Add(mContent[i]);
         }
-        mlist.Add(mid);
-        mlist2.Add(param.amount);
-        mlist3.Add(param.content);
-        curMission = mlist.ToArray();
-        mAmount = mlist2.ToArray();
-        mContent = mlist3.ToArray();
+        missionIds.Add(mid);
+        amounts.Add(param.amount);
+        contents.Add(param.content);
+        curMission = missionIds.ToArray();
+        mAmount = amounts.ToArray();
+        mContent = contents.ToArray();
         ListUpMission(param.id);
     }
 
@@ -868,18 +868,18 @@ public class MissionManager : MonoBehaviour
         {
             return;
         }
-        List<int> temml = new List<int>();
-        List<int> temml2 = new List<int>();
-        List<int> temml3 = new List<int>();
-        temml.AddRange(curMission);
-        temml2.AddRange(mAmount);
-        temml3.AddRange(mContent);
-        temml.RemoveAt(mix);
-        temml2.RemoveAt(mix);
-        temml3.RemoveAt(mix);
-        curMission = temml.ToArray();
-        mAmount = temml2.ToArray();
-        mContent = temml3.ToArray();
+        List<int> missionIds = new List<int>();
+        List<int> amounts = new List<int>();
+        List<int> contents = new List<int>();
+        missionIds.AddRange(curMission);
+        amounts.AddRange(mAmount);
+        contents.AddRange(mContent);
+        missionIds.RemoveAt(mix);
+        amounts.RemoveAt(mix);
+        contents.RemoveAt(mix);
+        curMission = missionIds.ToArray();
+        mAmount = amounts.ToArray();
+        mContent = contents.ToArray();
         ListDownMission(mid);
     }
 
@@ -889,26 +889,26 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     void CloseMission(int mid)
     {
-        List<int> temml = new List<int>();
-        List<int> temml2 = new List<int>();
-        List<int> temml3 = new List<int>();
-        List<int> temml4 = new List<int>();
+        List<int> missionIds = new List<int>();
+        List<int> amounts = new List<int>();
+        List<int> contents = new List<int>();
+        List<int> clearedIds = new List<int>();
         for(int i = 0; i < curMission.Length; i++)
         {
             if(curMission[i] == mid)
             {
                 continue;
             }
-            temml.Add(curMission[i]);
-            temml2.Add(mAmount[i]);
-            temml3.Add(mContent[i]);
+            missionIds.Add(curMission[i]);
+            amounts.Add(mAmount[i]);
+            contents.Add(mContent[i]);
         }
-        temml4.AddRange(clrMission);
-        temml4.Add(mid);
-        curMission = temml.ToArray();
-        mAmount = temml2.ToArray();
-        mContent = temml3.ToArray();
-        clrMission = temml4.ToArray();
+        clearedIds.AddRange(clrMission);
+        clearedIds.Add(mid);
+        curMission = missionIds.ToArray();
+        mAmount = amounts.ToArray();
+        mContent = contents.ToArray();
+        clrMission = clearedIds.ToArray();
         if(curType == CurType.Main)
         {
             ListDownMission(mid);
@@ -939,9 +939,9 @@ public class MissionManager : MonoBehaviour
         {
             return;
         }
-        int[] tema = mAmount;
-        tema[pos] = tema[pos] - 1;
-        mAmount = tema;
+        int[] amounts = mAmount;
+        amounts[pos] = amounts[pos] - 1;
+        mAmount = amounts;
         if(mPanel != null)
         {
             mPanel.UpdateMissionList();
@@ -958,9 +958,9 @@ public class MissionManager : MonoBehaviour
         {
             return;
         }
-        int[] tema = mAmount;
-        tema[pos] = 0;
-        mAmount = tema;
+        int[] amounts = mAmount;
+        amounts[pos] = 0;
+        mAmount = amounts;
         if(mPanel != null)
         {
             mPanel.UpdateMissionList();
@@ -977,21 +977,21 @@ public class MissionManager : MonoBehaviour
                 return;
             }
         }
-        int[] temr = new int[curClient.Length + 1];
+        int[] clients = new int[curClient.Length + 1];
         for(int i = 0; i < curClient.Length; i++)
         {
-            temr[i] = curClient[i];
+            clients[i] = curClient[i];
         }
-        temr[curClient.Length] = cid;
-        curClient = temr;
+        clients[curClient.Length] = cid;
+        curClient = clients;
     }
 
     public void RemoveCurClient(int cid)
     {
-        List<int> temr = new List<int>();
-        temr.AddRange(curClient);
-        temr.Remove(cid);
-        curClient = temr.ToArray();
+        List<int> clients = new List<int>();
+        clients.AddRange(curClient);
+        clients.Remove(cid);
+        curClient = clients.ToArray();
     }
 
     /// <summary>
@@ -1022,16 +1022,16 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void CheckCompleteClient()
     {
-        bool bl = false;
+        bool hasCompleted = false;
         if(rClients.Length > 0)
         {
-            bl = true;
+            hasCompleted = true;
         }
         else
         {
-            bl = false;
+            hasCompleted = false;
         }
-        UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetCompleteClient(bl);
+        UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetCompleteClient(hasCompleted);
     }
 
     public void SetMissionPanel(MissionPanel panel)
@@ -1063,13 +1063,13 @@ public class MissionManager : MonoBehaviour
                 return false;
             }
         }
-        int[] temc = new int[crews.Length + 1];
+        int[] newCrews = new int[crews.Length + 1];
         for(int i = 0; i < crews.Length; i++)
         {
-            temc[i] = crews[i];
+            newCrews[i] = crews[i];
         }
-        temc[crews.Length] = id;
-        crews = temc;
+        newCrews[crews.Length] = id;
+        crews = newCrews;
         return true;
     }
 
@@ -1189,18 +1189,18 @@ public class MissionManager : MonoBehaviour
                 return;
             }
         }
-        int cid = ZoneManager.instance.curZoneID;
-        if(CheckLocalMissionStep(cid) == 0)
+        int zid = ZoneManager.instance.curZoneID;
+        if(CheckLocalMissionStep(zid) == 0)
         {
-            SetLocalMissionNext(cid);
+            SetLocalMissionNext(zid);
             UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetLocalMissionPanel(1);
             GameManager.instance.FindZoneBase().CheckNightPortal();
             ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 2);
             UIManager.instance.ShowMessage(61, 2, 1);
         }
-        else if(CheckLocalMissionStep(cid) == 2)
+        else if(CheckLocalMissionStep(zid) == 2)
         {
-            SetLocalMissionNext(cid);
+            SetLocalMissionNext(zid);
             UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetLocalMissionPanel(3);
             ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 3);
             UIManager.instance.ShowMessage(61, 3, 1);
