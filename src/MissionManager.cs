@@ -725,7 +725,7 @@ public class MissionManager : MonoBehaviour
                 case 1:
                     ItemManager.instance.AddResource(ItemManager.ResourceType.Gold, param.rAmount);
                     CloseMission(param.id);
-                    ShowResult(param.rType, param.rAmount, 2);
+                    ShowResult(param.rType, param.rAmount, (int)RewardType.Gold);
                     return true;
                 case 20:
                     bool bcrew = AddCrews(param.rAmount);
@@ -735,12 +735,12 @@ public class MissionManager : MonoBehaviour
                     {
                         ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 10);
                         CloseMission(param.id);
-                        ShowResult(61, 10, 1);
+                        ShowResult(61, 10, (int)RewardType.Item);
                         return true;
                     }
                     LobyPanel.instance.AddCrew(param.rAmount);
                     CloseMission(param.id);
-                    ShowResult(param.rType, param.rAmount, 4);
+                    ShowResult(param.rType, param.rAmount, (int)RewardType.Crew);
                     return true;
             }
         }
@@ -758,7 +758,7 @@ public class MissionManager : MonoBehaviour
                         break;
                 }
                 CloseMission(param.id);
-                ShowResult(param.rType, param.rAmount, 1);
+                ShowResult(param.rType, param.rAmount, (int)RewardType.Item);
                 return true;
             }
             else if(param.rType > 70 && param.rType < 81)
@@ -779,7 +779,7 @@ public class MissionManager : MonoBehaviour
                         break;
                 }
                 CloseMission(param.id);
-                ShowResult(param.rType, param.rAmount, 1);
+                ShowResult(param.rType, param.rAmount, (int)RewardType.Item);
                 return true;
             }
             int slotPos = ItemManager.instance.CheckItemPosition(param.rType, param.rAmount);
@@ -789,7 +789,7 @@ public class MissionManager : MonoBehaviour
             {
                 ItemManager.instance.AddBuyItem(slotPos, param.rType, param.rAmount);
                 CloseMission(param.id);
-                ShowResult(param.rType, param.rAmount, 1);
+                ShowResult(param.rType, param.rAmount, (int)RewardType.Item);
                 return true;
             }
             else
@@ -1196,14 +1196,14 @@ public class MissionManager : MonoBehaviour
             UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetLocalMissionPanel(1);
             GameManager.instance.FindZoneBase().CheckNightPortal();
             ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 2);
-            UIManager.instance.ShowMessage(61, 2, 1);
+            UIManager.instance.ShowMessage(61, 2, UIManager.MsgType.Item);
         }
         else if(CheckLocalMissionStep(zid) == 2)
         {
             SetLocalMissionNext(zid);
             UIManager.instance.inventory.transform.parent.GetComponent<ButtonPanel>().SetLocalMissionPanel(3);
             ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 3);
-            UIManager.instance.ShowMessage(61, 3, 1);
+            UIManager.instance.ShowMessage(61, 3, UIManager.MsgType.Item);
         }
     }
 
