@@ -287,11 +287,10 @@ public class MissionManager : MonoBehaviour
                     cparam.works.Add(param.nameIndex);
                     cparam.mids = new List<int>();
                     cparam.mids.Add(param.id);
-                    string tx = param.region;
                     string[] regionIds;
                     // Region lists zone ids joined by '&'. For example "3&5" gives [3, 5], and a blank
                     // region none. Each part must parse as an int, or int.Parse throws.
-                    regionIds = tx.Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries);
+                    regionIds = param.region.Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries);
                     for(int y=0; y<regionIds.Length; y++)
                     {
                         cparam.region.Add(int.Parse(regionIds[y]));
@@ -539,8 +538,7 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public void CheckTimeMission()
     {
-        bool bl = ConfigManager.instance.dGift;
-        if(!bl)
+        if(!ConfigManager.instance.dGift)
         {
             return;
         }
@@ -715,9 +713,7 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     public bool RewardMission(int mid)
     {
-        MParam param;
-        param = new MParam();
-        param = dicMissions[mid];
+        MParam param = dicMissions[mid];
         if(param.rType < 21)
         {
             switch(param.rType)
@@ -728,10 +724,9 @@ public class MissionManager : MonoBehaviour
                     ShowResult(param.rType, param.rAmount, (int)RewardType.Gold);
                     return true;
                 case 20:
-                    bool bcrew = AddCrews(param.rAmount);
                     // The crew member is already owned, so 10 skill stones are paid instead and
                     // the mission still closes.
-                    if(!bcrew)
+                    if(!AddCrews(param.rAmount))
                     {
                         ItemManager.instance.AddResource(ItemManager.ResourceType.SkillStone, 10);
                         CloseMission(param.id);
@@ -828,9 +823,7 @@ public class MissionManager : MonoBehaviour
                 return;
             }
         }
-        MParam param;
-        param = new MParam();
-        param = dicMissions[mid];
+        MParam param = dicMissions[mid];
         List<int> missionIds = new List<int>();
         List<int> amounts = new List<int>();
         List<int> contents = new List<int>();
@@ -1046,8 +1039,7 @@ public class MissionManager : MonoBehaviour
 
     public void InitCrews()
     {
-        int[] crew = {1001, 1002, 1003};
-        crews = crew;
+        crews = new int[] {1001, 1002, 1003};
     }
 
     /// <summary>
@@ -1096,8 +1088,7 @@ public class MissionManager : MonoBehaviour
 //로컬 미션 - 메인 미션 진행 상황에 따른 진행보상 획득 여부
     public void AddAllCrew()
     {
-        int[] crew = {1001, 1002, 1003, 1004, 1005, 1006, 1007};
-        crews = crew;
+        crews = new int[] {1001, 1002, 1003, 1004, 1005, 1006, 1007};
     }
 
     /// <summary>
