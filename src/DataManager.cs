@@ -47,9 +47,9 @@ public class DataManager : MonoBehaviour {
         }
     }
     /// <summary>
-    /// tmpA is scratch space shared by the daily-monster methods.
+    /// savedDailyMon is scratch space shared by the daily-monster methods.
     /// </summary>
-    int[] tmpA = new int[0];
+    int[] savedDailyMon = new int[0];
 
     #region Awake and Start
     void Awake()
@@ -92,27 +92,27 @@ public class DataManager : MonoBehaviour {
         else if(dailyMonster.Length < dMonList.Count)
         {
             List<int> newList = new List<int>();
-            List<int> tmpList = new List<int>();
-            List<int> tmpList2 = new List<int>();
-            tmpA = dailyMonster;
+            List<int> droppedIds = new List<int>();
+            List<int> addedIds = new List<int>();
+            savedDailyMon = dailyMonster;
             bool isNew = true;
-            int tmp = 0;
+            int absId = 0;
             // Entries whose absolute id is in the table are kept as they are, so a defeated mark
             // (a negative id) survives.
-            for (int i = 0; i<tmpA.Length; i++)
+            for (int i = 0; i<savedDailyMon.Length; i++)
             {
                 isNew = true;
-                if (tmpA[i] < 0)
+                if (savedDailyMon[i] < 0)
                 {
-                    tmp = tmpA[i] * (-1);
+                    absId = savedDailyMon[i] * (-1);
                 }
                 else
                 {
-                    tmp = tmpA[i];
+                    absId = savedDailyMon[i];
                 }
                 for (int j = 0; j < dMonList.Count; j++)                 
                 {                    
-                    if (tmp == dMonList[j])
+                    if (absId == dMonList[j])
                     {
                         isNew = false;
                         break;
@@ -120,21 +120,21 @@ public class DataManager : MonoBehaviour {
                 }
                 if (!isNew)//list.csv에 있는 녀석들
                 {
-                    newList.Add(tmpA[i]);
+                    newList.Add(savedDailyMon[i]);
                 }
                 else//없인 녀석들
                 {
-                    tmpList.Add(tmpA[i]);
+                    droppedIds.Add(savedDailyMon[i]);
                 }
             }
             // The second pass adds the table's monsters that the saved list does not hold yet, as
-            // available. Saved entries no longer in the table (tmpList) are dropped.
+            // available. Saved entries no longer in the table (droppedIds) are dropped.
             for (int j = 0; j < dMonList.Count; j++)//없는 녀석들 중에 list.csv에 있는 녀석들
             {
                 isNew = true;
-                for (int x = 0; x < tmpA.Length; x++)
+                for (int x = 0; x < savedDailyMon.Length; x++)
                 {
-                    if (dMonList[j] == tmpA[x] || dMonList[j] == -tmpA[x])
+                    if (dMonList[j] == savedDailyMon[x] || dMonList[j] == -savedDailyMon[x])
                     {
                         isNew = false;
                         break;
@@ -142,10 +142,10 @@ public class DataManager : MonoBehaviour {
                 }
                 if(isNew)
                 {
-                    tmpList2.Add(dMonList[j]);
+                    addedIds.Add(dMonList[j]);
                 }
             }
-            newList.AddRange(tmpList2);//있는 녀석들
+            newList.AddRange(addedIds);//있는 녀석들
             //&& 없는 녀석들 중에 있는 녀석들
             dailyMonster = newList.ToArray();
         }
@@ -170,35 +170,35 @@ public class DataManager : MonoBehaviour {
     }
     public void SetDailyMonDead(int id)
     {
-        // tmpA refers to the same array as the fresh copy read above. It is written back as a
-        // whole so the change is saved.
-        tmpA = dailyMonster;
+        // savedDailyMon refers to the same array as the fresh copy read above. It is written back as
+        // a whole so the change is saved.
+        savedDailyMon = dailyMonster;
         for (int i = 0; i < dailyMonster.Length; i++)
         {
             if(dailyMonster[i]==id)
             {
                 // Only the first positive match is flipped. Calling again with the same id finds
                 // nothing, because the stored value is now negative.
-                tmpA[i] *= -1;
+                savedDailyMon[i] *= -1;
                 break;
             }
         }
-        dailyMonster = tmpA;
+        dailyMonster = savedDailyMon;
     }
     /// <summary>
     /// Turns every defeated mark back to positive and clears the config daily flag.
     /// </summary>
     public void ResetDailyMon()
     {
-        tmpA = dailyMonster;
+        savedDailyMon = dailyMonster;
         for (int i = 0; i < dailyMonster.Length; i++)
         {
             if (dailyMonster[i] < 0)
             {
-                tmpA[i] *= -1;
+                savedDailyMon[i] *= -1;
             }
         }
-        dailyMonster = tmpA;
+        dailyMonster = savedDailyMon;
         ConfigManager.instance.dMon = false;
     }
     #endregion
@@ -372,12 +372,12 @@ public class DataManager : MonoBehaviour {
         jParams.sttLUCMax = dicJobs[id].maxLUC;
         jParams.mSpeed = dicJobs[id].mSpeed;
         jParams.aRange = dicJobs[id].aRange;
-        int tmpIndex = dicJobs[id].aliasIndex;
-        jParams.alias1 = TextManager.instance.GetLocalText(tmpIndex);
+        int aliasIndex = dicJobs[id].aliasIndex;
+        jParams.alias1 = TextManager.instance.GetLocalText(aliasIndex);
         // Alias texts are four consecutive localized entries, starting at aliasIndex.
-        jParams.alias2 = TextManager.instance.GetLocalText(tmpIndex + 1);
-        jParams.alias3 = TextManager.instance.GetLocalText(tmpIndex + 2);
-        jParams.alias4 = TextManager.instance.GetLocalText(tmpIndex + 3);
+        jParams.alias2 = TextManager.instance.GetLocalText(aliasIndex + 1);
+        jParams.alias3 = TextManager.instance.GetLocalText(aliasIndex + 2);
+        jParams.alias4 = TextManager.instance.GetLocalText(aliasIndex + 3);
         jParams.aliasPoint1 = dicJobs[id].aBenefit;
         jParams.slump = dicJobs[id].levSlump;
         jParams.body = dicJobs[id].body;
