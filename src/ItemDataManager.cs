@@ -128,11 +128,11 @@ public class ItemDataManager : MonoBehaviour
         // Each read of buyOptions goes back to PlayerPrefs.
         if (buyOptions.Length < curOption.Length)
         {
-            List<bool> temp = new List<bool>();
+            List<bool> options = new List<bool>();
 
             if (buyOptions.Length != 0)
             {
-                temp.AddRange(buyOptions);
+                options.AddRange(buyOptions);
             }
 
             for (int i = 0; i < curOption.Length; i++)
@@ -140,10 +140,10 @@ public class ItemDataManager : MonoBehaviour
                 // 옵션에 데이터가 있는 경우 패스
                 if (buyOptions.Length > i) continue;
 
-                temp.Add(curOption[i]);
+                options.Add(curOption[i]);
             }
 
-            buyOptions = temp.ToArray();
+            buyOptions = options.ToArray();
         }
 
         // The icon arrays are filled only here. The Load* methods and LoadItemIcon need them set
@@ -634,7 +634,7 @@ public class ItemDataManager : MonoBehaviour
     public void LoadCraftSeedFromCSV(int fel, int rank, int pos)
     {
         // pick First Element
-        List<int> bufFE = new List<int>();
+        List<int> matchingTypes = new List<int>();
 
         bool isRare = false;
 
@@ -644,22 +644,22 @@ public class ItemDataManager : MonoBehaviour
             {
                 // Turns a list position back into an equip type, matching the offset used in
                 // MakeCraftSeedCSV. For example, position 0 gives type 5.
-                bufFE.Add(i + 5);
+                matchingTypes.Add(i + 5);
             }
         }
 
         int tempRank = rank;    // 품질 보정치
 
-        int buf = 0;
+        int equipType = 0;
 
-        if (bufFE.Count == 0)
+        if (matchingTypes.Count == 0)
         {
-            // if bufFE length is 0, pick random element type
-            buf = Random.Range(5, 34);
+            // if matchingTypes length is 0, pick random element type
+            equipType = Random.Range(5, 34);
         }
         else
         {
-            buf = bufFE[Random.Range(0, bufFE.Count)];
+            equipType = matchingTypes[Random.Range(0, matchingTypes.Count)];
         }
 
         //rank pick
@@ -674,7 +674,7 @@ public class ItemDataManager : MonoBehaviour
         // 4300 + rank instead, with the rank after any rare bonus.
         for (int i = 0; i < unusedEquip.Length; i++)
         {
-            if (unusedEquip[i] == buf)
+            if (unusedEquip[i] == equipType)
             {
                 // 만들어진 아이템이 소모 아이템일경우
                 ItemManager.instance.AddCraftItem(pos, 4300 + tempRank, isRare);
@@ -682,15 +682,15 @@ public class ItemDataManager : MonoBehaviour
             }
         }
 
-        List<int> isPicked = new List<int>();
+        List<int> candidates = new List<int>();
 
         for (int i = 0; i < craftKeys.Count; i++)
         {
-            if(dicCraftItemTypes[craftKeys[i]].equipType == buf)
+            if(dicCraftItemTypes[craftKeys[i]].equipType == equipType)
             {
                 if(dicCraftItemTypes[craftKeys[i]].tier == tempRank)
                 {
-                    isPicked.Add(dicCraftItemTypes[craftKeys[i]].index);
+                    candidates.Add(dicCraftItemTypes[craftKeys[i]].index);
                 }
             }
         }
@@ -698,14 +698,14 @@ public class ItemDataManager : MonoBehaviour
         // If no craft item matches this type and tier, the list is empty. Random.Range(0, 0) then
         // returns 0 and the indexing below throws. The table must hold at least one item for every
         // type and tier that can come up here.
-        int pickedIndex = Random.Range(0, isPicked.Count);
+        int pickedIndex = Random.Range(0, candidates.Count);
 
-        ItemManager.instance.AddCraftItem(pos, isPicked[pickedIndex], isRare);
+        ItemManager.instance.AddCraftItem(pos, candidates[pickedIndex], isRare);
     }
 
     public void LoadRandomBoxItem(Slot tSlot)
     {
-        int buf = 0;
+        int itemId = 0;
 
         // The checks below run in order and each one returns, so each later chance applies only to
         // what is left. There is a 3 in 50 (6%) chance of item 45. Next, 20% of the rest gives an
@@ -713,25 +713,25 @@ public class ItemDataManager : MonoBehaviour
         // crew item. Anything else becomes equipment.
         if (Random.Range(0, 50) < 3)
         {
-            buf = 45;
+            itemId = 45;
 
-            ItemManager.instance.AddBoxItem(buf);
+            ItemManager.instance.AddBoxItem(itemId);
             return;
         }
 
         if (Random.Range(0, 100) < 20)
         {
-            buf = Random.Range(31, 35);
+            itemId = Random.Range(31, 35);
 
-            ItemManager.instance.AddBoxItem(buf);
+            ItemManager.instance.AddBoxItem(itemId);
             return;
         }
 
         if (Random.Range(0, 100) < 10)
         {
-            buf = useCrew[Random.Range(0, useCrew.Length)];
+            itemId = useCrew[Random.Range(0, useCrew.Length)];
 
-            ItemManager.instance.AddBoxItem(buf);
+            ItemManager.instance.AddBoxItem(itemId);
             return;
         }
 
@@ -761,7 +761,7 @@ public class ItemDataManager : MonoBehaviour
             }
         }
 
-        List<int> isPicked = new List<int>();
+        List<int> candidates = new List<int>();
 
         for (int i = 0; i < craftKeys.Count; i++)
         {
@@ -769,19 +769,19 @@ public class ItemDataManager : MonoBehaviour
             {
                 if (dicCraftItemTypes[craftKeys[i]].tier == tRank)
                 {
-                    isPicked.Add(dicCraftItemTypes[craftKeys[i]].index);
+                    candidates.Add(dicCraftItemTypes[craftKeys[i]].index);
                 }
             }
         }
 
         // This has the same precondition as the craft pick. An equipment item of the picked type
         // and the current tier must exist, or the indexing throws.
-        int pickedIndex = Random.Range(0, isPicked.Count);
+        int pickedIndex = Random.Range(0, candidates.Count);
 
-        buf = isPicked[pickedIndex];
+        itemId = candidates[pickedIndex];
 
-        tSlot.AddItem(buf);
-        UIManager.instance.ShowMessage(buf, 1, 1);
+        tSlot.AddItem(itemId);
+        UIManager.instance.ShowMessage(itemId, 1, 1);
 
         if(isRare)
         {
