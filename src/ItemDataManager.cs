@@ -756,7 +756,7 @@ public class ItemDataManager : MonoBehaviour
             {
                 // 만들어진 아이템이 소모 아이템일경우
                 tSlot.AddItem(4400 + tRank);
-                UIManager.instance.ShowMessage(4400 + tRank, 1, 1);
+                UIManager.instance.ShowMessage(4400 + tRank, 1, UIManager.MsgType.Item);
                 return;
             }
         }
@@ -781,7 +781,7 @@ public class ItemDataManager : MonoBehaviour
         itemId = candidates[pickedIndex];
 
         tSlot.AddItem(itemId);
-        UIManager.instance.ShowMessage(itemId, 1, 1);
+        UIManager.instance.ShowMessage(itemId, 1, UIManager.MsgType.Item);
 
         if(isRare)
         {
