@@ -294,9 +294,7 @@ public class ItemDataManager : MonoBehaviour
                 // becomes "460".
                 if (itemId > 4600 && itemId < 4701)
                 {
-                    int bufParam;
-                    bufParam = (int)bufDatas[i]["icon"];
-                    etcParam.icon = bufParam + "0";
+                    etcParam.icon = (int)bufDatas[i]["icon"] + "0";
                 }
                 else
                 {
@@ -332,8 +330,7 @@ public class ItemDataManager : MonoBehaviour
                 continue;
             }
 
-            int data = (int)bufDatas[i]["firstEl"];
-            firstElements.Add(data);
+            firstElements.Add((int)bufDatas[i]["firstEl"]);
         }
     }
 
