@@ -406,17 +406,17 @@ public class TextManager : MonoBehaviour {
 
     public string GetEquipInfo(ItemParams.ItemType wFirst, ItemParams.ItemType wSecond, ItemParams.ItemType head, ItemParams.ItemType costum)
     {
-        string temp = string.Empty;
+        string info = string.Empty;
 
         if (wSecond == ItemParams.ItemType.NotEquip)
         {
-            temp = GetLocalText(196) + GetLocalItemType(wFirst) + ", " + GetLocalItemType(head) + ", " + GetLocalItemType(costum);
+            info = GetLocalText(196) + GetLocalItemType(wFirst) + ", " + GetLocalItemType(head) + ", " + GetLocalItemType(costum);
         }
         else
         {
-            temp = GetLocalText(196) + GetLocalItemType(wFirst) + ", " + GetLocalItemType(wSecond) + ", " + GetLocalItemType(head) + ", " + GetLocalItemType(costum);
+            info = GetLocalText(196) + GetLocalItemType(wFirst) + ", " + GetLocalItemType(wSecond) + ", " + GetLocalItemType(head) + ", " + GetLocalItemType(costum);
         }
-        return temp;
+        return info;
     }
 
     /// <summary>
@@ -424,67 +424,67 @@ public class TextManager : MonoBehaviour {
     /// </summary>
     public string GetItemMessage(ItemParams param)
     {
-        string temp = string.Empty;
+        string itemName = string.Empty;
 
         // 펫 패치.
-        int itemType = param.id;
+        int itemId = param.id;
 
         // Ids 4501 to 4600 and 4601 to 4700 get a different suffix text after the name.
-        if (itemType > 4500 && itemType < 4601)
+        if (itemId > 4500 && itemId < 4601)
         {
-            temp = GetLocalText(param.nameIndex) + " " + GetLocalText(2076);
+            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText(2076);
 
         }
-        else if (itemType > 4600 && itemType < 4701)
+        else if (itemId > 4600 && itemId < 4701)
         {
-            temp = GetLocalText(param.nameIndex) + " " + GetLocalText(2081);
+            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText(2081);
         }
         else
         {
-            temp = GetLocalItemName(param);
+            itemName = GetLocalItemName(param);
         }
 
-        string tType = string.Empty;
+        string counterWord = string.Empty;
 
         // Only Korean and Japanese add the counter word from text 157; English leaves it empty.
         if (localSelect == LocalSelect.Korea)
         {
-            tType = LoadLocalTextKorCSV(157);
+            counterWord = LoadLocalTextKorCSV(157);
         }
         else if (localSelect == LocalSelect.Japan)
         {
-            tType = LoadLocalTextJpnCSV(157);
+            counterWord = LoadLocalTextJpnCSV(157);
         }
 
         string tBuy = GetLocalText(154);
 
-        string item = string.Empty;
+        string message = string.Empty;
         // Korean and Japanese put the buy word after the name, English puts it first.
         switch (localSelect)
         {
             case LocalSelect.Korea:
-                item = temp + tType + " " + tBuy;
+                message = itemName + counterWord + " " + tBuy;
                 break;
             case LocalSelect.Japan:
-                item = temp + tType + " " + tBuy;
+                message = itemName + counterWord + " " + tBuy;
                 break;
             default:
-                item = tBuy + " " + temp;
+                message = tBuy + " " + itemName;
                 break;
         }
 
-        return item;
+        return message;
     }
 
     public string GetItemMessage(int tid, int amount, int tType)
     {
-        string temp = string.Empty;
+        string message = string.Empty;
 
         // tid 0 means nothing and gives an empty string.
         if (tid == 0)
-            return temp;
+            return message;
 
-        string ty = string.Empty;
+        string counterWord = string.Empty;
 
         // Types 1 to 3 add a counter word only in Korean and Japanese; type 4 adds text 166 in
         // every language; other values add nothing.
@@ -493,40 +493,40 @@ public class TextManager : MonoBehaviour {
             case 1:
                 if (localSelect == LocalSelect.Korea)
                 {
-                    ty = LoadLocalTextKorCSV(155);
+                    counterWord = LoadLocalTextKorCSV(155);
                 }
                 else if (localSelect == LocalSelect.Japan)
                 {
-                    ty = LoadLocalTextJpnCSV(155);
+                    counterWord = LoadLocalTextJpnCSV(155);
                 }
                 break;
             case 2:
                 if (localSelect == LocalSelect.Korea)
                 {
-                    ty = LoadLocalTextKorCSV(156);
+                    counterWord = LoadLocalTextKorCSV(156);
                 }
                 else if (localSelect == LocalSelect.Japan)
                 {
-                    ty = LoadLocalTextJpnCSV(156);
+                    counterWord = LoadLocalTextJpnCSV(156);
                 }
                 break;
             case 3:
                 if (localSelect == LocalSelect.Korea)
                 {
-                    ty = LoadLocalTextKorCSV(157);
+                    counterWord = LoadLocalTextKorCSV(157);
                 }
                 else if (localSelect == LocalSelect.Japan)
                 {
-                    ty = LoadLocalTextJpnCSV(157);
+                    counterWord = LoadLocalTextJpnCSV(157);
                 }
                 break;
 
             case 4:
-                ty = GetLocalText(166);
+                counterWord = GetLocalText(166);
                 break;
         }
 
-        string t = string.Empty;
+        string itemName = string.Empty;
 
         switch (tid)
         {
@@ -535,7 +535,7 @@ public class TextManager : MonoBehaviour {
                 // counter word.
                 if (localSelect == LocalSelect.International)
                 {
-                    t = LoadLocalTextInterCSV(2001);
+                    itemName = LoadLocalTextInterCSV(2001);
                 }
                 break;
             case 20:
@@ -552,23 +552,23 @@ public class TextManager : MonoBehaviour {
                     break;
                 }
 
-                t = GetLocalText(itemIndex);
+                itemName = GetLocalText(itemIndex);
                 break;
             default:
                 int index = ItemDataManager.instance.GetItemName(tid);
                 // 펫 패치.
                 if (tid > 4500 && tid < 4601)
                 {
-                    t = GetLocalText(index) + " " + GetLocalText(2076);
+                    itemName = GetLocalText(index) + " " + GetLocalText(2076);
 
                 }
                 else if (tid > 4600 && tid < 4701)
                 {
-                    t = GetLocalText(index) + " " + GetLocalText(2081);
+                    itemName = GetLocalText(index) + " " + GetLocalText(2081);
                 }
                 else
                 {
-                    t = GetLocalText(index);
+                    itemName = GetLocalText(index);
                 }
                 break;
         }
@@ -581,13 +581,13 @@ public class TextManager : MonoBehaviour {
             switch (localSelect)
             {
                 case LocalSelect.Korea:
-                    temp = t + " " + ty;
+                    message = itemName + " " + counterWord;
                     break;
                 case LocalSelect.Japan:
-                    temp = t + " " + ty;
+                    message = itemName + " " + counterWord;
                     break;
                 default:
-                    temp = t + " " + ty;
+                    message = itemName + " " + counterWord;
                     break;
             }
         }
@@ -597,17 +597,17 @@ public class TextManager : MonoBehaviour {
             switch (localSelect)
             {
                 case LocalSelect.Korea:
-                    temp = t + " " + amount.ToString() + ty + " " + tBuy;
+                    message = itemName + " " + amount.ToString() + counterWord + " " + tBuy;
                     break;
                 case LocalSelect.Japan:
-                    temp = t + " " + amount.ToString() + ty + " " + tBuy;
+                    message = itemName + " " + amount.ToString() + counterWord + " " + tBuy;
                     break;
                 default:
-                    temp = tBuy + " " + amount.ToString() + " " + t;
+                    message = tBuy + " " + amount.ToString() + " " + itemName;
                     break;
             }
         }
 
-        return temp;
+        return message;
     }
 }
