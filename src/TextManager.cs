@@ -432,12 +432,12 @@ public class TextManager : MonoBehaviour {
         // Ids 4501 to 4600 and 4601 to 4700 get a different suffix text after the name.
         if (itemId > 4500 && itemId < 4601)
         {
-            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText(2076);
+            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText((int)TextGameLocal.AwakeAttackCrewMsg);
 
         }
         else if (itemId > 4600 && itemId < 4701)
         {
-            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText(2081);
+            itemName = GetLocalText(param.nameIndex) + " " + GetLocalText((int)TextGameLocal.AwakeSupportCrewMsg);
         }
         else
         {
@@ -559,12 +559,12 @@ public class TextManager : MonoBehaviour {
                 // 펫 패치.
                 if (tid > 4500 && tid < 4601)
                 {
-                    itemName = GetLocalText(index) + " " + GetLocalText(2076);
+                    itemName = GetLocalText(index) + " " + GetLocalText((int)TextGameLocal.AwakeAttackCrewMsg);
 
                 }
                 else if (tid > 4600 && tid < 4701)
                 {
-                    itemName = GetLocalText(index) + " " + GetLocalText(2081);
+                    itemName = GetLocalText(index) + " " + GetLocalText((int)TextGameLocal.AwakeSupportCrewMsg);
                 }
                 else
                 {
