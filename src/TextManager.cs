@@ -256,13 +256,11 @@ public class TextManager : MonoBehaviour {
         {
             case LocalSelect.Korea:
                 {
-                    TutoText tuto = dicTutoTs[id];
-                    return tuto.kor;
+                    return dicTutoTs[id].kor;
                 }
             case LocalSelect.Japan:
                 {
-                    TutoText tuto = dicTutoTs[id];
-                    return tuto.jpn;
+                    return dicTutoTs[id].jpn;
                 }
             default:
                 return dicTutoTs[id].eng;
@@ -288,7 +286,6 @@ public class TextManager : MonoBehaviour {
     {
         // An unmatched type, including NotEquip, keeps index 0, so the result is "()".
         int index = 0;
-        string itemName = string.Empty;
         switch (_type)
         {
             case ItemParams.ItemType.Sword:
@@ -363,15 +360,11 @@ public class TextManager : MonoBehaviour {
                 index = 2075; break;
         }
 
-        itemName = "(" + GetLocalText(index) + ")";
-
-        return itemName;
+        return "(" + GetLocalText(index) + ")";
     }
 
     public string GetLocalItemName(ItemParams param)
     {
-        string itemName = string.Empty;
-
         // Tiers outside 1 to 7 keep 1 as qStr; that key is only read for compound items.
         int qStr = 1;
 
