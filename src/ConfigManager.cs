@@ -442,9 +442,7 @@ public class ConfigManager : MonoBehaviour
     {
         int curTime = GetCurTime();
         // Whole minutes since the last SetCurTime, e.g. 7300 s gives 121.
-        int restTime = (curTime - battleOffTime) / 60;      //분으로 변환
-
-        return restTime;
+        return (curTime - battleOffTime) / 60;      //분으로 변환
 
     }
 

@@ -54,11 +54,7 @@ public class Utility
     /// </summary>
     public static string GetN2(float A)
     {
-        string returnstring = string.Empty;
-
-        returnstring = ((int)(A * 100f)).ToString();
-
-        return returnstring;
+        return ((int)(A * 100f)).ToString();
     }
 
 }

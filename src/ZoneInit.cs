@@ -120,16 +120,14 @@ public class ZoneInit : MonoBehaviour {
 
     void ShowNameTag()
     {
-        string text = string.Empty;
-        text = TextManager.instance.GetLocalText(param.nameIndex);
+        string text = TextManager.instance.GetLocalText(param.nameIndex);
         
         GameManager.instance.zoneName.GetComponent<ZoneNameTag>().InitNameTag(text);
     }
 
     public void LateShowNameTag()
     {
-        string text = string.Empty;
-        text = TextManager.instance.GetLocalText(param.nameIndex);
+        string text = TextManager.instance.GetLocalText(param.nameIndex);
 
         GameManager.instance.zoneName.GetComponent<ZoneNameTag>().InitNameTag(text);
     }

@@ -219,8 +219,7 @@ public class ZoneManager : MonoBehaviour
         {
             if (dicZones[key].zoneName == zone)
             {
-                ZoneParams param = dicZones[key];
-                return param.zoneID;
+                return dicZones[key].zoneID;
             }
         }
         return 0;

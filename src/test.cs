@@ -8,7 +8,6 @@ public class test : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        int a = 1;
-        Debug.Log(a);
+        Debug.Log(1);
     }
 }
