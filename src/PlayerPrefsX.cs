@@ -15,12 +15,12 @@ public class PlayerPrefsX
     {
         if (!PlayerPrefs.HasKey(key))
         {
-            int[] temp = new int[defaultSize];
+            int[] defaults = new int[defaultSize];
             for (int i = 0; i < defaultSize; i++)
             {
-                temp[i] = defaultValue;
+                defaults[i] = defaultValue;
             }
-            return temp;
+            return defaults;
         }
 
         string saved = PlayerPrefs.GetString(key);
@@ -57,12 +57,12 @@ public class PlayerPrefsX
 
     public static void SetBoolArray(string key, bool[] value)
     {
-        int[] temp = new int[value.Length];
+        int[] flags = new int[value.Length];
         for (int i = 0; i < value.Length; i++)
         {
-            temp[i] = value[i] ? 1 : 0;
+            flags[i] = value[i] ? 1 : 0;
         }
-        SetIntArray(key, temp);
+        SetIntArray(key, flags);
     }
 
     public static bool GetBool(string key, bool defaultValue)

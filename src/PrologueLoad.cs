@@ -76,9 +76,9 @@ public class PrologueLoad : MonoBehaviour {
       yield return fDelay;
     }
   }
-  void ColorReset(bool one) {
+  void ColorReset(bool opaque) {
     Color c = nextT.color;
-    if (one)
+    if (opaque)
       c.a = 1;
     else
       c.a = 0;

@@ -89,7 +89,7 @@ public class ZoneInit : MonoBehaviour {
     public void ResumeGame(Vector3 player)
     {
         float dist = 1000f;
-        int find = 0;
+        int nearest = 0;
         // Starts at index 1, so entrance 0 is never picked by distance; it is the fallback if
         // nothing is within 1000.
         for (int i = 1; i < entrances.Count; i++)
@@ -98,14 +98,14 @@ public class ZoneInit : MonoBehaviour {
             if (d < dist)
             {
                 dist = d;
-                find = i;
+                nearest = i;
             }
         }
         
         int curZone = ZoneManager.instance.curZoneID;
         ZoneManager.instance.LoadPortalParamsFromCSV(curZone, param, ZoneManager.instance.dayTime);
         // Resumes by reloading the main scene at the nearest entrance.
-        ZoneManager.instance.MoveScene("main", param.nextScene, find, curZone);
+        ZoneManager.instance.MoveScene("main", param.nextScene, nearest, curZone);
     }
 
     Vector3 FindEntrance(int id)

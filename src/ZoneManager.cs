@@ -400,17 +400,17 @@ public class ZoneManager : MonoBehaviour
     public void CheckNewZone(int zID)
     {
         // The list is written only when the zone is new, so the mission check runs once per zone.
-        List<int> temp = new List<int>();
+        List<int> openedZones = new List<int>();
         foreach (int n in openZone)
         {
-            temp.Add(n);
+            openedZones.Add(n);
             if (zID == n)
             {
                 return;
             }
         }
-        temp.Add(zID);
-        openZone = temp.ToArray();
+        openedZones.Add(zID);
+        openZone = openedZones.ToArray();
         //새로운 지역 개척 업적
         MissionManager.instance.CheckZoneOpen(zID);
     }
