@@ -14,7 +14,7 @@ public class CompanionFSM : MonoBehaviour
     public State currentState;
     Vector3 curTargetPos;
     Vector3 myPos;
-    int currentAni = 1;
+    int currentAni = PlayerAni.STOP;
     float aniDirX;
     float aniDirY;
     float lastAniDirX;
@@ -187,7 +187,7 @@ public class CompanionFSM : MonoBehaviour
         }
         // The early return above keeps the game-over screen and the experience penalty from firing
         // twice for one death.
-        ChangeState(State.Dead, 5);
+        ChangeState(State.Dead, PlayerAni.DEAD);
         myParams.SetHitFace(true);
         UIManager.instance.ShowGameOver(myParams);
         CrewUIControl(false, false);
@@ -238,7 +238,7 @@ public class CompanionFSM : MonoBehaviour
         curEnemyParams = null;
         myParams.pTab.transform.GetComponent<MovePanel>().reliveBtn.SetActive(false);
         CrewUIControl(true, false);
-        ChangeState(State.Idle, 1);
+        ChangeState(State.Idle, PlayerAni.STOP);
         // The body is lifted back to its resting offset after a short delay, once the teleport
         // effect has started.
         Invoke("CallBody", 0.2f);
@@ -254,9 +254,9 @@ public class CompanionFSM : MonoBehaviour
         // Animations 3, 7 and 8 are attack and skill swings, and a hit reaction must not cut them
         // off. Hit animation 6 is also never stored in currentAni, so ShowHitColor can restore the
         // previous one.
-        if (currentAni != 3 && currentAni != 7 && currentAni != 8)
+        if (currentAni != PlayerAni.ATTACK && currentAni != PlayerAni.SKILLA && currentAni != PlayerAni.SKILLB)
         {
-            ChangeState(currentState, 6);
+            ChangeState(currentState, PlayerAni.HIT);
         }
         StartCoroutine("ShowHitColor");
     }
@@ -323,9 +323,9 @@ public class CompanionFSM : MonoBehaviour
         InitCast();
         // Same guard as HitEvent: a swing in progress is allowed to finish instead of snapping to
         // Idle.
-        if (currentAni != 3 && currentAni != 7 && currentAni != 8)
+        if (currentAni != PlayerAni.ATTACK && currentAni != PlayerAni.SKILLA && currentAni != PlayerAni.SKILLB)
         {
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, PlayerAni.STOP);
         }
         curEnemy = null;
     }
@@ -541,7 +541,7 @@ public class CompanionFSM : MonoBehaviour
             curEnemy = enemy;
             curTargetPos = curEnemy.transform.position;
             ShowStepEffect(true);
-            ChangeState(State.Move, 2);
+            ChangeState(State.Move, PlayerAni.WALK);
         }
         else
         {
@@ -579,7 +579,7 @@ public class CompanionFSM : MonoBehaviour
         {
             skillTarget = false;
         }
-        ChangeState(State.Move, 2);
+        ChangeState(State.Move, PlayerAni.WALK);
     }
 
     public void AutoSkillBuff(SkillParams param, int num)
@@ -642,7 +642,7 @@ public class CompanionFSM : MonoBehaviour
         slotType = num;
         skillType = param.type;
         skillTarget = false;
-        ChangeState(State.Move, 2);
+        ChangeState(State.Move, PlayerAni.WALK);
     }
 
     /// <summary>
@@ -692,7 +692,7 @@ public class CompanionFSM : MonoBehaviour
             {
                 skillTarget = false;
             }
-            ChangeState(State.Move, 2);
+            ChangeState(State.Move, PlayerAni.WALK);
         }
         else
         {
@@ -717,7 +717,7 @@ public class CompanionFSM : MonoBehaviour
         slotType = num;
         skillType = param.type;
         skillTarget = false;
-        ChangeState(State.Move, 2);
+        ChangeState(State.Move, PlayerAni.WALK);
     }
 
     public void CastOver()
@@ -736,7 +736,7 @@ public class CompanionFSM : MonoBehaviour
         // facing so the sprite doesn't snap when standing still.
         aniDirX = curTargetPos.x - transform.position.x;
         aniDirY = curTargetPos.z - transform.position.z;
-        if (aniNumber == 1)
+        if (aniNumber == PlayerAni.STOP)
         {
             aniDirX = lastAniDirX;
             aniDirY = lastAniDirY;
@@ -744,7 +744,7 @@ public class CompanionFSM : MonoBehaviour
         CheckFlipSprite();
         myAni.ChangeAni(aniNumber, aniDirX, aniDirY);
         currentState = newState;
-        if (aniNumber != 6)
+        if (aniNumber != PlayerAni.HIT)
         {
             currentAni = aniNumber;
         }
@@ -834,17 +834,17 @@ public class CompanionFSM : MonoBehaviour
             // Slots 1, 4, 7 and so on use skill animation 7; all other slots use 8.
             if (slotType % 3 == 1)
             {
-                ChangeState(State.Attack, 7);
+                ChangeState(State.Attack, PlayerAni.SKILLA);
             }
             else
             {
-                ChangeState(State.Attack, 8);
+                ChangeState(State.Attack, PlayerAni.SKILLB);
             }
         }
         else if (!skillReserved)
         {
             // The queued skill was dropped (its target lost), so the cast is over.
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, PlayerAni.STOP);
         }
     }
 
@@ -859,7 +859,7 @@ public class CompanionFSM : MonoBehaviour
         {
             curTargetPos = curEnemy.transform.position;
         }
-        ChangeState(State.AttackWait, 4);
+        ChangeState(State.AttackWait, PlayerAni.ATKIDLE);
     }
 
     private void AttackWaitState()
@@ -867,7 +867,7 @@ public class CompanionFSM : MonoBehaviour
         if (curEnemy == null)
         {
             skillReserved = false;
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, PlayerAni.STOP);
             return;
         }
         // A queued skill is dropped here once its attack has played. The companion then either
@@ -877,20 +877,20 @@ public class CompanionFSM : MonoBehaviour
             skillReserved = false;
             if (Vector3.Distance(transform.position, curTargetPos) < attackDistance)
             {
-                ChangeState(State.AttackWait,4);
+                ChangeState(State.AttackWait,PlayerAni.ATKIDLE);
             }
             else
             {
-                ChangeState(State.Move, 2);
+                ChangeState(State.Move, PlayerAni.WALK);
             }
         }
         else if(Vector3.Distance(transform.position, curTargetPos) > attackDistance)
         {
-            ChangeState(State.Move, 2);
+            ChangeState(State.Move, PlayerAni.WALK);
         }
         else if (attackTimer > attackDelay)
         {
-            ChangeState(State.Attack, 3);
+            ChangeState(State.Attack, PlayerAni.ATTACK);
         }
     }
 
@@ -919,7 +919,7 @@ public class CompanionFSM : MonoBehaviour
             // The sprite stays hidden until SetSpawn enables it again.
             transform.GetChild(2).GetComponent<SpriteRenderer>().enabled = false;
             curTargetPos = transform.position;
-            ChangeState(State.Idle, 1);
+            ChangeState(State.Idle, PlayerAni.STOP);
         }
     }
 
@@ -931,7 +931,7 @@ public class CompanionFSM : MonoBehaviour
         }
         curTargetPos = transform.position;
         teleportTimer = 0.3f;
-        ChangeState(State.NoState, 1);
+        ChangeState(State.NoState, PlayerAni.STOP);
         teleportEff.Play();
         SoundManager.instance.PlayTeleportSound();
         footstepEff.Stop();
@@ -947,7 +947,7 @@ public class CompanionFSM : MonoBehaviour
         SoundManager.instance.PlayTeleportSound();
         yield return new WaitForSeconds(0.3f);
         transform.GetChild(2).GetComponent<SpriteRenderer>().enabled = true;
-        ChangeState(State.Idle, 1);
+        ChangeState(State.Idle, PlayerAni.STOP);
     }
 
     void SkillReady()
@@ -1009,7 +1009,7 @@ public class CompanionFSM : MonoBehaviour
         curTargetPos = tPos;
         InitCast();
         ShowStepEffect(true);
-        ChangeState(State.Move, 2);
+        ChangeState(State.Move, PlayerAni.WALK);
     }
 
     void MoveToDestination()
@@ -1019,7 +1019,7 @@ public class CompanionFSM : MonoBehaviour
             if (GetDistanceFromPlayer() < followDistance)
             {
                 ShowStepEffect(false);
-                ChangeState(State.Idle,1);
+                ChangeState(State.Idle,PlayerAni.STOP);
             }
             else
             {
@@ -1029,7 +1029,7 @@ public class CompanionFSM : MonoBehaviour
                 {
                     curTargetPos = GetSubPos();
                     ShowStepEffect(true);
-                    ChangeState(State.Move, 2);
+                    ChangeState(State.Move, PlayerAni.WALK);
                     chaseTimer = 0f;
                 }
                 
@@ -1056,7 +1056,7 @@ public class CompanionFSM : MonoBehaviour
                 if (Vector3.Distance(transform.position, curTargetPos) < skillDistance || skillDistance == 0)
                 {
                     ShowStepEffect(false);
-                    ChangeState(State.Casting, 4);
+                    ChangeState(State.Casting, PlayerAni.ATKIDLE);
                     if (skillType == 1)
                     {
                         if (skillTarget)
@@ -1082,11 +1082,11 @@ public class CompanionFSM : MonoBehaviour
                 ShowStepEffect(false);
                 if (attackTimer > attackDelay)
                 {
-                    ChangeState(State.Attack, 3);
+                    ChangeState(State.Attack, PlayerAni.ATTACK);
                 }
                 else
                 {
-                    ChangeState(State.AttackWait, 4);
+                    ChangeState(State.AttackWait, PlayerAni.ATKIDLE);
                 }
                 return;
             }

@@ -14,7 +14,7 @@ public class PlayerFSM :MonoBehaviour {
 		NoState
 	}
 	public State currentState;
-	private int currentAni =1;
+	private int currentAni =PlayerAni.STOP;
 		
 	private Vector3 curTargetPos;
 	private Vector3 playerPos;
@@ -205,7 +205,7 @@ public class PlayerFSM :MonoBehaviour {
 	/// teleports out and plays its death action.
 	/// </summary>
 	public void ChangeToPlayerDead(){ //event from PlayerParams
-		ChangeState (State.Dead, 5);
+		ChangeState (State.Dead, PlayerAni.DEAD);
 		myParams.SetHitFace (true);
 		UIManager.instance.ShowGameOver (myParams);
 		
@@ -241,8 +241,8 @@ public class PlayerFSM :MonoBehaviour {
 	public void HitEvent(){
 		// Attack and skill motions (3, 7, 8) are not interrupted by the hit animation, but the red
 		// flash still plays.
-		if(currentAni != 3 && currentAni != 7 && currentAni !=8){
-			ChangeState(currentState, 6);
+		if(currentAni != PlayerAni.ATTACK && currentAni != PlayerAni.SKILLA && currentAni !=PlayerAni.SKILLB){
+			ChangeState(currentState, PlayerAni.HIT);
 		}
 		StartCoroutine ("ShowHitColor");
 	}
@@ -317,7 +317,7 @@ public class PlayerFSM :MonoBehaviour {
 			// A short 0.1 s pause before auto mode looks for the next target. It is skipped while
 			// the player is walking on purpose.
 			waitPatrol =0.1f;
-			ChangeState (State.Idle, 1);
+			ChangeState (State.Idle, PlayerAni.STOP);
 		}
 		curEnemy =null;
 	}
@@ -504,7 +504,7 @@ public class PlayerFSM :MonoBehaviour {
 			GameManager.instance.ChangeCurrentTarget (curEnemy);
 			
 			ShowStepEffect (true);
-			ChangeState (State.Move, 2);
+			ChangeState (State.Move, PlayerAni.WALK);
 		}
 		else{
 			curEnemy = null;
@@ -551,7 +551,7 @@ public class PlayerFSM :MonoBehaviour {
 			else{
 				skillTarget = false;
 			}
-		ChangeState (State.Move, 2);
+		ChangeState (State.Move, PlayerAni.WALK);
 	}
 	
 	public void AutoSkillBuff(SkillParams param,int num){
@@ -608,7 +608,7 @@ public class PlayerFSM :MonoBehaviour {
 		skillType = param.type;
 		skillTarget =false;
 		
-		ChangeState(State.Move, 2);
+		ChangeState(State.Move, PlayerAni.WALK);
 	}
 	
 	/// <summary>
@@ -655,7 +655,7 @@ public class PlayerFSM :MonoBehaviour {
 				skillTarget = false;
 			}
 			
-			ChangeState (State.Move, 2);
+			ChangeState (State.Move, PlayerAni.WALK);
 		}
 		else{
 			curEnemy =null;
@@ -681,7 +681,7 @@ public class PlayerFSM :MonoBehaviour {
 		skillType = param.type;
 		skillTarget =false;
 		
-		ChangeState(State.Move, 2);
+		ChangeState(State.Move, PlayerAni.WALK);
 	}
 	
 	public void CastResurrection(bool first){  
@@ -726,7 +726,7 @@ public class PlayerFSM :MonoBehaviour {
 		skillType = 2;
 		skillTarget =false;
 		
-		ChangeState(State.Move, 2);
+		ChangeState(State.Move, PlayerAni.WALK);
 		isRebirthWait =true;
 		StartCoroutine ("WaitRebirth");
 	}
@@ -756,7 +756,7 @@ public class PlayerFSM :MonoBehaviour {
 			OnAutoPlay();
 		}
 		
-		ChangeState(State.Move, 2);
+		ChangeState(State.Move, PlayerAni.WALK);
 	}
 	
 	public void CastOver(){
@@ -776,7 +776,7 @@ public class PlayerFSM :MonoBehaviour {
 		aniDirX =(curTargetPos.x - transform.position.x);
 		aniDirY =(curTargetPos.z - transform.position.z);
 		
-		if(aniNumber ==1){
+		if(aniNumber ==PlayerAni.STOP){
 			aniDirX = lastAniDirX;
 			aniDirY = lastAniDirY;
 		}
@@ -784,7 +784,7 @@ public class PlayerFSM :MonoBehaviour {
 		CheckFlipSprite ();
 		myAni.ChangeAni(aniNumber, aniDirX, aniDirY);
 		currentState = newState;
-		if(aniNumber != 6){
+		if(aniNumber != PlayerAni.HIT){
 			currentAni = aniNumber;
 		}
 		lastAniDirX = aniDirX;
@@ -865,7 +865,7 @@ public class PlayerFSM :MonoBehaviour {
 				return;
 			}
 			ShowStepEffect (true);
-			ChangeState(State.Patrol, 2);
+			ChangeState(State.Patrol, PlayerAni.WALK);
 		}
 	}
 	
@@ -885,15 +885,15 @@ public class PlayerFSM :MonoBehaviour {
 		if(skillReserved && castOver){
 			castAdvantage =skillCastTime;
 			if(skillMotionF){
-				ChangeState(State.Attack, 7);
+				ChangeState(State.Attack, PlayerAni.SKILLA);
 			}
 			else{
-				ChangeState(State.Attack, 8);
+				ChangeState(State.Attack, PlayerAni.SKILLB);
 			}
 		}
 		else if(!skillReserved){
 			// The reserved skill was dropped (its target lost), so the cast is over.
-			ChangeState(State.Idle, 1);
+			ChangeState(State.Idle, PlayerAni.STOP);
 		}
 	}
 	
@@ -913,7 +913,7 @@ public class PlayerFSM :MonoBehaviour {
 			curTargetPos = curEnemy.transform.position;
 		}
 		
-		ChangeState (State.AttackWait, 4);
+		ChangeState (State.AttackWait, PlayerAni.ATKIDLE);
 	}
 		
 	/// <summary>
@@ -923,25 +923,25 @@ public class PlayerFSM :MonoBehaviour {
 	void AttackWaitState(){
 		if(curEnemy ==null){
 			skillReserved =false;
-			ChangeState(State.Idle, 1);
+			ChangeState(State.Idle, PlayerAni.STOP);
 			return;
 		}
 		if(skillReserved){
 			skillReserved =false;
 			if(Vector3.Distance(transform.position, curTargetPos) <attackDistance){
-				ChangeState (State.AttackWait, 4);
+				ChangeState (State.AttackWait, PlayerAni.ATKIDLE);
 			}
 			else{
-				ChangeState(State.Move, 2);
+				ChangeState(State.Move, PlayerAni.WALK);
 			}
 		}
 		else{
 			if(Vector3.Distance(transform.position, curTargetPos) >attackDistance){
-				ChangeState(State.Move, 2);
+				ChangeState(State.Move, PlayerAni.WALK);
 			}
 			else{
 				if(attackTimer >attackDelay){
-					ChangeState(State.Attack, 3);
+					ChangeState(State.Attack, PlayerAni.ATTACK);
 				}
 			}
 		}
@@ -973,7 +973,7 @@ public class PlayerFSM :MonoBehaviour {
 		
 	public void SetTeleport(){
 		curTargetPos = transform.position;
-		ChangeState(State.NoState, 1);
+		ChangeState(State.NoState, PlayerAni.STOP);
 		teleportEff.Play ();
 		SoundManager.instance.PlayTeleportSound();
 	}
@@ -1011,7 +1011,7 @@ public class PlayerFSM :MonoBehaviour {
 		InitCast();
 		
 		ShowStepEffect (true);
-		ChangeState (State.Move, 2);
+		ChangeState (State.Move, PlayerAni.WALK);
 	}
 	
 	void MovePatrol(){
@@ -1022,7 +1022,7 @@ public class PlayerFSM :MonoBehaviour {
 			GetPatrolPosition ();
 			waitPatrol =Random.Range (0.2f, 1f);
 			ShowStepEffect (false);
-			ChangeState(State.Idle, 1);
+			ChangeState(State.Idle, PlayerAni.STOP);
 		}
 		else{
 			MoveTo (rndPatrolPoint);
@@ -1066,7 +1066,7 @@ public class PlayerFSM :MonoBehaviour {
 		if(curEnemy == null && !skillReserved){ //patrol
 			if(transform.position == curTargetPos){
 				ShowStepEffect (false);
-				ChangeState(State.Idle, 1);
+				ChangeState(State.Idle, PlayerAni.STOP);
 			}
 		}
 		else{
@@ -1075,7 +1075,7 @@ public class PlayerFSM :MonoBehaviour {
 				// resurrection and return stone.
 				if(Vector3.Distance(transform.position, curTargetPos) <skillDistance || skillDistance == 0){ //target within skill distance
 					ShowStepEffect (false);
-					ChangeState(State.Casting, 4);
+					ChangeState(State.Casting, PlayerAni.ATKIDLE);
 					if(skillType == 1){	//attack
 						if(skillTarget){
 							SkillAttackCalculate();
@@ -1121,10 +1121,10 @@ public class PlayerFSM :MonoBehaviour {
 					if(attackTimer >attackDelay)		//decide attack motion when timer over
 					{
 						
-						ChangeState(State.Attack, 3);
+						ChangeState(State.Attack, PlayerAni.ATTACK);
 					}
 					else{  
-						ChangeState(State.AttackWait, 4);
+						ChangeState(State.AttackWait, PlayerAni.ATKIDLE);
 					}
 					return;
 				}
