@@ -310,7 +310,7 @@ public class PlayerParams : CharacterParams
 	{    // calculate status
 		// In Main, stats are not computed until UpdateEquipment has set isLoaded, so gear fields
 		// are filled before the first calculation.
-		if((int)useType == 0 && isLoaded == false){//플레이어인 경우 : 초기화 안됐으면 return
+		if(useType == UseType.Main && isLoaded == false){//플레이어인 경우 : 초기화 안됐으면 return
 			return;
 		}
         if (level < 50)
@@ -639,7 +639,7 @@ public class PlayerParams : CharacterParams
 	
 	private void InitUI ()
 	{
-		if((int)useType == 0){
+		if(useType == UseType.Main){
 			UIManager.instance.UpdatePlayerUI(this);
 		}else{
 			GetComponent<CrewSlot>().UpdateCrewInfo();
@@ -1154,7 +1154,7 @@ public class PlayerParams : CharacterParams
 	
 	public void SetEquipmentSelf ()
 	{	//call by crewControl (battleEquip)
-		if((int)useType == 0){
+		if(useType == UseType.Main){
 			equipPanel.GetComponent<EquipPanel>().SetEquipment(this);
 		}else{
 			GetComponent<CrewSlot>().SetEquipLoby();
