@@ -279,15 +279,15 @@ public class PlayerParams : CharacterParams
 			// type*100+power, e.g. 310 gives type 3, power 10.
 			int leadBuff = GameManager.instance.GetLeadBuff(1);	// member[0].lead
 			if(leadBuff != 0){
-				int t = leadBuff / 100;
+				int buffType = leadBuff / 100;
 				int pwr = leadBuff % 100;
-				GetLeaderBuff(1, t, pwr);
+				GetLeaderBuff(1, buffType, pwr);
 			}
 			leadBuff = GameManager.instance.GetLeadBuff(2);	// member[1].lead
 			if(leadBuff != 0){
-				int t = leadBuff / 100;
+				int buffType = leadBuff / 100;
 				int pwr = leadBuff % 100;
-				GetLeaderBuff(2, t, pwr);
+				GetLeaderBuff(2, buffType, pwr);
 			}
 		}else{
 			// leadPoint packs two leader buffs as TTPPttpp: e.g. 3150420 gives buff 1 type 3 power
@@ -695,7 +695,7 @@ public class PlayerParams : CharacterParams
 	public int AttackValue (MonsterParams _enemyParam)//in MonsterFSM -> CalculateAttack
 	{
 		float defReduce = _enemyParam.defReduce;
-		int ePower = _enemyParam.element;
+		int eElement = _enemyParam.element;
 		int eLev = _enemyParam.elementLev;
 		int eType = _enemyParam.atkType;
 		float rReduce = _enemyParam.rankReduce;
@@ -706,12 +706,12 @@ public class PlayerParams : CharacterParams
 		
 		int criRandom = RndRoutine(100);	//마법도 물리에서 크리티컬 나오는게 맞을듯, 마법에도 크리티컬 적용
 		int fastRandom = RndRoutine(100);
-        float cIsProfit = GetCcProfit(ccState);
+        float ccProfit = GetCcProfit(ccState);
 		// A critical ignores defense reduction entirely; only a normal hit pays defReduce, halved
 		// when attack types differ.
 		if(atkCriRate > criRandom){
 			fAtkValue = (int)Mathf.Ceil(fAtkValue * atkCriDam);
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 5;
             }
@@ -726,7 +726,7 @@ public class PlayerParams : CharacterParams
 			}
 			fAtkValue = (int)(fAtkValue * (1 - defReduce));
 
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 4;
             }
@@ -736,11 +736,11 @@ public class PlayerParams : CharacterParams
             }
 		}
 			
-		fAtkValue = (int)(fAtkValue * cIsProfit);
+		fAtkValue = (int)(fAtkValue * ccProfit);
 			
 		// The element factor is a percentage, hence the 0.01 scale.
-		float eleValue2 = GetElementCalculate(element, elementLev, ePower, eLev);
-		fAtkValue = (int)(fAtkValue * eleValue2 * 0.01f);
+		float eleRate = GetElementCalculate(element, elementLev, eElement, eLev);
+		fAtkValue = (int)(fAtkValue * eleRate * 0.01f);
 
 		if(echBuff.rate > 0){
 			CalEnchantAttack(fAtkValue ,_enemyParam.transform.GetComponent<MonsterFSM>());
@@ -801,7 +801,7 @@ public class PlayerParams : CharacterParams
 	public int SkillAttackValue (MonsterParams _enemyParam) //스킬공격 matk calc
 	{
 		float defReduce = _enemyParam.defReduce;
-		int ePower = _enemyParam.element;
+		int eElement = _enemyParam.element;
 		int eLev = _enemyParam.elementLev;
 		int eType = _enemyParam.atkType;
 		float rReduce = _enemyParam.rankReduce;
@@ -812,10 +812,10 @@ public class PlayerParams : CharacterParams
 		fAtkValue = (int)(fAtkValue * (1 - rReduce));
 		
 		int criRandom = RndRoutine(100);	//마법도 물리에서 크리티컬 나오는게 맞을듯, 마법에도 크리티컬 적용
-        float cIsProfit = GetCcProfit(ccState);
+        float ccProfit = GetCcProfit(ccState);
 		if(atkCriRate > criRandom){
 			fAtkValue = (int)Mathf.Ceil(fAtkValue * atkCriDam);
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 5;
             }
@@ -828,7 +828,7 @@ public class PlayerParams : CharacterParams
 				defReduce = defReduce * 0.5f;
 			}
 			fAtkValue = (int)(fAtkValue * (1 - defReduce));
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 4;
             }
@@ -838,10 +838,10 @@ public class PlayerParams : CharacterParams
             }
 		}
 
-        fAtkValue = (int)(fAtkValue * cIsProfit);
+        fAtkValue = (int)(fAtkValue * ccProfit);
 			
-		float eleValue2 = GetElementCalculate(element, elementLev, ePower, eLev);
-		fAtkValue = (int)(fAtkValue * eleValue2 * 0.01f);
+		float eleRate = GetElementCalculate(element, elementLev, eElement, eLev);
+		fAtkValue = (int)(fAtkValue * eleRate * 0.01f);
 	
 		return fAtkValue;
 	}
