@@ -360,11 +360,11 @@ public class CompanionFSM : MonoBehaviour
         }
         if (isHit)//calculate attack power
         {
-            int tmpAtkP = myParams.AttackValue(curEnemyParams);
+            int totalAtk = myParams.AttackValue(curEnemyParams);
             // The total damage is split across atkCount hits, with at least 1 per hit. For
             // example, 250 over 3 hits gives 83 each. The direct path halves it again below, so 83
             // becomes 41.
-            int atkP = tmpAtkP / atkCount;
+            int atkP = totalAtk / atkCount;
             if (atkP < 1) atkP = 1;
             if (myParams.sPrefab == string.Empty)
             {
@@ -436,9 +436,9 @@ public class CompanionFSM : MonoBehaviour
             {
                 // Life steal is a percentage of each hit, truncated. For example, 41 damage at
                 // bloodHp 15 gives 6 HP.
-                int drainHP = (int)(atkP * myParams.bloodHp * 0.01f);
-                myParams.GetHealPortion(drainHP);
-                ShowDamage(drainHP, 10);
+                int bloodP = (int)(atkP * myParams.bloodHp * 0.01f);
+                myParams.GetHealPortion(bloodP);
+                ShowDamage(bloodP, 10);
                 bloodEff.Play();
             }
             // Values 3 to 5 of mHitState count as critical hits and get a camera shake and a
@@ -466,14 +466,14 @@ public class CompanionFSM : MonoBehaviour
         }
     }
 
-    public void FastAttack(int tmpAtk)
+    public void FastAttack(int totalAtk)
     {
         if (curEnemy == null)
         {
             return;
         }
 
-        int atkP = tmpAtk / atkCount;
+        int atkP = totalAtk / atkCount;
         if (atkP < 1) atkP = 1;
         if (myParams.sPrefab == string.Empty)
         {
@@ -493,9 +493,9 @@ public class CompanionFSM : MonoBehaviour
             curEnemy.GetComponent<MonsterFSM>().ShowDamage(atkP, myParams.mHitState);
             if (myParams.bloodHp > 0)
             {
-                int drainHP = (int)(atkP * myParams.bloodHp * 0.01f);
-                myParams.GetHealPortion(drainHP);
-                ShowDamage(drainHP, 10);
+                int bloodP = (int)(atkP * myParams.bloodHp * 0.01f);
+                myParams.GetHealPortion(bloodP);
+                ShowDamage(bloodP, 10);
                 bloodEff.Play();
             }
             if (myParams.mHitState > 2 && myParams.mHitState < 6)
@@ -592,10 +592,10 @@ public class CompanionFSM : MonoBehaviour
         switch (param.typePart)
         {
             case 1:
-                GameObject tmpO = GameManager.instance.SelectLowHp();
-                if(tmpO.GetComponent<PlayerParams>().GetHpRate() < 0.7f)
+                GameObject lowHpAlly = GameManager.instance.SelectLowHp();
+                if(lowHpAlly.GetComponent<PlayerParams>().GetHpRate() < 0.7f)
                 {
-                    curTarget = tmpO;
+                    curTarget = lowHpAlly;
                     curTargetPos = curTarget.transform.position;
                 }
                 else
@@ -804,10 +804,10 @@ public class CompanionFSM : MonoBehaviour
 
     private void IdleState()
     {
-        GameObject tmpEnemy = player.GetComponent<PlayerFSM>().curEnemy;
-        if (tmpEnemy != null)
+        GameObject playerEnemy = player.GetComponent<PlayerFSM>().curEnemy;
+        if (playerEnemy != null)
         {
-            AttackEnemy(tmpEnemy);
+            AttackEnemy(playerEnemy);
         }
         else
         {
@@ -1328,16 +1328,16 @@ public class CompanionFSM : MonoBehaviour
                 return;
             }
             portionTimer = 0;
-            int tmpPotion = ItemManager.instance.UsePortion();
+            int healPotion = ItemManager.instance.UsePortion();
             // A potion value of 0 is treated as having no potions, and message 2 is shown instead.
-            if(tmpPotion == 0)
+            if(healPotion == 0)
             {
                 UIManager.instance.ShowMessage(2);
             }
             else
             {
-                myParams.GetHealPortion(tmpPotion);
-                ShowDamage(tmpPotion, 10);
+                myParams.GetHealPortion(healPotion);
+                ShowDamage(healPotion, 10);
                 ShowPortionEffect();
             }
         }
