@@ -434,11 +434,11 @@ public class PlayerFSM :MonoBehaviour {
 			
 	}
 	
-	public void FastAttack(int tmpAtk){  //when monster just recognize player
+	public void FastAttack(int totalAtk){  //when monster just recognize player
 		if(curEnemy == null){
 			return;
 		}
-		int atkP = tmpAtk/atkCount;
+		int atkP = totalAtk/atkCount;
 		if(atkP <1){
 			atkP =1;
 		}
@@ -690,17 +690,17 @@ public class PlayerFSM :MonoBehaviour {
 		}
 		
 		// companions must hold at least two entries: index 0 for crew A and index 1 for crew B.
-		int eleNum =1;
+		int eleLev =1;
 		if(first){
-			eleNum = companions[0].GetComponent <PlayerParams>().elementLev;
+			eleLev = companions[0].GetComponent <PlayerParams>().elementLev;
 		}
 		else{
-			eleNum = companions[1].GetComponent <PlayerParams>().elementLev;
+			eleLev = companions[1].GetComponent <PlayerParams>().elementLev;
 		}
 		
 		// Even when the resource check fails, the 0.5 s lock is set, so repeated button presses
 		// are throttled.
-		if(!ItemManager.instance.CheckResurrectionResource (eleNum)){		//resource is absent
+		if(!ItemManager.instance.CheckResurrectionResource (eleLev)){		//resource is absent
 			isRebirthWait =true;
 			StartCoroutine ("WaitRebirth");
 			return;
@@ -1041,20 +1041,20 @@ public class PlayerFSM :MonoBehaviour {
 	}
 	
 	Vector3 GetPatrolPosition(){
-		RaycastHit tempHit;
+		RaycastHit hit;
 		
-		bool overallArmyNear =true;
+		bool searching =true;
 		
 		// Keeps sampling inside a box of plus or minus 4 on x and plus or minus 3 on z until a
 		// downward ray from 5 units up hits something not tagged Obstacle. A sample whose ray hits
 		// nothing is also retried.
-		while(overallArmyNear){
+		while(searching){
 			rndPatrolPoint.x = Random.Range (transform.position.x-4, transform.position.x +4);
 			rndPatrolPoint.z = Random.Range (transform.position.z-3, transform.position.z +3);
 			
 			//check raycast point
-			if(Physics.Raycast (rndPatrolPoint+Vector3.up*5f, -transform.up, out tempHit)){
-				if(tempHit.collider.gameObject.tag != "Obstacle"){
+			if(Physics.Raycast (rndPatrolPoint+Vector3.up*5f, -transform.up, out hit)){
+				if(hit.collider.gameObject.tag != "Obstacle"){
 					break;
 				}
 			}
