@@ -85,9 +85,7 @@ public class CharacterParams : MonoBehaviour
     public int GetRandomAttack()
     {
         // Random.Range with ints excludes the upper bound, so the +1 makes attackMax reachable.
-        int atkPw = Random.Range(attackMin, (attackMax + 1));
-
-        return atkPw;
+        return Random.Range(attackMin, (attackMax + 1));
     }
 
     public void SetEnemyAttack(int enemyAttackPower)
@@ -148,9 +146,7 @@ public class CharacterParams : MonoBehaviour
     public int RndRoutine(int max)
     {
         // The int overload excludes max, so the result lies in 1 to max - 1.
-        int hit_num = UnityEngine.Random.Range(1, max);
-
-        return hit_num;
+        return UnityEngine.Random.Range(1, max);
     }
 
     public float GetHpRate()

@@ -1109,8 +1109,7 @@ public class CompanionFSM : MonoBehaviour
 
     float GetDistanceFromPlayer()
     {
-        float dist = Vector3.Distance(transform.position, player.position);
-        return dist;
+        return Vector3.Distance(transform.position, player.position);
     }
 
     public void SetBuff(int detail, int power, int dTime, Sprite bIcon)

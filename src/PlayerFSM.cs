@@ -795,13 +795,11 @@ public class PlayerFSM :MonoBehaviour {
 		if(curTargetPos == transform.position){
 			return Vector3.zero;
 		}
-		Vector3 dirPos =new Vector3(aniDirX, 0f, aniDirY).normalized;
-		return dirPos;
+		return new Vector3(aniDirX, 0f, aniDirY).normalized;
 	}
 	
 	public Vector2 GetPlayerDir2(){ // need for monster follow direction
-		Vector2 dirDest =new Vector2(aniDirX, aniDirY);
-		return dirDest;
+		return new Vector2(aniDirX, aniDirY);
 	}
 
 	void UpdateState(){

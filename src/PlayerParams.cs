@@ -676,8 +676,7 @@ public class PlayerParams : CharacterParams
 	{
 		// Random.Range with ints excludes the maximum, so weaponMaxAtk itself is never rolled
 		// unless min equals max.
-		int weaponAtk = UnityEngine.Random.Range(weaponMinAtk, weaponMaxAtk);
-		return weaponAtk;
+		return UnityEngine.Random.Range(weaponMinAtk, weaponMaxAtk);
 	}
 	
 	public bool GetHitResult (int mFlee, int eLev)// in MonsterFSM -> CalculateAttack
@@ -862,8 +861,7 @@ public class PlayerParams : CharacterParams
 	
 	public int ShieldValue ()
 	{
-		int value = (int)((atkPower + GetRandomWeaponAtk())*0.63f);
-		return value;
+		return (int)((atkPower + GetRandomWeaponAtk())*0.63f);
 	}
 	
 	public void GetRegenHP ()
@@ -1172,7 +1170,6 @@ public class PlayerParams : CharacterParams
 	
 	public int GetArmorPerformance ()
 	{
-		int value = (int)((shieldDef + headDef + bodyDef + handDef + footDef) * (buffDef * leadDef));
-		return value;
+		return (int)((shieldDef + headDef + bodyDef + handDef + footDef) * (buffDef * leadDef));
 	}
 }
