@@ -240,14 +240,14 @@ public class ClickManager : MonoBehaviour {
 	}
 
     /// <summary>
-    /// select true means the ray was already set by the caller; false builds it from the pointer.
+    /// rayIsSet true means the ray was already set by the caller; false builds it from the pointer.
     /// </summary>
-    private void RunClick(bool select)
+    private void RunClick(bool rayIsSet)
     {
         // 아이템 판넬 닫기
         UIManager.instance.InitItemPanel();
 
-        if (!select)
+        if (!rayIsSet)
             ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
         // Self or ally skills hit any collider; a miss on anything but Player or Companion cancels
@@ -285,9 +285,9 @@ public class ClickManager : MonoBehaviour {
 		{
             // Mask that leaves out Player and Portal so taps go through them to the ground or
             // enemies.
-            int layer = ~ ((1 << LayerMask.NameToLayer("Player")) | (1 << LayerMask.NameToLayer("Portal")));
+            int layerMask = ~ ((1 << LayerMask.NameToLayer("Player")) | (1 << LayerMask.NameToLayer("Portal")));
 
-			if (Physics.Raycast(ray, out RaycastHit hit, Mathf.Infinity, layer))
+			if (Physics.Raycast(ray, out RaycastHit hit, Mathf.Infinity, layerMask))
 			{
 				if (player.GetComponent<PlayerFSM>().currentState != PlayerFSM.State.Dead)
 				{
@@ -404,10 +404,10 @@ public class ClickManager : MonoBehaviour {
 
     private void HandleInput()
 	{
-		targetVector = PoolInput();
+		targetVector = PollInput();
 	}
 
-    private Vector3 PoolInput()
+    private Vector3 PollInput()
     {
         float x = joystick.GetHorizontalValue();
         float z = joystick.GetVerticalValue();
