@@ -15,7 +15,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     float timer;
     float delay = 0.1f;
-    bool isCheck = true;
+    bool isDragOpen = true;
 
     void Start()
     {
@@ -38,12 +38,12 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     public virtual void OnDrag(PointerEventData ped)
     {
 
-        if (!isCheck)
+        if (!isDragOpen)
             return;
 
         // Drags are throttled: after one is handled, the rest are ignored until Update reopens the
         // gate about every 0.1 seconds.
-        isCheck = false;
+        isDragOpen = false;
 
         Vector2 pos;
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(bgImg.rectTransform, ped.position, ped.pressEventCamera, out pos))
@@ -100,7 +100,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         }
         else
         {
-            isCheck = true;
+            isDragOpen = true;
             timer = 0;
         }
     }
