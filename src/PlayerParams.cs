@@ -747,7 +747,7 @@ public class PlayerParams : CharacterParams
 		// The fast follow-up attack reuses this final value after a short delay; its roll is
 		// independent of the critical roll.
 		if(fastShotRate > fastRandom){
-			StartCoroutine(psFastAttack(fAtkValue));
+			StartCoroutine(DelayedFastAttack(fAtkValue));
 		}
 		return fAtkValue;
 	}
@@ -786,7 +786,7 @@ public class PlayerParams : CharacterParams
 	}
 	
 	WaitForSeconds fastDelay = new WaitForSeconds(0.035f);
-	private IEnumerator psFastAttack(int atkValue)
+	private IEnumerator DelayedFastAttack(int atkValue)
 	{
 		yield return fastDelay;
 		print("Fast Attack!!!");
