@@ -1078,8 +1078,7 @@ public class PlayerParams : CharacterParams
 			newEquipCaps.Add(mSlot.equipCap);
 			newEquipStats.Add(mSlot.equipStat);
 			
-			float perf = 0;
-			perf = mSlot.ItemPerformance();		// enchant + stats rate
+			float perf = mSlot.ItemPerformance();		// enchant + stats rate
 			// Secondary item values get half (rate1) or a fifth (rate2) of the performance bonus:
 			// perf 1.4 gives 1.2 and 1.08.
 			float rate1 = 1 + (perf - 1) * 0.5f;
