@@ -279,15 +279,15 @@ public class PlayerParams : CharacterParams
 			// type*100+power, e.g. 310 gives type 3, power 10.
 			int leadBuff = GameManager.instance.GetLeadBuff(1);	// member[0].lead
 			if(leadBuff != 0){
-				int t = leadBuff / 100;
+				int buffType = leadBuff / 100;
 				int pwr = leadBuff % 100;
-				GetLeaderBuff(1, t, pwr);
+				GetLeaderBuff(1, buffType, pwr);
 			}
 			leadBuff = GameManager.instance.GetLeadBuff(2);	// member[1].lead
 			if(leadBuff != 0){
-				int t = leadBuff / 100;
+				int buffType = leadBuff / 100;
 				int pwr = leadBuff % 100;
-				GetLeaderBuff(2, t, pwr);
+				GetLeaderBuff(2, buffType, pwr);
 			}
 		}else{
 			// leadPoint packs two leader buffs as TTPPttpp: e.g. 3150420 gives buff 1 type 3 power
@@ -310,7 +310,7 @@ public class PlayerParams : CharacterParams
 	{    // calculate status
 		// In Main, stats are not computed until UpdateEquipment has set isLoaded, so gear fields
 		// are filled before the first calculation.
-		if((int)useType == 0 && isLoaded == false){//플레이어인 경우 : 초기화 안됐으면 return
+		if(useType == UseType.Main && isLoaded == false){//플레이어인 경우 : 초기화 안됐으면 return
 			return;
 		}
         if (level < 50)
@@ -639,7 +639,7 @@ public class PlayerParams : CharacterParams
 	
 	private void InitUI ()
 	{
-		if((int)useType == 0){
+		if(useType == UseType.Main){
 			UIManager.instance.UpdatePlayerUI(this);
 		}else{
 			GetComponent<CrewSlot>().UpdateCrewInfo();
@@ -676,8 +676,7 @@ public class PlayerParams : CharacterParams
 	{
 		// Random.Range with ints excludes the maximum, so weaponMaxAtk itself is never rolled
 		// unless min equals max.
-		int weaponAtk = UnityEngine.Random.Range(weaponMinAtk, weaponMaxAtk);
-		return weaponAtk;
+		return UnityEngine.Random.Range(weaponMinAtk, weaponMaxAtk);
 	}
 	
 	public bool GetHitResult (int mFlee, int eLev)// in MonsterFSM -> CalculateAttack
@@ -695,7 +694,7 @@ public class PlayerParams : CharacterParams
 	public int AttackValue (MonsterParams _enemyParam)//in MonsterFSM -> CalculateAttack
 	{
 		float defReduce = _enemyParam.defReduce;
-		int ePower = _enemyParam.element;
+		int eElement = _enemyParam.element;
 		int eLev = _enemyParam.elementLev;
 		int eType = _enemyParam.atkType;
 		float rReduce = _enemyParam.rankReduce;
@@ -706,12 +705,12 @@ public class PlayerParams : CharacterParams
 		
 		int criRandom = RndRoutine(100);	//마법도 물리에서 크리티컬 나오는게 맞을듯, 마법에도 크리티컬 적용
 		int fastRandom = RndRoutine(100);
-        float cIsProfit = GetCcProfit(ccState);
+        float ccProfit = GetCcProfit(ccState);
 		// A critical ignores defense reduction entirely; only a normal hit pays defReduce, halved
 		// when attack types differ.
 		if(atkCriRate > criRandom){
 			fAtkValue = (int)Mathf.Ceil(fAtkValue * atkCriDam);
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 5;
             }
@@ -726,7 +725,7 @@ public class PlayerParams : CharacterParams
 			}
 			fAtkValue = (int)(fAtkValue * (1 - defReduce));
 
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 4;
             }
@@ -736,11 +735,11 @@ public class PlayerParams : CharacterParams
             }
 		}
 			
-		fAtkValue = (int)(fAtkValue * cIsProfit);
+		fAtkValue = (int)(fAtkValue * ccProfit);
 			
 		// The element factor is a percentage, hence the 0.01 scale.
-		float eleValue2 = GetElementCalculate(element, elementLev, ePower, eLev);
-		fAtkValue = (int)(fAtkValue * eleValue2 * 0.01f);
+		float eleRate = GetElementCalculate(element, elementLev, eElement, eLev);
+		fAtkValue = (int)(fAtkValue * eleRate * 0.01f);
 
 		if(echBuff.rate > 0){
 			CalEnchantAttack(fAtkValue ,_enemyParam.transform.GetComponent<MonsterFSM>());
@@ -748,7 +747,7 @@ public class PlayerParams : CharacterParams
 		// The fast follow-up attack reuses this final value after a short delay; its roll is
 		// independent of the critical roll.
 		if(fastShotRate > fastRandom){
-			StartCoroutine(psFastAttack(fAtkValue));
+			StartCoroutine(DelayedFastAttack(fAtkValue));
 		}
 		return fAtkValue;
 	}
@@ -787,7 +786,7 @@ public class PlayerParams : CharacterParams
 	}
 	
 	WaitForSeconds fastDelay = new WaitForSeconds(0.035f);
-	private IEnumerator psFastAttack(int atkValue)
+	private IEnumerator DelayedFastAttack(int atkValue)
 	{
 		yield return fastDelay;
 		print("Fast Attack!!!");
@@ -801,7 +800,7 @@ public class PlayerParams : CharacterParams
 	public int SkillAttackValue (MonsterParams _enemyParam) //스킬공격 matk calc
 	{
 		float defReduce = _enemyParam.defReduce;
-		int ePower = _enemyParam.element;
+		int eElement = _enemyParam.element;
 		int eLev = _enemyParam.elementLev;
 		int eType = _enemyParam.atkType;
 		float rReduce = _enemyParam.rankReduce;
@@ -812,10 +811,10 @@ public class PlayerParams : CharacterParams
 		fAtkValue = (int)(fAtkValue * (1 - rReduce));
 		
 		int criRandom = RndRoutine(100);	//마법도 물리에서 크리티컬 나오는게 맞을듯, 마법에도 크리티컬 적용
-        float cIsProfit = GetCcProfit(ccState);
+        float ccProfit = GetCcProfit(ccState);
 		if(atkCriRate > criRandom){
 			fAtkValue = (int)Mathf.Ceil(fAtkValue * atkCriDam);
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 5;
             }
@@ -828,7 +827,7 @@ public class PlayerParams : CharacterParams
 				defReduce = defReduce * 0.5f;
 			}
 			fAtkValue = (int)(fAtkValue * (1 - defReduce));
-            if (cIsProfit > 1)
+            if (ccProfit > 1)
             {
                 mHitState = 4;
             }
@@ -838,10 +837,10 @@ public class PlayerParams : CharacterParams
             }
 		}
 
-        fAtkValue = (int)(fAtkValue * cIsProfit);
+        fAtkValue = (int)(fAtkValue * ccProfit);
 			
-		float eleValue2 = GetElementCalculate(element, elementLev, ePower, eLev);
-		fAtkValue = (int)(fAtkValue * eleValue2 * 0.01f);
+		float eleRate = GetElementCalculate(element, elementLev, eElement, eLev);
+		fAtkValue = (int)(fAtkValue * eleRate * 0.01f);
 	
 		return fAtkValue;
 	}
@@ -862,8 +861,7 @@ public class PlayerParams : CharacterParams
 	
 	public int ShieldValue ()
 	{
-		int value = (int)((atkPower + GetRandomWeaponAtk())*0.63f);
-		return value;
+		return (int)((atkPower + GetRandomWeaponAtk())*0.63f);
 	}
 	
 	public void GetRegenHP ()
@@ -1080,8 +1078,7 @@ public class PlayerParams : CharacterParams
 			newEquipCaps.Add(mSlot.equipCap);
 			newEquipStats.Add(mSlot.equipStat);
 			
-			float perf = 0;
-			perf = mSlot.ItemPerformance();		// enchant + stats rate
+			float perf = mSlot.ItemPerformance();		// enchant + stats rate
 			// Secondary item values get half (rate1) or a fifth (rate2) of the performance bonus:
 			// perf 1.4 gives 1.2 and 1.08.
 			float rate1 = 1 + (perf - 1) * 0.5f;
@@ -1154,7 +1151,7 @@ public class PlayerParams : CharacterParams
 	
 	public void SetEquipmentSelf ()
 	{	//call by crewControl (battleEquip)
-		if((int)useType == 0){
+		if(useType == UseType.Main){
 			equipPanel.GetComponent<EquipPanel>().SetEquipment(this);
 		}else{
 			GetComponent<CrewSlot>().SetEquipLoby();
@@ -1172,7 +1169,6 @@ public class PlayerParams : CharacterParams
 	
 	public int GetArmorPerformance ()
 	{
-		int value = (int)((shieldDef + headDef + bodyDef + handDef + footDef) * (buffDef * leadDef));
-		return value;
+		return (int)((shieldDef + headDef + bodyDef + handDef + footDef) * (buffDef * leadDef));
 	}
 }
